@@ -1,0 +1,7 @@
+using Microsoft.Xna.Framework.Input;
+using Microsoft.Xna.Framework;
+
+
+namespace InputMgr
+{
+}
