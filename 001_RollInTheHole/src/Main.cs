@@ -12,6 +12,7 @@ using NortaTec;
 using Microsoft.Phone.Shell;
 using NortaTec.Scenes;
 using NortaTec.Base;
+using Strings = NortaTec.Strings;
 using MarketplaceDetailTask = Microsoft.Phone.Tasks.MarketplaceDetailTask;
 using MarketplaceContentType = Microsoft.Phone.Tasks.MarketplaceContentType;
 
@@ -107,13 +108,14 @@ namespace RollInTheHole
                     }
                     if (screen.Equals("SUB_MENU_SCENE"))
                     {
-                        EngineManager.windowStack.ReplaceScene(new SubMenuScene(wrld));
+                        EngineManager.windowStack.ReplaceScene(new SubMenuScene(wrld - 1));
                     }
                     if (screen.Equals("GAME_SCENE"))
                     {
                         // The level path is built from the shifted world, so world index 0 with
                         // level 3 saved as World 1 loads "Content/levels/level1_3.svg".
                         String levelFile = string.Format("Content/levels/level{0}_{1}.svg", wrld, lvl);
+                        Common.CURRENT_WORLD = wrld - 1;
                         EngineManager.windowStack.ReplaceScene(new GameNode(levelFile, lvl, wrld));
                     }
                     if (screen.Equals("CREDITS"))
@@ -132,9 +134,8 @@ namespace RollInTheHole
                 PhoneApplicationService.Current.State["Screen"] = Common.SCREEN_NAME;
                 PhoneApplicationService.Current.State["Level"] = Common.CURRENT_LEVEL;
                 // World is stored one higher than CURRENT_WORLD, so the restore branches receive
-                // wrld already shifted by one. LEVEL_MENU_SCENE writes that shifted value back
-                // into CURRENT_WORLD, so a second tombstone from that screen stores it higher
-                // again, e.g. 0 saved as 1, restored, then saved as 2.
+                // the one-based world. The level menu and game branches set CURRENT_WORLD back to
+                // wrld - 1 (LevelMenuScene does it itself), so a repeated tombstone keeps the world.
                 PhoneApplicationService.Current.State["World"] = Common.CURRENT_WORLD + 1;
             };
         }
@@ -159,9 +160,9 @@ namespace RollInTheHole
             // The engine needs the device and content manager, so this must come before any scene
             // is created below.
             EngineManager.Instance.Init(graphics, GraphicsDevice, Content);
-            // The intro scene is pushed only when this is not a fresh launch; on Launch the scene
-            // stack stays as EngineManager.Init left it.
-            if (PhoneApplicationService.Current.StartupMode != StartupMode.Launch)
+            // A fresh launch starts with the intro; after tombstoning the Activated handler
+            // restores the saved screen instead.
+            if (PhoneApplicationService.Current.StartupMode == StartupMode.Launch)
             {
                 intro = new IntroScene();
                 EngineManager.windowStack.ReplaceScene(intro);

@@ -383,7 +383,7 @@ namespace NortaTec
 							String message = "Please contact support \"support@game-studio.example\" or reset game settings in \"Options menu\"";
 							List<string> options = new List<string>();
 							options.Add("OK");
-							Guide.BeginShowMessageBox(caption, message, options, 0, MessageBoxIcon.Alert, (AsyncCallback asyncResult) =>
+							Guide.BeginShowMessageBox(caption, message, options, 0, MessageBoxIcon.Alert, (IAsyncResult asyncResult) =>
 							                          {
 								
 							}, null);

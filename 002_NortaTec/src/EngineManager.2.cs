@@ -9,9 +9,6 @@ using NortaTec.InputMgr;
 using System.IO.IsolatedStorage;
 using System.Xml.Serialization;
 
-#if DEBUG
-using FarseerPhysics.DebugViews;
-#endif
 
 namespace NortaTec
 {

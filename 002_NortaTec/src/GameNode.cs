@@ -15,7 +15,6 @@ using NortaTec.Base;
 using NortaTec.BodyNodes;
 using NortaTec.GUI;
 using NortaTec.Scenes;
-using NortaTec.Dynamics.Joints;
 using FarseerPhysics.Dynamics;
 using FarseerPhysics.Common;
 using FarseerPhysics.Factories;
@@ -26,7 +25,6 @@ using Microsoft.Xna.Framework.GamerServices;
 using System.Windows;
 using Microsoft.Phone.Shell;
 using NortaTec.Strings;
-using NortaTec.SoundManager;
 using NortaTec.Particles;
 
 namespace NortaTec
@@ -263,7 +261,7 @@ namespace NortaTec
 				if (this.currentWorld == 2) {
 					int r = (rnd.Next () % 7);
 					// Snow-world clouds get a small random blue tint (R and G from 244 to 250).
-					cloud.Color = new Color ((byte)(244 + r), (byte)(244 + r), 255, 245);
+					cloud.Color = new Color ((byte)(244 + r), (byte)(244 + r), (byte)255, (byte)245);
 				}
 				rnd = new Random ();
 				float offRate = (
@@ -307,7 +305,7 @@ namespace NortaTec
 				tutorialText.Position = new Vector2 (350, 50);
 				tutorialText.Visible = true;
 				pointer.Position = new Vector2 (250, 100);
-				pointer.Rotation = MathHelper.ToDegrees (-45);
+				pointer.Rotation = MathHelper.ToRadians (-45);
 				AddChild (pointer, 0.9f);
 				NortaTec.Actions.ActionManager.Instance.AddAction (action, tutorialText);
 				NortaTec.Actions.ActionManager.Instance.AddAction (action2, pointer);
@@ -965,7 +963,7 @@ namespace NortaTec
 				rock.effects = SpriteEffects.FlipVertically;
 			}
 			Vector2 p = world.Gravity;
-			Vector2 size = EngineManager.Instance.windowSize;
+			Vector2 size = EngineManager.Instance.windowWidthHeight;
 			// Rocks spawn above the screen under downward gravity and below it under upward
 			// gravity. If Y gravity is zero the rock keeps its default position.
 			if (p.Y > 0) {

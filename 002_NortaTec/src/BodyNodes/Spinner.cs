@@ -7,7 +7,6 @@ using FarseerPhysics.Collision.Shapes;
 using FarseerPhysics.Dynamics;
 using FarseerPhysics.Factories;
 using FarseerPhysics.Common;
-using NortaTec.Base.Actions;
 using NortaTec.Actions;
 using Microsoft.Xna.Framework.Graphics;
 using NortaTec.Scenes;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 
 using NortaTec.Actions;
-using NortaTec.Drawing;
 using NortaTec.BodyNodes;
 
 using FarseerPhysics;
@@ -115,9 +114,7 @@ namespace NortaTec.BodyNodes
 				
 	
 					delayDT_ += gameTime.ElapsedGameTime;
-					// Milliseconds is only the 0-999 component of the TimeSpan, so a delay of 1000
-					// or more never fires.
-					if (delayDT_.Milliseconds >= delayTime) {
+					if (delayDT_.TotalMilliseconds >= delayTime) {
 							
 						CallFuncN call_tutorial = new CallFuncN (game_.updateTutorial);
 							

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
-using NortaTec.Editor;
 using NortaTec.BodyNodes;
 using Microsoft.Xna.Framework.GamerServices;
 using NortaTec.Scenes;

@@ -283,7 +283,7 @@ namespace NortaTec.Scenes
         void cancel_Clicked(object sender, EventArgs e)
         {
             Common.isBuyScreenShown = false;
-            GameNode game = EngineManager.windowStack.GetGameNodeWindow;
+            GameNode game = (GameNode)EngineManager.windowStack.GetGameNodeWindow;
             if (game != null)
                 if (game.state == Common.GameState.Paused)
                 {
@@ -309,7 +309,7 @@ namespace NortaTec.Scenes
             Guide.ShowMarketplace(PlayerIndex.One);
             Common.isBuyScreenShown = false;
 
-            GameNode game = EngineManager.windowStack.GetGameNodeWindow;
+            GameNode game = (GameNode)EngineManager.windowStack.GetGameNodeWindow;
             if (game != null)
                 if (game.state == Common.GameState.Paused)
                 {
@@ -323,9 +323,6 @@ namespace NortaTec.Scenes
             ActionManager.Instance.RemoveAllActionsForTarget(this);
 
             LiveSupport.TryToReportACHIEVMENT15();
-            // The background texture is disposed here, so this window must not be drawn again
-            // afterwards.
-            background.texture.Dispose();
         }
 
         public override void onDraw(GameTime gameTime)

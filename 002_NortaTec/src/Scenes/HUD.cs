@@ -406,6 +406,9 @@ namespace NortaTec.Scenes
             yesText.Visible = false;
             noText.Visible = false;
             levelP.Visible = false;
+            showedAreYouSure = false;
+            for (int i = 0; i < 4; i++)
+                fromWhere[i] = false;
 
             if (gameNode.state == Common.GameState.Paused)
                 gameNode.state = Common.GameState.Playing;
@@ -775,7 +778,7 @@ namespace NortaTec.Scenes
             leftFingerSprite.SetPosition(EngineManager.Instance.windowWidthHeight.X / 2 - 100, 520);
 			leftFingerSprite.zOrder = 1f;
             leftFingerSprite.Rotation = (float)( Math.PI / 4);
-            leftFingerSprite.Color = new Color(leftFingerSprite.Color.R, leftFingerSprite.Color.G, leftFingerSprite.Color.B, 0);
+            leftFingerSprite.Color = new Color(leftFingerSprite.Color.R, leftFingerSprite.Color.G, leftFingerSprite.Color.B, (byte)0);
             leftFingerSprite.isControl = true;
             AddChild(leftFingerSprite);
 

@@ -2,7 +2,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Input.Touch;
-using Microsoft.Xna.Framework.Storage;
 using NortaTec.GUI;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Media;
@@ -27,7 +26,7 @@ namespace NortaTec.Scenes
     {
         public InGameMenu()
         {
-            Button menuButton = new Button(Vector2.Zero);
+            NortaTec.GUI.Button menuButton = new NortaTec.GUI.Button(Vector2.Zero);
             menuButton.setTexture("small_bg");
             // windowWidthHeight / 2 gives the screen centre, e.g. 240,400 on a 480x800 screen.
             menuButton.SetPosition(EngineManager.Instance.windowWidthHeight / 2);

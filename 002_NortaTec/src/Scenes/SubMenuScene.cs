@@ -10,8 +10,6 @@ using Microsoft.Xna.Framework.Input.Touch;
 using Achiev = NortaTec.Achievments.LiveSupport;
 
 
-using NortaTec.Compatibility;
-using NortaTec.Common;
 using NortaTec.GUI;
 using NortaTec.Base;
 using NortaTec.Particles;
@@ -32,13 +30,13 @@ namespace NortaTec.Scenes
         /// Cached copy of the world count, read once when the class is first used; the draw loops
         /// and the decoration cleanup iterate over this rather than the live value.
         /// </summary>
-        private static int MAX_WORLDS = Common.Common.MAX_WORLD;
+        private static int MAX_WORLDS = Common.MAX_WORLD;
         /// <summary>
         /// Index of the highest world that can be entered. A world i counts as locked when
         /// unlockedPlanets &lt; i, so a value of 0 leaves only the first world open and a value of
         /// 2 opens worlds 0 to 2.
         /// </summary>
-        private int unlockedPlanets = Common.Common.UNLOCKED_WORLDS;
+        private int unlockedPlanets = Common.UNLOCKED_WORLDS;
 
         Button[] planet;
         Button nextButton, previousButton, back;
@@ -81,7 +79,7 @@ namespace NortaTec.Scenes
 
             Sprite.clearTextureSheet();
 
-            Common.Common.SCREEN_NAME = "SUB_MENU_SCENE";
+            Common.SCREEN_NAME = "SUB_MENU_SCENE";
 
             if (Guide.IsTrialMode)
             {
@@ -99,16 +97,16 @@ namespace NortaTec.Scenes
             // fadeOut passes 1.
             this.ScreenState = ScreenState.TransitionOn;
 
-            planet = new Button[Common.Common.MAX_WORLD];
-            lockedSprite = new Sprite[Common.Common.MAX_WORLD];
-            collectText = new StaticText[Common.Common.MAX_WORLD, 3];
+            planet = new Button[Common.MAX_WORLD];
+            lockedSprite = new Sprite[Common.MAX_WORLD];
+            collectText = new StaticText[Common.MAX_WORLD, 3];
 
             planetNameSpr = new Sprite("1-Valley", "Content/Sprites/menu_buttons.xml");
             planetNameSpr.Position = new Vector2(EngineManager.Instance.windowWidthHeight.X / 2, 60);
 
             this.AddChild(planetNameSpr);
 
-            for (int i = 0; i < Common.Common.MAX_WORLD; ++i)
+            for (int i = 0; i < Common.MAX_WORLD; ++i)
             {
                 planet[i] = new Button(new Vector2(240, 400));
                 planet[i].setAnchor(new Vector2(0.5f, 0.5f));
@@ -142,10 +140,10 @@ namespace NortaTec.Scenes
                     // The cost of world i is i * UNLOCKWORLDSTARS. Three-digit results get one
                     // leading space and shorter ones get two, so the number keeps roughly the same
                     // left edge. A cost of exactly 100 takes the two-space branch.
-                    if (i * Common.Common.UNLOCKWORLDSTARS > 100)
-                        value = string.Format(" {0}", i * Common.Common.UNLOCKWORLDSTARS);
+                    if (i * Common.UNLOCKWORLDSTARS > 100)
+                        value = string.Format(" {0}", i * Common.UNLOCKWORLDSTARS);
                     else
-                        value = string.Format("  {0}", i * Common.Common.UNLOCKWORLDSTARS);
+                        value = string.Format("  {0}", i * Common.UNLOCKWORLDSTARS);
 
                     String str1 = " " + Strings.Strings.Collect;
                     String str2 = Strings.Strings.To_Unlock;
@@ -224,10 +222,10 @@ namespace NortaTec.Scenes
             back.Clicked += back_Clicked;
             addControl(back);
 
-            cloudsNode = new Node[Common.Common.MAX_WORLD];
-            cloudsNode2 = new Node[Common.Common.MAX_WORLD];
+            cloudsNode = new Node[Common.MAX_WORLD];
+            cloudsNode2 = new Node[Common.MAX_WORLD];
 
-            for (int i = 0; i < Common.Common.MAX_WORLD; ++i)
+            for (int i = 0; i < Common.MAX_WORLD; ++i)
             {
                 cloudsNode[i] = new Node();
 
@@ -254,7 +252,7 @@ namespace NortaTec.Scenes
                 cloudsNode2[i].zOrder = -0.1f;
             }
 
-            clouds = new Sprite[Common.Common.MAX_WORLD, 20];
+            clouds = new Sprite[Common.MAX_WORLD, 20];
 
             // These two are never attached to a node. Each node gets its own RepeatForever in the
             // loop below.
@@ -264,7 +262,7 @@ namespace NortaTec.Scenes
 
             //Collect lollipops total
             lolipopsTotal = new StaticText(new Vector2(240, 700), Vector2.Zero);
-            lolipopsTotal.Text = string.Format(Strings.Strings.Total + ": {0}", Common.Common.starsCollected);
+            lolipopsTotal.Text = string.Format(Strings.Strings.Total + ": {0}", Common.starsCollected);
             lolipopsTotal.setScale(0.5f);
             addControl(lolipopsTotal);
             Sprite lolipop = new Sprite("lollipopsTotal", "Content/Sprites/menu_buttons.xml");
@@ -304,9 +302,9 @@ namespace NortaTec.Scenes
             bg4.effects = SpriteEffects.FlipVertically;
             background.AddChild(bg4, 0f);
 
-            indicators = new Button[Common.Common.MAX_WORLD];
+            indicators = new Button[Common.MAX_WORLD];
 
-            for (int i = 0; i < Common.Common.MAX_WORLD; ++i)
+            for (int i = 0; i < Common.MAX_WORLD; ++i)
             {
                 indicators[i] = new Button(new Vector2(200 + i * 20, 750));
                 indicators[i].setAnchor(new Vector2(0.5f, 0.5f));
@@ -324,7 +322,7 @@ namespace NortaTec.Scenes
             createRocks();
             createClouds(4);
 
-            for (int i = 0; i < Common.Common.MAX_WORLD; ++i)
+            for (int i = 0; i < Common.MAX_WORLD; ++i)
             {
                 // The inner layer turns twice as fast as the outer one, 1.5 against 0.75 over the
                 // same 150 time units.
@@ -343,7 +341,7 @@ namespace NortaTec.Scenes
         void goToPlanet()
         {
             // CURRENT_WORLD is 1-based, so index 0 becomes world 1.
-            Common.Common.CURRENT_WORLD = currentPlanet + 1;
+            Common.CURRENT_WORLD = currentPlanet + 1;
 
             EngineManager.windowStack.ReplaceScene(new LevelMenuScene(currentPlanet + 1));
         }
@@ -388,7 +386,7 @@ namespace NortaTec.Scenes
                         List<String> btnUnlockListTrial = new List<string>();
                         btnUnlockListTrial.Add(Strings.Strings.OK);
                         btnUnlockListTrial.Add(Strings.Strings.Cancel);
-                        Common.Common.isBuyScreenShown = true;
+                        Common.isBuyScreenShown = true;
                         WindowStack.buy.ScreenState = ScreenState.TransitionOn;
                     }
                 }
@@ -564,7 +562,7 @@ namespace NortaTec.Scenes
 
             // Auto-unlock happens when the shown world is locked and the candy total covers its
             // cost. For example, world index 3 with UNLOCKWORLDSTARS 10 needs 30.
-            if (currentPlanet > unlockedPlanets && Common.Common.starsCollected >= currentPlanet * Common.Common.UNLOCKWORLDSTARS)
+            if (currentPlanet > unlockedPlanets && Common.starsCollected >= currentPlanet * Common.UNLOCKWORLDSTARS)
             {
                 int OX_val = 10;
                 // The lock pops to 1.2 and then shrinks to 0 after a delay of 5. Both durations
@@ -584,10 +582,10 @@ namespace NortaTec.Scenes
 
                 // The open index can only grow by one per call. It is then saved at once, so the
                 // unlock survives leaving the screen.
-                if (unlockedPlanets < Common.Common.MAX_WORLD)
+                if (unlockedPlanets < Common.MAX_WORLD)
                     ++unlockedPlanets;
 
-                Common.Common.DoSaveOpenWorldGame(unlockedPlanets);
+                Common.DoSaveOpenWorldGame(unlockedPlanets);
                 
             }
         }
@@ -712,7 +710,7 @@ namespace NortaTec.Scenes
                 if (forward)
                 {
                     // Paging stops at either end of the world list, and nothing happens there.
-                    if (currentPlanet + 1 < Common.Common.MAX_WORLD)
+                    if (currentPlanet + 1 < Common.MAX_WORLD)
                     {
                         EngineManager.Instance.musicManager.PlaySoundEffect("menu_map_change_v1");
                         ActionManager.Instance.AddAction(new MoveBy(3, new Vector2(-720, 0f)), planet[currentPlanet]);
@@ -810,7 +808,7 @@ namespace NortaTec.Scenes
                 }
 
                 // The index stops at the last world.
-                if (currentPlanet < Common.Common.MAX_WORLD - 1)
+                if (currentPlanet < Common.MAX_WORLD - 1)
                     ++currentPlanet;
                 
                 switch (currentPlanet)

@@ -13,7 +13,6 @@ using FarseerPhysics.Collision.Shapes;
 
 using System.Runtime.Serialization.Json;
 
-using NortaTec.KMLParsing;
 
 
 namespace NortaTec.BodyNodes.Platforms
