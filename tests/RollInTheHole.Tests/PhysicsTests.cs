@@ -179,5 +179,39 @@ namespace RollInTheHole.Tests
             Run(w, 60);
             Assert.True((ray.Position - new Vector2(2.5f, 1)).Length() < 0.03f, ray.Position.ToString());
         }
+
+        [Fact]
+        public void KinematicBodyPinnedToAKinematicPlatformRidesAlong()
+        {
+            World w = NewWorld();
+            Body platform = Box(w, 0, 2, 2, 0.3f, BodyType.Kinematic);
+            Body decoration = Box(w, 0.5f, 2.1f, 0.3f, 0.3f, BodyType.Kinematic);
+            decoration.FixedRotation = true;
+            JointFactory.CreateRevoluteJoint(w, decoration, platform, Vector2.Zero);
+            platform.LinearVelocity = new Vector2(1, 0.5f);
+            Run(w, 60);
+            Assert.True((decoration.Position - new Vector2(1.5f, 2.6f)).Length() < 0.01f, decoration.Position.ToString());
+        }
+
+        [Fact]
+        public void FixturesDestroyedAndBodiesRemovedInsideBeginContactEndSilently()
+        {
+            World w = NewWorld();
+            Box(w, -5, 2, 10, 0.5f, BodyType.Static);
+            Body star = Box(w, -0.1f, 1, 0.2f, 0.2f, BodyType.Static);
+            star.IsSensor = true;
+            Body ball = Ball(w, 0, 0);
+            int ends = 0;
+            w.ContactManager.BeginContact += c =>
+            {
+                if (c.FixtureA.Body == star || c.FixtureB.Body == star) { star.DestroyFixture(star.FixtureList[0]); w.RemoveBody(star); }
+                return true;
+            };
+            w.ContactManager.EndContact += c => ends++;
+            Run(w, 120);
+            Assert.Equal(0, ends);
+            Assert.DoesNotContain(star, w.BodyList);
+            Assert.InRange(ball.Position.Y, 2 - 0.32f - 0.02f, 2 - 0.32f + 0.01f);
+        }
     }
 }
