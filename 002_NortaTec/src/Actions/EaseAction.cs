@@ -86,4 +86,24 @@ namespace NortaTec.Actions
             throw new InvalidOperationException("Can't reverse a " + ToString());
         }
     }
+
+    public class EaseSineInOut : EaseAction
+    {
+        public EaseSineInOut(IntervalAction action) :
+            base(action)
+        {
+        }
+
+        public override Action Clone()
+        {
+            return new EaseSineInOut(other.Clone() as IntervalAction);
+        }
+
+        public override void Update(float t)
+        {
+            // Sine-in-out starts and ends slowly and is fastest at the middle; t 0 and 1 stay 0
+            // and 1, and t 0.25 becomes about 0.15.
+            other.Update(-0.5f*((float)Math.Cos(Math.PI*t) - 1));
+        }
+    }
 }

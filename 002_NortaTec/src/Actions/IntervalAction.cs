@@ -3,6 +3,57 @@ namespace NortaTec.Actions
     using System;
     using Microsoft.Xna.Framework;
 
+    /// <summary>
+    /// Base of the timed actions: Step adds the frame's dt to the elapsed time and calls
+    /// Update(elapsed / Duration), and the action is done when elapsed reaches Duration. Like
+    /// PausableIntervalAction, but it runs while the game is paused too.
+    /// </summary>
+    public class IntervalAction : FiniteTimeAction
+    {
+        private float _elapsed;
+
+        private bool _firstTick;
+
+        public IntervalAction(float duration)
+        {
+            // Keeps Elapsed / Duration finite: a zero-length action ends on its first tick.
+            if (duration == 0)
+            {
+                duration = 0.00000001f;
+            }
+
+            Duration = duration;
+        }
+
+        public override bool IsDone
+        {
+            get { return _elapsed >= Duration; }
+        }
+
+        public override void Step(float dt)
+        {
+            // The first tick after Start stays at 0, so every action begins exactly at t = 0.
+            if (_firstTick)
+            {
+                _firstTick = false;
+                _elapsed = 0f;
+            }
+            else
+            {
+                _elapsed += dt;
+            }
+
+            // The clamp makes the last frame Update(1), so the end value is reached exactly.
+            Update(Math.Min(1, _elapsed / Duration));
+        }
+
+        public override void Start()
+        {
+            _elapsed = 0.0f;
+            _firstTick = true;
+        }
+    }
+
     public class Repeat : IntervalAction
     {
         /// <summary>
@@ -355,6 +406,39 @@ namespace NortaTec.Actions
     }
 
     /// <summary>
+    /// Rotates to an absolute angle in radians, with the pause check of PausableIntervalAction.
+    /// The end angle is set exactly, so callers may compare Rotation with it.
+    /// </summary>
+    public class PausableRotateTo : PausableIntervalAction
+    {
+        private readonly float _angle;
+
+        private float _startAngle;
+
+        public PausableRotateTo(float duration, float angle) : base(duration)
+        {
+            _angle = angle;
+        }
+
+        public override Action Clone()
+        {
+            return new PausableRotateTo(Duration, _angle);
+        }
+
+        public override void Start()
+        {
+            base.Start();
+            _startAngle = Target.Rotation;
+        }
+
+        public override void Update(float t)
+        {
+            // Weighted this way t = 0 and t = 1 give the start and end angles exactly.
+            Target.Rotation = _startAngle*(1 - t) + _angle*t;
+        }
+    }
+
+    /// <summary>
     /// Action that causes a object to jump for a specified amount of tiems over a specified amount of time.
     /// Height is the amount in pixels that the jump should move up.    
     /// </summary>
@@ -468,6 +552,227 @@ namespace NortaTec.Actions
         {
             // A blink is the same forwards and backwards, so the reverse is a copy.
             return Clone() as Blink;
+        }
+    }
+
+    /// <summary>
+    /// Does nothing for its duration; used to wait inside a Sequence.
+    /// </summary>
+    public class DelayTime : IntervalAction
+    {
+        public DelayTime(float duration) : base(duration)
+        {
+        }
+
+        public override Action Clone()
+        {
+            return new DelayTime(Duration);
+        }
+
+        public override void Update(float t)
+        {
+        }
+    }
+
+    /// <summary>
+    /// Scales the target from its scale at Start to the given scale, per axis.
+    /// </summary>
+    public class ScaleTo : IntervalAction
+    {
+        private readonly float _endScaleX;
+
+        private readonly float _endScaleY;
+
+        private float _startScaleX;
+
+        private float _startScaleY;
+
+        public ScaleTo(float duration, float scale) : this(duration, scale, scale)
+        {
+        }
+
+        public ScaleTo(float duration, float scaleX, float scaleY) : base(duration)
+        {
+            _endScaleX = scaleX;
+            _endScaleY = scaleY;
+        }
+
+        public override Action Clone()
+        {
+            return new ScaleTo(Duration, _endScaleX, _endScaleY);
+        }
+
+        public override void Start()
+        {
+            base.Start();
+            _startScaleX = Target.ScaleX;
+            _startScaleY = Target.ScaleY;
+        }
+
+        public override void Update(float t)
+        {
+            // ScaleX/ScaleY are set directly: SetScale would also multiply ContentSize. Weighted
+            // this way t = 0 and t = 1 give the start and end scales exactly.
+            Target.ScaleX = _startScaleX*(1 - t) + _endScaleX*t;
+            Target.ScaleY = _startScaleY*(1 - t) + _endScaleY*t;
+        }
+    }
+
+    /// <summary>
+    /// Rotates the target by an angle in radians, relative to its rotation at Start.
+    /// </summary>
+    public class RotateBy : IntervalAction
+    {
+        private readonly float _angle;
+
+        private float _startAngle;
+
+        public RotateBy(float duration, float angle) : base(duration)
+        {
+            _angle = angle;
+        }
+
+        public override Action Clone()
+        {
+            return new RotateBy(Duration, _angle);
+        }
+
+        public override void Start()
+        {
+            base.Start();
+            _startAngle = Target.Rotation;
+        }
+
+        public override void Update(float t)
+        {
+            Target.Rotation = _startAngle + _angle*t;
+        }
+    }
+
+    /// <summary>
+    /// Rotates the target to an absolute angle in radians, straight from its rotation at Start.
+    /// </summary>
+    public class RotateTo : IntervalAction
+    {
+        private readonly float _angle;
+
+        private float _startAngle;
+
+        public RotateTo(float duration, float angle) : base(duration)
+        {
+            _angle = angle;
+        }
+
+        public override Action Clone()
+        {
+            return new RotateTo(Duration, _angle);
+        }
+
+        public override void Start()
+        {
+            base.Start();
+            _startAngle = Target.Rotation;
+        }
+
+        public override void Update(float t)
+        {
+            Target.Rotation = _startAngle*(1 - t) + _angle*t;
+        }
+    }
+
+    /// <summary>
+    /// Fades the target in from opacity 0 to 255. Opacity sets all four channels, which is a
+    /// fade of white (premultiplied) colour.
+    /// </summary>
+    public class FadeIn : IntervalAction
+    {
+        public FadeIn(float duration) : base(duration)
+        {
+        }
+
+        public override Action Clone()
+        {
+            return new FadeIn(Duration);
+        }
+
+        public override void Update(float t)
+        {
+            Target.Opacity = (byte) (255*t);
+        }
+    }
+
+    /// <summary>
+    /// Fades the target out from opacity 255 to 0. For white targets: Opacity sets the colour
+    /// channels too, so black text would turn grey (black text uses FadeOutToAlpha).
+    /// </summary>
+    public class FadeOut : IntervalAction
+    {
+        public FadeOut(float duration) : base(duration)
+        {
+        }
+
+        public override Action Clone()
+        {
+            return new FadeOut(Duration);
+        }
+
+        public override void Update(float t)
+        {
+            Target.Opacity = (byte) (255*(1 - t));
+        }
+    }
+
+    /// <summary>
+    /// Fades the target out by its alpha only, from 255 to 0, keeping R, G and B, so black stays
+    /// black while it fades. Starting at 255 shows a reused, already faded label again.
+    /// </summary>
+    public class FadeOutToAlpha : IntervalAction
+    {
+        public FadeOutToAlpha(float duration) : base(duration)
+        {
+        }
+
+        public override Action Clone()
+        {
+            return new FadeOutToAlpha(Duration);
+        }
+
+        public override void Update(float t)
+        {
+            Color color = Target.Color;
+            color.A = (byte) (255*(1 - t));
+            Target.Color = color;
+        }
+    }
+
+    /// <summary>
+    /// Like FadeOutToAlpha but from the alpha the target has at Start, so a target that is
+    /// already faded, or half faded, does not flash back before it goes.
+    /// </summary>
+    public class FadeOutToAlpha2 : IntervalAction
+    {
+        private byte _startAlpha;
+
+        public FadeOutToAlpha2(float duration) : base(duration)
+        {
+        }
+
+        public override Action Clone()
+        {
+            return new FadeOutToAlpha2(Duration);
+        }
+
+        public override void Start()
+        {
+            base.Start();
+            _startAlpha = Target.Color.A;
+        }
+
+        public override void Update(float t)
+        {
+            Color color = Target.Color;
+            color.A = (byte) (_startAlpha*(1 - t));
+            Target.Color = color;
         }
     }
 }

@@ -125,7 +125,7 @@ namespace NortaTec.BodyNodes
 						this.timePast = new TimeSpan(0);
 						if (this.goingForward_)
 						{
-                            NortaTec.Actions.ActionManager.Instance.AddAction(new PuasableRotateTo(15, -(float)Math.PI), this.snailBody_);
+                            NortaTec.Actions.ActionManager.Instance.AddAction(new PausableRotateTo(15, -(float)Math.PI), this.snailBody_);
 							this.body_.LinearVelocity = new Vector2(0, 0);
 							this.locked_ = true;
 							this.goingForward_ = false;
