@@ -6,10 +6,13 @@ namespace RollInTheHole
     {
         static void Main()
         {
-            TouchPanel.EnableMouseTouchPoint = true;
-            TouchPanel.EnableMouseGestures = true;
             using (var game = new Main())
+            {
+                // The mouse stands in for the finger on the desktop.
+                TouchPanel.EnableMouseTouchPoint = true;
+                TouchPanel.EnableMouseGestures = true;
                 game.Run();
+            }
         }
     }
 }

@@ -36,9 +36,9 @@ namespace RollInTheHole.Tests
             thread.Start();
             Run(() =>
             {
+                Game = new Main();
                 TouchPanel.EnableMouseTouchPoint = true;
                 TouchPanel.EnableMouseGestures = true;
-                Game = new Main();
                 for (int i = 0; i < 600 && !(BootScenes.Count > 0 && Top is MenuScene); i++)
                 {
                     Game.RunOneFrame();
