@@ -17,7 +17,8 @@ namespace NortaTec.BodyNodes
         StarPickup=0,
         GravityMax,
         GravityMin,
-        Exit
+        Exit,
+        Touch
     }
 
 	enum actualEyesState
