@@ -1,0 +1,175 @@
+using System;
+using System.IO;
+using System.Linq;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using NortaTec;
+using NortaTec.BodyNodes;
+using NortaTec.GUI;
+using NortaTec.InputMgr;
+using NortaTec.Particles;
+using Xunit;
+
+namespace RollInTheHole.Tests
+{
+    public class ClassesTests
+    {
+        const string Header = "<?xml version=\"1.0\" encoding=\"UTF-8\"?>\n<svg xmlns=\"http://www.w3.org/2000/svg\" xmlns:inkscape=\"http://www.inkscape.org/namespaces/inkscape\" width=\"480\" height=\"800\" game_config=\"controls=touch,gravity_x=0,gravity_y=-10,camera_w=320,camera_h=480,camera_start_w=320,camera_start_h=340\">\n<g inkscape:label=\"physics:static\" inkscape:groupmode=\"layer\">\n";
+
+        /// <summary>Writes a level beside the game's own and plays it as world 1, level 2.</summary>
+        static GameNode PlayLevel(string name, string rects)
+        {
+            GameHost host = GameHost.Instance;
+            string file = "Content/levels/" + name + ".svg";
+            File.WriteAllText(Path.Combine(AppContext.BaseDirectory, file), Header + rects + "</g>\n</svg>\n");
+            GameNode game = host.Run(() =>
+            {
+                Common.DoReset();
+                Common.DoLoadGame();
+                Common.CURRENT_WORLD = 0;
+                GameNode g = new GameNode(file, 2, 1);
+                EngineManager.windowStack.ReplaceScene(g);
+                return g;
+            });
+            Assert.True(host.FramesUntil(() => game.state == Common.GameState.Playing));
+            return game;
+        }
+
+        static T Find<T>(GameNode game) where T : BodyNode
+        {
+            return game.world.BodyList.Select(b => b.UserData).OfType<T>().First();
+        }
+
+        [Fact]
+        public void HeroInTheHoleEndsTheLevelAndTheSummarySavesTheStarsAndUnlocksTheNextLevel()
+        {
+            // The hero starts inside the exit and on a star, above a floor.
+            GameNode game = PlayLevel("classes_exit",
+                "<rect x=\"0\" y=\"520\" width=\"480\" height=\"40\"/>\n" +
+                "<rect x=\"80\" y=\"470\" width=\"10\" height=\"10\" game_data=\"object=heroround\"/>\n" +
+                "<rect x=\"80\" y=\"470\" width=\"10\" height=\"10\" game_data=\"object=star\"/>\n" +
+                "<rect x=\"40\" y=\"430\" width=\"80\" height=\"80\" game_data=\"object=princessbox\"/>\n");
+            GameHost host = GameHost.Instance;
+            Assert.True(host.FramesUntil(() => game.state == Common.GameState.GameOver, 120));
+            Assert.Equal(1, game.Score);
+            Assert.True(host.FramesUntil(() => game.hud.summaryShowed));
+            host.Run(() =>
+            {
+                // The hero was pulled in and shrank away before the summary opened.
+                Assert.False(game.hero.Visible);
+                SavaGameData save = Common.DoLoadGame();
+                Assert.Equal(1, save.starsCollected[1]);
+                Assert.True(save.scores[1] > 1);
+                Assert.Equal(1, save.scores[2]);
+            });
+        }
+
+        class Sand : SandParticle
+        {
+            public Sand() : base(1) { }
+            public int ActiveCount { get { return particles.Count(p => p.Active); } }
+            public Particle[] All { get { return particles; } }
+        }
+
+        [Fact]
+        public void ParticleEffectSpawnsBetweenMinAndMaxParticlesThatDieAfterTheirLifetime()
+        {
+            // SandParticle: 3 to 5 particles living 0.5 to 1.5 s; no texture is needed until Draw.
+            GameTime step = new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(0.1));
+            bool[] seen = new bool[6];
+            for (int i = 0; i < 200; i++)
+            {
+                Sand sand = new Sand();
+                Assert.Equal(5, sand.All.Length);
+                Assert.Equal(0, sand.ActiveCount);
+                sand.AddParticles(new Vector2(100, 100));
+                int count = sand.ActiveCount;
+                Assert.InRange(count, 3, 5);
+                seen[count] = true;
+                for (int t = 0; t < 4; t++)
+                    sand.Update(step);
+                Assert.Equal(count, sand.ActiveCount);
+                Assert.All(sand.All.Where(p => p.Active), p => Assert.NotEqual(new Vector2(100, 100), p.Position));
+                for (int t = 0; t < 12; t++)
+                    sand.Update(step);
+                Assert.Equal(0, sand.ActiveCount);
+                Assert.All(sand.All, p => Assert.True(p.TimeSinceStart >= p.Lifetime));
+                // The dead particles are free again for the next burst.
+                sand.AddParticles(Vector2.Zero);
+                Assert.InRange(sand.ActiveCount, 3, 5);
+            }
+            Assert.True(seen[3] && seen[5]);
+        }
+
+        static MouseState MouseAt(int x, int y, ButtonState left)
+        {
+            return new MouseState(x, y, 0, left, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released);
+        }
+
+        [Fact]
+        public void ClickedPositionSteersTheHeroLeftAndRightOfTheCentreAndNotAtAllWhenReleased()
+        {
+            // The hero hangs in the air, so only the steering torque turns it.
+            GameNode game = PlayLevel("classes_steer",
+                "<rect x=\"240\" y=\"-2000\" width=\"10\" height=\"10\" game_data=\"object=heroround\"/>\n");
+            GameHost.Instance.Run(() =>
+            {
+                Func<MouseState, float> spin = state =>
+                {
+                    game.hero.body_.AngularVelocity = 0;
+                    MouseMgr.Instance.onUpdate(state);
+                    game.hero.Update(new GameTime(TimeSpan.Zero, TimeSpan.FromMilliseconds(100)));
+                    game.world.Step(1 / 60f);
+                    return game.hero.body_.AngularVelocity;
+                };
+                Assert.True(spin(MouseAt(100, 400, ButtonState.Pressed)) < 0);
+                Assert.Equal(new Vector2(100, 400), MouseMgr.Instance.clickedPosition);
+                Assert.True(spin(MouseAt(400, 400, ButtonState.Pressed)) > 0);
+                Assert.Equal(0f, spin(MouseAt(100, 400, ButtonState.Released)));
+                Assert.Equal(240f, MouseMgr.Instance.clickedPosition.X);
+            });
+        }
+
+        [Fact]
+        public void TwoButtonsClickedOneAfterTheOtherBothFire()
+        {
+            GameHost.Instance.Run(() =>
+            {
+                Button a = new Button(240, 300), b = new Button(240, 500);
+                a.setSprite("przycisk-reszta", "Content/Sprites/menu_buttons.xml");
+                b.setSprite("przycisk-reszta", "Content/Sprites/menu_buttons.xml");
+                a.Position = new Vector2(240, 300);
+                b.Position = new Vector2(240, 500);
+                int clicksA = 0, clicksB = 0;
+                a.Clicked += (s, e) => clicksA++;
+                b.Clicked += (s, e) => clicksB++;
+                GameTime time = new GameTime();
+                TouchMgr touch = EngineManager.Instance.touchManager;
+                // A tap as the managers see it: press, then release, both at the point.
+                Action<Button, Vector2> tap = (button, point) =>
+                {
+                    MouseMgr.Instance.onUpdate(MouseAt((int)point.X, (int)point.Y, ButtonState.Pressed));
+                    touch.clickPoint = point;
+                    touch.valid = true;
+                    button.onHandleInput(time);
+                    MouseMgr.Instance.onUpdate(MouseAt((int)point.X, (int)point.Y, ButtonState.Released));
+                    touch.releasedPoint = point;
+                    button.onHandleInput(time);
+                };
+                tap(a, a.Position);
+                Assert.Equal(1, clicksA);
+                // Without a new press the same release clicks nothing more.
+                touch.valid = true;
+                b.onHandleInput(time);
+                a.onHandleInput(time);
+                Assert.Equal(1, clicksA);
+                Assert.Equal(0, clicksB);
+                tap(b, b.Position);
+                Assert.Equal(1, clicksB);
+                tap(a, a.Position);
+                Assert.Equal(2, clicksA);
+                touch.clickPoint = touch.releasedPoint = Vector2.Zero;
+            });
+        }
+    }
+}
