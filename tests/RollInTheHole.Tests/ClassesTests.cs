@@ -4,7 +4,6 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using NortaTec;
-using NortaTec.BodyNodes;
 using NortaTec.GUI;
 using NortaTec.InputMgr;
 using NortaTec.Particles;
@@ -21,7 +20,9 @@ namespace RollInTheHole.Tests
         {
             GameHost host = GameHost.Instance;
             string file = "Content/levels/" + name + ".svg";
-            File.WriteAllText(Path.Combine(AppContext.BaseDirectory, file), Header + rects + "</g>\n</svg>\n");
+            string path = Path.Combine(AppContext.BaseDirectory, file);
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            File.WriteAllText(path, Header + rects + "</g>\n</svg>\n");
             GameNode game = host.Run(() =>
             {
                 Common.DoReset();
@@ -33,11 +34,6 @@ namespace RollInTheHole.Tests
             });
             Assert.True(host.FramesUntil(() => game.state == Common.GameState.Playing));
             return game;
-        }
-
-        static T Find<T>(GameNode game) where T : BodyNode
-        {
-            return game.world.BodyList.Select(b => b.UserData).OfType<T>().First();
         }
 
         [Fact]
