@@ -39,14 +39,15 @@ namespace RollInTheHole.Tests
         [Fact]
         public void HeroInTheHoleEndsTheLevelAndTheSummarySavesTheStarsAndUnlocksTheNextLevel()
         {
-            // The hero starts inside the exit and on a star, above a floor.
+            // The hero falls through a star into the exit above the floor. (A hero placed inside the
+            // exit would win in GameNode's settling step, before play starts.)
             GameNode game = PlayLevel("classes_exit",
                 "<rect x=\"0\" y=\"520\" width=\"480\" height=\"40\"/>\n" +
-                "<rect x=\"80\" y=\"470\" width=\"10\" height=\"10\" game_data=\"object=heroround\"/>\n" +
-                "<rect x=\"80\" y=\"470\" width=\"10\" height=\"10\" game_data=\"object=star\"/>\n" +
+                "<rect x=\"80\" y=\"300\" width=\"10\" height=\"10\" game_data=\"object=heroround\"/>\n" +
+                "<rect x=\"80\" y=\"380\" width=\"10\" height=\"10\" game_data=\"object=star\"/>\n" +
                 "<rect x=\"40\" y=\"430\" width=\"80\" height=\"80\" game_data=\"object=princessbox\"/>\n");
             GameHost host = GameHost.Instance;
-            Assert.True(host.FramesUntil(() => game.state == Common.GameState.GameOver, 120));
+            Assert.True(host.FramesUntil(() => game.state == Common.GameState.GameOver, 180));
             Assert.Equal(1, game.Score);
             Assert.True(host.FramesUntil(() => game.hud.summaryShowed));
             host.Run(() =>

@@ -59,6 +59,8 @@ namespace NortaTec.Scenes
             StaticText label = new StaticText(Vector2.Zero, Vector2.Zero);
             label.setScale(0.4f);
             label.Color = Color.White;
+            // Above the button's 0.99; a StaticText draws at its own depth, not its parent's.
+            label.zOrder = 1f;
             button.AddChild(label);
             addControl(button);
             return label;
