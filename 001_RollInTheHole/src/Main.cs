@@ -59,7 +59,7 @@ namespace RollInTheHole
             graphics.PreparingDeviceSettings += new EventHandler<PreparingDeviceSettingsEventArgs>(graphics_PreparingDeviceSettings);
             //Show fps
             System.Windows.Application.Current.Host.Settings.EnableFrameRateCounter = true;
-            graphics.IsFullScreen = true;
+            graphics.IsFullScreen = false; // the phone's full screen is a 480x800 window on the desktop
             Content.RootDirectory = "Content";
             // On a phone there is no mouse cursor, so this has no visible effect there.
             IsMouseVisible = true;

@@ -55,14 +55,27 @@ namespace NortaTec.InputMgr
 
         /// <summary>
         /// A new press or release lets the next button click again; a click needs the button
-        /// released, so one press still clicks only one button.
+        /// released, so one press still clicks only one button. The desktop's touch panel reports
+        /// nothing, so the mouse gives the touch manager its press and release points.
         /// </summary>
         public void onUpdate(MouseState state)
         {
+            Vector2 position = new Vector2(state.X, state.Y);
             if (state.LeftButton != currentMouseState.LeftButton)
+            {
                 Control.isClicked = false;
+                if (state.LeftButton == ButtonState.Pressed)
+                    TouchMgr.Instance.valid = true;
+                else
+                {
+                    TouchMgr.Instance.released = true;
+                    TouchMgr.Instance.releasedPoint = position;
+                }
+            }
+            if (state.LeftButton == ButtonState.Pressed)
+                TouchMgr.Instance.clickPoint = position;
             currentMouseState = state;
-            clickedPosition = state.LeftButton == ButtonState.Pressed ? new Vector2(state.X, state.Y) : noSteering;
+            clickedPosition = state.LeftButton == ButtonState.Pressed ? position : noSteering;
         }
 
         public void onHandleInput(GameTime gameTime)
