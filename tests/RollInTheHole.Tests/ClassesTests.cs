@@ -142,15 +142,12 @@ namespace RollInTheHole.Tests
                 b.Clicked += (s, e) => clicksB++;
                 GameTime time = new GameTime();
                 TouchMgr touch = EngineManager.Instance.touchManager;
-                // A tap as the managers see it: press, then release, both at the point.
+                // A tap: the mouse pressed, then released, at the point.
                 Action<Button, Vector2> tap = (button, point) =>
                 {
                     MouseMgr.Instance.onUpdate(MouseAt((int)point.X, (int)point.Y, ButtonState.Pressed));
-                    touch.clickPoint = point;
-                    touch.valid = true;
                     button.onHandleInput(time);
                     MouseMgr.Instance.onUpdate(MouseAt((int)point.X, (int)point.Y, ButtonState.Released));
-                    touch.releasedPoint = point;
                     button.onHandleInput(time);
                 };
                 tap(a, a.Position);

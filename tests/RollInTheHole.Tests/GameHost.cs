@@ -74,6 +74,21 @@ namespace RollInTheHole.Tests
             return result;
         }
 
+        /// <summary>
+        /// A tap as the player makes it with the mouse: pressed at the point, released there on the
+        /// next frame.
+        /// </summary>
+        public void Tap(int x, int y)
+        {
+            Run(() =>
+            {
+                Microsoft.Xna.Framework.Input.Mouse.SetPosition(x, y);
+                NortaTec.InputMgr.MouseMgr.Instance.onUpdate(new Microsoft.Xna.Framework.Input.MouseState(x, y, 0,
+                    Microsoft.Xna.Framework.Input.ButtonState.Pressed, 0, 0, 0, 0));
+            });
+            Frames(2);
+        }
+
         public void Frames(int count)
         {
             Run(() => { for (int i = 0; i < count; i++) Game.RunOneFrame(); });
