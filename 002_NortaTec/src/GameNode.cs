@@ -312,7 +312,7 @@ namespace NortaTec
 				break;
 			case 9:
 				tutorialText.Text = Strings.Strings.Tutorial_1_1;
-				tutorialText.Position = new Vector2 (240, 690);
+				tutorialText.Position = new Vector2 (240, 300);
 				tutorialText.Visible = true;
 				NortaTec.Actions.ActionManager.Instance.AddAction (action, tutorialText);
 				break;
