@@ -1,0 +1,306 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Microsoft.Devices.Sensors;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.GamerServices;
+using FarseerPhysics.Dynamics;
+using NortaTec;
+using NortaTec.BodyNodes;
+using NortaTec.GUI;
+using NortaTec.Scenes;
+using Xunit;
+
+namespace RollInTheHole.Tests
+{
+    /// <summary>The shipped levels played through the game's own code, on a fresh save each.</summary>
+    public class LevelTests
+    {
+        static GameHost host { get { return GameHost.Instance; } }
+        static GameNode Current { get { return (GameNode)EngineManager.windowStack.GetGameNodeWindow; } }
+
+        /// <summary>Opens a shipped level as the level menu does and waits until play starts.</summary>
+        static GameNode Play(int world, int level)
+        {
+            GameNode game = host.Run(() =>
+            {
+                Common.DoReset();
+                Common.DoLoadGame();
+                Common.CURRENT_WORLD = world - 1;
+                GameNode g = new GameNode(String.Format("Content/levels/level{0}_{1}.svg", world, level), level, world);
+                EngineManager.windowStack.ReplaceScene(g);
+                return g;
+            });
+            Assert.True(host.FramesUntil(() => game.state == Common.GameState.Playing));
+            return game;
+        }
+
+        static void Put(GameNode game, float x, float y)
+        {
+            host.Run(() => { game.hero.body_.Position = new Vector2(x, y) / 100; game.hero.body_.LinearVelocity = Vector2.Zero; });
+        }
+
+        static T Find<T>(GameNode game) where T : class
+        {
+            return host.Run(() => game.world.BodyList.Select(b => b.UserData).OfType<T>().First());
+        }
+
+        static bool Restarted(GameNode game, int frames = 120)
+        {
+            return host.FramesUntil(() => Current != game && Current.levelName == game.levelName, frames);
+        }
+
+        [Fact]
+        public void AStarRaisesTheScoreAndABonusVanishesWithoutScoring()
+        {
+            GameNode game = Play(1, 2);
+            BonusNode bonus = Find<BonusNode>(game);
+            Put(game, 200, 480);
+            Assert.True(host.FramesUntil(() => bonus.body_ == null, 30));
+            Assert.Equal(0, game.Score);
+            Put(game, 250, 480);
+            Assert.True(host.FramesUntil(() => game.Score == 1, 30));
+        }
+
+        [Fact]
+        public void HazardsRestartTheLevel()
+        {
+            // A bad guy at the bottom of level 1-8's pit restarts at once.
+            GameNode game = Play(1, 8);
+            Put(game, 75, 450);
+            Assert.True(Restarted(game, 60));
+            // Level 3-1's spaceship ray pulls the hero up and restarts the level after it.
+            game = Play(3, 1);
+            Spaceship ship = Find<Spaceship>(game);
+            Assert.True(host.FramesUntil(() => (bool)GameHost.Field(ship, "rayVisible_")));
+            Put(game, host.Run(() => ship.Position.X) + 5, 470);
+            Assert.True(host.FramesUntil(() => game.hero.body_.BodyType == BodyType.Kinematic, 30));
+            Assert.True(Restarted(game));
+        }
+
+        [Fact]
+        public void TheMonkeyFleesRevealingTheHiddenStarAndIsPulledIntoTheHole()
+        {
+            GameNode game = Play(1, 7);
+            Enemy monkey = Find<Enemy>(game);
+            Star hidden = host.Run(() => game.Children.OfType<Star>().OrderBy(s => s.Position.X).First());
+            Assert.False(hidden.Visible);
+            Assert.True(host.FramesUntil(() => hidden.Visible, 120));
+            Assert.True(host.FramesUntil(() => monkey.body_ == null && !monkey.Visible, 240));
+            Assert.NotEqual(Common.GameState.GameOver, game.state);
+        }
+
+        [Fact]
+        public void AGravityButtonSetsWorldGravityOnce()
+        {
+            GameNode game = Play(1, 5);
+            Assert.Equal(new Vector2(0, 5), game.world.Gravity);
+            Put(game, 240, 470);
+            Assert.True(host.FramesUntil(() => game.world.Gravity == new Vector2(0, 3), 30));
+            Assert.False(Find<NortaTec.BodyNodes.Button>(game).enabled);
+        }
+
+        [Fact]
+        public void ButtonsAndTriggersSetTheirLinkedObjectsGoing()
+        {
+            // Level 1-4's trigger moves its platform, 1-6's object button turns the spinner and
+            // 1-9's move_platform button swings its platform.
+            var cases = new (int level, float x, Func<GameNode, BodyNode> target)[] {
+                (4, 150, g => Find<Movingplatform>(g)), (6, 155, g => Find<Spinner>(g)), (9, 305, g => Find<Swingingplatform>(g)) };
+            foreach (var c in cases)
+            {
+                GameNode game = Play(1, c.level);
+                BodyNode target = c.target(game);
+                Vector2 at = target.body_.Position;
+                float turned = target.body_.Rotation;
+                host.Frames(60);
+                Assert.Equal(at, target.body_.Position);
+                Put(game, c.x, 480);
+                Assert.True(host.FramesUntil(() => target.body_.Position != at || target.body_.Rotation != turned, 120));
+            }
+        }
+
+        [Fact]
+        public void ADragonEatsTheStarItFliesThrough()
+        {
+            GameNode game = Play(1, 9);
+            Dragon dragon = Find<Dragon>(game);
+            host.Run(() => { foreach (Body b in game.world.BodyList.Where(b => b.UserData == dragon)) b.Position = new Vector2(4, 4.8f); });
+            Assert.True(host.FramesUntil(() => game.world.BodyList.Any(b => b.UserData is Star && b.FixtureList.Count == 0), 30));
+            Put(game, 405, 480);
+            host.Frames(30);
+            Assert.Equal(0, game.Score);
+        }
+
+        [Fact]
+        public void TheSnailTurnsAtTheEndOfItsWalkAndWalksBack()
+        {
+            GameNode game = Play(5, 1);
+            Snail snail = Find<Snail>(game);
+            // Half a turn around the platform's end, ending exactly at -pi, then along the underside.
+            Assert.True(host.FramesUntil(() => snail.body_.LinearVelocity == new Vector2(0.4f, 0), 300));
+            Assert.Equal(-(float)Math.PI, snail.body_.Rotation);
+        }
+
+        [Fact]
+        public void TheFirstHintOfLevel1_1ShowsOnScreen()
+        {
+            GameNode game = host.Run(() =>
+            {
+                Common.DoReset();
+                Common.DoLoadGame();
+                GameNode g = new GameNode("Content/levels/level1_1.svg", 1, 1);
+                EngineManager.windowStack.ReplaceScene(g);
+                return g;
+            });
+            Assert.True(host.FramesUntil(() => game.hud.tutorialShowed));
+            host.Tap(240, 660);
+            StaticText hint = (StaticText)GameHost.Field(game, "tutorialText");
+            Assert.True(host.FramesUntil(() => hint.Text == NortaTec.Strings.Strings.Tutorial_1_1, 300));
+            Assert.InRange(hint.Position.Y - game.Camera.Position.Y, -400, 400);
+        }
+
+        [Fact]
+        public void TiltSteersOnceThePauseMenuSwitchesToItAndTheChoiceIsSaved()
+        {
+            GameNode game = Play(1, 2);
+            host.Tap(30, 30);
+            Assert.Equal(Common.GameState.Paused, game.state);
+            host.Tap(240, 435);
+            host.Tap(240, 295);
+            Assert.Equal(Common.GameState.Playing, game.state);
+            try
+            {
+                Assert.Equal(0, host.Run(() => Common.DoLoadGame().touchOn));
+                Assert.True(EngineManager.Instance.isAccelActive);
+                host.Run(() => Accelerometer.Feed(0.5, 0, 0));
+                Assert.True(host.FramesUntil(() => game.hero.body_.LinearVelocity.X > 0.5f, 60));
+                host.Run(() => Accelerometer.Feed(-0.5, 0, 0));
+                Assert.True(host.FramesUntil(() => game.hero.body_.LinearVelocity.X < -0.5f, 120));
+            }
+            finally
+            {
+                host.Run(() => { Accelerometer.Feed(0, 0, 0); if (EngineManager.Instance.isAccelActive) EngineManager.Instance.ToggleAccelerometr(); Common.DoSaveGameOptions(2, 1); });
+            }
+        }
+
+        [Fact]
+        public void RestartAndLevelSelectAskFirstNoResumesAndYesGoes()
+        {
+            GameNode game = Play(1, 2);
+            host.Tap(450, 30);
+            Assert.True(game.hud.showedAreYouSure);
+            Assert.Equal(Common.GameState.Paused, game.state);
+            host.Tap(400, 455);
+            Assert.False(game.hud.showedAreYouSure);
+            Assert.Equal(Common.GameState.Playing, game.state);
+            host.Tap(450, 30);
+            host.Tap(100, 455);
+            Assert.True(Restarted(game, 5));
+            game = Current;
+            Assert.True(host.FramesUntil(() => game.state == Common.GameState.Playing));
+            host.Tap(30, 30);
+            host.Tap(240, 505);
+            Assert.True(game.hud.showedAreYouSure);
+            host.Tap(100, 455);
+            Assert.IsType<LevelMenuScene>(GameHost.Top);
+        }
+
+        /// <summary>Ends the level with the given stars and time as the hole does, and opens the summary.</summary>
+        static HUD Summary(GameNode game, int stars, float time)
+        {
+            host.Run(() => { game.Score = stars; game.Time = time; game.state = Common.GameState.GameOver; game.hud.showLevelSummary(); });
+            return game.hud;
+        }
+
+        [Fact]
+        public void TheSummaryScoresStarsAndTimeSavesOnlyABetterScoreAndUnlocksTheNextLevel()
+        {
+            // 700 a star plus the time bonus: at 30 s the steps of 5 add up to 5+10+...+95 = 950.
+            HUD hud = Summary(Play(1, 2), 2, 30);
+            Assert.True(hud.summaryShowed);
+            Assert.NotNull(GameHost.Field(hud, "medal"));
+            SavaGameData save = host.Run(() => Common.DoLoadGame());
+            Assert.Equal(new[] { 1, 2350, 1 }, save.scores.Take(3));
+            Assert.Equal(2, save.starsCollected[1]);
+            // A worse run keeps the saved score and shows no new high score.
+            GameNode game = host.Run(() => new GameNode("Content/levels/level1_2.svg", 2, 1));
+            host.Run(() => EngineManager.windowStack.ReplaceScene(game));
+            Assert.Null(GameHost.Field(Summary(game, 1, 30), "medal"));
+            Assert.Equal(2350, host.Run(() => Common.DoLoadGame().scores[1]));
+            // Replay, then next level, then level select: levels 1 to 4 open (3 was just won) and 2 stars.
+            host.Tap(240, 475);
+            Assert.True(Restarted(game, 5));
+            Summary(Current, 2, 30);
+            host.Tap(240, 550);
+            Assert.Equal("Content/levels/level1_3.svg", Current.levelName);
+            Summary(Current, 0, 30);
+            host.Tap(240, 400);
+            List<Control> controls = (List<Control>)GameHost.Field(GameHost.Top, "controls");
+            Assert.Equal(4, controls.OfType<StaticText>().Count());
+            Assert.Equal(1 + 24 + 2, controls.OfType<NortaTec.GUI.Button>().Count());
+        }
+
+        [Fact]
+        public void NextLevelStopsForTheBuyScreenAfterLevel8InTrialAndEndsEachWorldInTheWorldMenuOrTheOutro()
+        {
+            Func<string, int, int, Type> next = (file, level, world) => host.Run(() =>
+            {
+                GameNode g = new GameNode("Content/levels/" + file + ".svg", level, world);
+                EngineManager.windowStack.ReplaceScene(g);
+                g.startNextLevel();
+                return (EngineManager.windowStack.GetGameNodeWindow ?? GameHost.Top).GetType();
+            });
+            try
+            {
+                host.Run(() => { Common.DoReset(); Common.CURRENT_WORLD = 0; Common.DoSaveGame(8, 3, 3000); });
+                Assert.Equal(0, host.Run(() => Common.DoLoadGame().scores[8]));
+                Assert.Equal(typeof(GameNode), next("level1_8", 8, 1));
+                Assert.True(Common.isBuyScreenShown);
+                Assert.Equal("Content/levels/level1_9.svg", Current.levelName);
+                host.Run(() => { Common.isBuyScreenShown = false; Guide.SimulateTrialMode = false; Common.DoSaveGame(8, 3, 3000); });
+                Assert.Equal(1, host.Run(() => Common.DoLoadGame().scores[8]));
+                // The shipped world 1 ends at level 9; a world's 24th level is its last anyway.
+                Assert.Equal(typeof(SubMenuScene), next("level1_9", 9, 1));
+                Assert.Equal(typeof(SubMenuScene), next("level2_1", 24, 2));
+                Assert.Equal(typeof(Outro), next("level5_1", 1, 5));
+            }
+            finally
+            {
+                host.Run(() => { Common.isBuyScreenShown = false; Guide.SimulateTrialMode = true; });
+            }
+        }
+
+        [Fact]
+        public void WorldOneLevelOneStartsWithTheIntroVideo()
+        {
+            host.Run(() => { Common.DoReset(); Common.DoLoadGame(); EngineManager.windowStack.ReplaceScene(new LevelMenuScene(1)); });
+            host.Frames(20);
+            host.Tap(75, 130);
+            Assert.IsType<VideoScene>(GameHost.Top);
+            // The strip scrolls for about 14 s, then level 1-1 starts.
+            Assert.True(host.FramesUntil(() => Current != null, 1200));
+            Assert.Equal("Content/levels/level1_1.svg", Current.levelName);
+        }
+
+        [Fact]
+        public void TheCreditsShowTheirLinesAndBackSavesTheirStars()
+        {
+            GameNode game = host.Run(() =>
+            {
+                Common.DoReset();
+                Common.DoLoadGame();
+                GameNode g = new GameNode("Content/levels/credits1.svg", -1, -1);
+                EngineManager.windowStack.ReplaceScene(g);
+                return g;
+            });
+            Assert.True(host.FramesUntil(() => game.state == Common.GameState.Playing));
+            Put(game, 200, 480);
+            Assert.True(host.FramesUntil(() => game.Score == 1, 30));
+            Assert.True(host.FramesUntil(() => ((List<Control>)GameHost.Field(game, "controls")).OfType<StaticText>().Count() == 11, 30));
+            host.Tap(30, 30);
+            Assert.IsType<SettingsScene>(GameHost.Top);
+            Assert.Equal(1, host.Run(() => Common.DoLoadGame().creditsScore));
+        }
+    }
+}
