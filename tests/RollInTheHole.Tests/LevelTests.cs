@@ -16,39 +16,36 @@ namespace RollInTheHole.Tests
     /// <summary>The shipped levels played through the game's own code, on a fresh save each.</summary>
     public class LevelTests
     {
-        static GameHost host { get { return GameHost.Instance; } }
-        static GameNode Current { get { return (GameNode)EngineManager.windowStack.GetGameNodeWindow; } }
+        static GameHost host => GameHost.Instance;
+        static GameNode Current => (GameNode)EngineManager.windowStack.GetGameNodeWindow;
 
-        /// <summary>Opens a shipped level as the level menu does and waits until play starts.</summary>
-        static GameNode Play(int world, int level)
+        /// <summary>Opens a level file on a fresh save as the menus do; a level number new since the last load is previewed.</summary>
+        static GameNode Open(string file, int level, int world)
         {
-            GameNode game = host.Run(() =>
+            return host.Run(() =>
             {
-                Common.DoReset();
-                Common.DoLoadGame();
-                Common.CURRENT_WORLD = world - 1;
-                GameNode g = new GameNode(String.Format("Content/levels/level{0}_{1}.svg", world, level), level, world);
+                Common.DoReset(); Common.DoLoadGame(); Common.CURRENT_WORLD = Math.Max(world, 1) - 1;
+                GameNode g = new GameNode("Content/levels/" + file + ".svg", level, world);
                 EngineManager.windowStack.ReplaceScene(g);
                 return g;
             });
+        }
+
+        static GameNode Play(int world, int level)
+        {
+            GameNode game = Open(String.Format("level{0}_{1}", world, level), level, world);
             Assert.True(host.FramesUntil(() => game.state == Common.GameState.Playing));
             return game;
         }
 
-        static void Put(GameNode game, float x, float y)
-        {
+        /// <summary>Places the hero, at rest, at a point of the level (in pixels).</summary>
+        static void Put(GameNode game, float x, float y) =>
             host.Run(() => { game.hero.body_.Position = new Vector2(x, y) / 100; game.hero.body_.LinearVelocity = Vector2.Zero; });
-        }
 
-        static T Find<T>(GameNode game) where T : class
-        {
-            return host.Run(() => game.world.BodyList.Select(b => b.UserData).OfType<T>().First());
-        }
+        static T Find<T>(GameNode game) where T : class => host.Run(() => game.world.BodyList.Select(b => b.UserData).OfType<T>().First());
 
-        static bool Restarted(GameNode game, int frames = 120)
-        {
-            return host.FramesUntil(() => Current != game && Current.levelName == game.levelName, frames);
-        }
+        static bool Restarted(GameNode game, int frames = 120) =>
+            host.FramesUntil(() => Current != game && Current.levelName == game.levelName, frames);
 
         [Fact]
         public void AStarRaisesTheScoreAndABonusVanishesWithoutScoring()
@@ -91,18 +88,14 @@ namespace RollInTheHole.Tests
         }
 
         [Fact]
-        public void AGravityButtonSetsWorldGravityOnce()
+        public void ButtonsSetGravityOrLikeTriggersSetTheirLinkedObjectsGoing()
         {
-            GameNode game = Play(1, 5);
-            Assert.Equal(new Vector2(0, 5), game.world.Gravity);
-            Put(game, 240, 470);
-            Assert.True(host.FramesUntil(() => game.world.Gravity == new Vector2(0, 3), 30));
-            Assert.False(Find<NortaTec.BodyNodes.Button>(game).enabled);
-        }
-
-        [Fact]
-        public void ButtonsAndTriggersSetTheirLinkedObjectsGoing()
-        {
+            // Level 1-5's button sets gravity to its (x, -y) / 2 once.
+            GameNode level = Play(1, 5);
+            Assert.Equal(new Vector2(0, 5), level.world.Gravity);
+            Put(level, 240, 470);
+            Assert.True(host.FramesUntil(() => level.world.Gravity == new Vector2(0, 3), 30));
+            Assert.False(Find<NortaTec.BodyNodes.Button>(level).enabled);
             // Level 1-4's trigger moves its platform, 1-6's object button turns the spinner and
             // 1-9's move_platform button swings its platform.
             var cases = new (int level, float x, Func<GameNode, BodyNode> target)[] {
@@ -145,14 +138,7 @@ namespace RollInTheHole.Tests
         [Fact]
         public void TheFirstHintOfLevel1_1ShowsOnScreen()
         {
-            GameNode game = host.Run(() =>
-            {
-                Common.DoReset();
-                Common.DoLoadGame();
-                GameNode g = new GameNode("Content/levels/level1_1.svg", 1, 1);
-                EngineManager.windowStack.ReplaceScene(g);
-                return g;
-            });
+            GameNode game = Open("level1_1", 1, 1);
             Assert.True(host.FramesUntil(() => game.hud.tutorialShowed));
             host.Tap(240, 660);
             StaticText hint = (StaticText)GameHost.Field(game, "tutorialText");
@@ -185,9 +171,16 @@ namespace RollInTheHole.Tests
         }
 
         [Fact]
-        public void RestartAndLevelSelectAskFirstNoResumesAndYesGoes()
+        public void ANewWideLevelIsPreviewedRestartAndLevelSelectAskFirstNoResumesAndYesGoes()
         {
-            GameNode game = Play(1, 2);
+            // Level 1-9 is two screens wide: its preview pans from the far end to the hero for 3 s.
+            host.Run(() => Common.CURRENT_LEVEL = -1);
+            GameNode game = Open("level1_9", 9, 1);
+            Assert.True(game.Camera.showLevel);
+            host.Frames(60);
+            Assert.Equal(Common.GameState.Paused, game.state);
+            Assert.True(host.FramesUntil(() => game.state == Common.GameState.Playing));
+            Assert.False(game.Camera.showLevel);
             host.Tap(450, 30);
             Assert.True(game.hud.showedAreYouSure);
             Assert.Equal(Common.GameState.Paused, game.state);
@@ -198,7 +191,9 @@ namespace RollInTheHole.Tests
             host.Tap(100, 455);
             Assert.True(Restarted(game, 5));
             game = Current;
-            Assert.True(host.FramesUntil(() => game.state == Common.GameState.Playing));
+            // The same level again starts without the preview, once the fade-in is over.
+            Assert.False(game.Camera.showLevel);
+            Assert.True(host.FramesUntil(() => game.state == Common.GameState.Playing, 30));
             host.Tap(30, 30);
             host.Tap(240, 505);
             Assert.True(game.hud.showedAreYouSure);
@@ -286,14 +281,7 @@ namespace RollInTheHole.Tests
         [Fact]
         public void TheCreditsShowTheirLinesAndBackSavesTheirStars()
         {
-            GameNode game = host.Run(() =>
-            {
-                Common.DoReset();
-                Common.DoLoadGame();
-                GameNode g = new GameNode("Content/levels/credits1.svg", -1, -1);
-                EngineManager.windowStack.ReplaceScene(g);
-                return g;
-            });
+            GameNode game = Open("credits1", -1, -1);
             Assert.True(host.FramesUntil(() => game.state == Common.GameState.Playing));
             Put(game, 200, 480);
             Assert.True(host.FramesUntil(() => game.Score == 1, 30));
