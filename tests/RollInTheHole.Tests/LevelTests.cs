@@ -73,6 +73,14 @@ namespace RollInTheHole.Tests
             Put(game, host.Run(() => ship.Position.X) + 5, 470);
             Assert.True(host.FramesUntil(() => game.hero.body_.BodyType == BodyType.Kinematic, 30));
             Assert.True(Restarted(game));
+            // The alien's bubble, fired at the hero 1.5 to 3 m away, only bursts on it and pushes.
+            game = Play(3, 1);
+            Spaceship parked = Find<Spaceship>(game);
+            host.Run(() => parked.locked_ = true);
+            Put(game, 220, 480);
+            Assert.True(host.FramesUntil(() => game.hero.body_.LinearVelocity.X > 1, 400));
+            host.Frames(30);
+            Assert.Same(game, Current);
         }
 
         [Fact]
@@ -114,7 +122,7 @@ namespace RollInTheHole.Tests
         }
 
         [Fact]
-        public void ADragonEatsTheStarItFliesThrough()
+        public void ADragonEatsTheStarItFliesThroughAndAFlyFollowsTheHero()
         {
             GameNode game = Play(1, 9);
             Dragon dragon = Find<Dragon>(game);
@@ -123,6 +131,12 @@ namespace RollInTheHole.Tests
             Put(game, 405, 480);
             host.Frames(30);
             Assert.Equal(0, game.Score);
+            game = Play(1, 3);
+            Fly fly = Find<Fly>(game);
+            Func<float> away = () => host.Run(() => Vector2.Distance(fly.Position, game.hero.Position));
+            float start = away();
+            host.Frames(120);
+            Assert.True(away() < start - 100);
         }
 
         [Fact]
