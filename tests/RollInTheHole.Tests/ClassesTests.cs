@@ -16,7 +16,7 @@ namespace RollInTheHole.Tests
         const string Header = "<?xml version=\"1.0\" encoding=\"UTF-8\"?>\n<svg xmlns=\"http://www.w3.org/2000/svg\" xmlns:inkscape=\"http://www.inkscape.org/namespaces/inkscape\" width=\"480\" height=\"800\" game_config=\"controls=touch,gravity_x=0,gravity_y=-10,camera_w=320,camera_h=480,camera_start_w=320,camera_start_h=340\">\n<g inkscape:label=\"physics:static\" inkscape:groupmode=\"layer\">\n";
 
         /// <summary>Writes a level beside the game's own and plays it as world 1, level 2.</summary>
-        static GameNode PlayLevel(string name, string rects)
+        internal static GameNode PlayLevel(string name, string rects)
         {
             GameHost host = GameHost.Instance;
             string file = "Content/levels/" + name + ".svg";
