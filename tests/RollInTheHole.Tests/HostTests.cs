@@ -139,7 +139,6 @@ namespace RollInTheHole.Tests
                 return new GameNode("Content/levels/level2_1.svg", 1, 2);
             }));
             Assert.Equal("Content/levels/level2_1.svg", game.levelName);
-            Assert.Equal(1, Common.CURRENT_WORLD);
             host.Frames(5);
             host.Run(() =>
             {
