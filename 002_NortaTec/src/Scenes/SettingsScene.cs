@@ -96,6 +96,7 @@ namespace NortaTec.Scenes
                     {
                         Common.DoReset();
                         Common.DoLoadGame();
+                        setMusicText();
                     }
                 },
                 null);
