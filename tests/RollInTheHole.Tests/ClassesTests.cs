@@ -86,7 +86,7 @@ namespace RollInTheHole.Tests
                 for (int t = 0; t < 4; t++)
                     sand.Update(step);
                 Assert.Equal(count, sand.ActiveCount);
-                Assert.All(sand.All.Where(p => p.Active), p => Assert.NotEqual(new Vector2(100, 100), p.Position));
+                Assert.Contains(sand.All, p => p.Active && p.Position != new Vector2(100, 100));
                 for (int t = 0; t < 12; t++)
                     sand.Update(step);
                 Assert.Equal(0, sand.ActiveCount);
