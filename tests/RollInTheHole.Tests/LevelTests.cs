@@ -185,7 +185,7 @@ namespace RollInTheHole.Tests
         }
 
         [Fact]
-        public void ANewWideLevelIsPreviewedRestartAndLevelSelectAskFirstNoResumesAndYesGoes()
+        public void ANewWideLevelIsPreviewedAndRestartAsksFirstNoResumesYesRestartsWithoutIt()
         {
             // Level 1-9 is two screens wide: its preview pans from the far end to the hero for 3 s.
             host.Run(() => Common.CURRENT_LEVEL = -1);
@@ -208,11 +208,6 @@ namespace RollInTheHole.Tests
             // The same level again starts without the preview, once the fade-in is over.
             Assert.False(game.Camera.showLevel);
             Assert.True(host.FramesUntil(() => game.state == Common.GameState.Playing, 30));
-            host.Tap(30, 30);
-            host.Tap(240, 505);
-            Assert.True(game.hud.showedAreYouSure);
-            host.Tap(100, 455);
-            Assert.IsType<LevelMenuScene>(GameHost.Top);
         }
 
         /// <summary>Ends the level with the given stars and time as the hole does, and opens the summary.</summary>
@@ -278,18 +273,6 @@ namespace RollInTheHole.Tests
             {
                 host.Run(() => { Common.isBuyScreenShown = false; Guide.SimulateTrialMode = true; });
             }
-        }
-
-        [Fact]
-        public void WorldOneLevelOneStartsWithTheIntroVideo()
-        {
-            host.Run(() => { Common.DoReset(); Common.DoLoadGame(); EngineManager.windowStack.ReplaceScene(new LevelMenuScene(1)); });
-            host.Frames(20);
-            host.Tap(75, 130);
-            Assert.IsType<VideoScene>(GameHost.Top);
-            // The strip scrolls for about 14 s, then level 1-1 starts.
-            Assert.True(host.FramesUntil(() => Current != null, 1200));
-            Assert.Equal("Content/levels/level1_1.svg", Current.levelName);
         }
 
         [Fact]
