@@ -48,6 +48,39 @@ namespace RollInTheHole.Tests
             host.FramesUntil(() => Current != game && Current.levelName == game.levelName, frames);
 
         [Fact]
+        public void EveryShippedLevelIsWonByTiltingTheBallIntoItsHole()
+        {
+            try
+            {
+                foreach (string level in new[] { "1_1", "1_2", "1_3", "1_4", "1_5", "1_6", "1_7", "1_8", "1_9", "2_1", "3_1", "4_1", "5_1" })
+                {
+                    GameNode game = Open("level" + level, level[2] - '0', level[0] - '0');
+                    // Tilt is chosen before the HUD reads the option; 3-1's spaceship is parked.
+                    host.Run(() => Common.DoSaveGameOptions(2, 0));
+                    if (level == "3_1")
+                        Find<Spaceship>(game).locked_ = true;
+                    Assert.True(host.FramesUntil(() => game.state == Common.GameState.Playing || game.hud.tutorialShowed));
+                    if (game.hud.tutorialShowed)
+                        host.Tap(240, 660);
+                    Assert.True(host.FramesUntil(() => EngineManager.Instance.isAccelActive, 30));
+                    host.Run(() => Accelerometer.Feed(0.6, 0, 0));
+                    // Level 1-7's hole is on the left, where the monkey flees: right for the stars, then back.
+                    if (level == "1_7")
+                    {
+                        Assert.True(host.FramesUntil(() => game.Score == 2, 240));
+                        host.Run(() => Accelerometer.Feed(-0.8, 0, 0));
+                    }
+                    Assert.True(host.FramesUntil(() => game.state == Common.GameState.GameOver, 900), level);
+                    Assert.Equal(3, game.Score);
+                }
+            }
+            finally
+            {
+                host.Run(() => { Accelerometer.Feed(0, 0, 0); if (EngineManager.Instance.isAccelActive) EngineManager.Instance.ToggleAccelerometr(); Common.DoSaveGameOptions(2, 1); });
+            }
+        }
+
+        [Fact]
         public void AStarRaisesTheScoreAndABonusVanishesWithoutScoring()
         {
             GameNode game = Play(1, 2);
@@ -124,11 +157,12 @@ namespace RollInTheHole.Tests
         [Fact]
         public void ADragonEatsTheStarItFliesThroughAndAFlyFollowsTheHero()
         {
-            GameNode game = Play(1, 9);
+            // Level 4-1's dragon flies right along the stars; it is moved near the first one.
+            GameNode game = Play(4, 1);
             Dragon dragon = Find<Dragon>(game);
-            host.Run(() => { foreach (Body b in game.world.BodyList.Where(b => b.UserData == dragon)) b.Position = new Vector2(4, 4.8f); });
-            Assert.True(host.FramesUntil(() => game.world.BodyList.Any(b => b.UserData is Star && b.FixtureList.Count == 0), 30));
-            Put(game, 405, 480);
+            host.Run(() => { foreach (Body b in game.world.BodyList.Where(b => b.UserData == dragon)) b.Position = new Vector2(2.6f, 4.7f); });
+            Assert.True(host.FramesUntil(() => game.world.BodyList.Any(b => b.UserData is Star && b.FixtureList.Count == 0), 240));
+            Put(game, 295, 480);
             host.Frames(30);
             Assert.Equal(0, game.Score);
             game = Play(1, 3);
