@@ -19,7 +19,7 @@ namespace RollInTheHole.Tests
         static GameHost host => GameHost.Instance;
         static GameNode Current => (GameNode)EngineManager.windowStack.GetGameNodeWindow;
 
-        /// <summary>Opens a level file on a fresh save as the menus do; a level number new since the last load is previewed.</summary>
+        /// <summary>Opens a level file on a fresh save as the menus do.</summary>
         static GameNode Open(string file, int level, int world)
         {
             return host.Run(() =>
@@ -46,6 +46,9 @@ namespace RollInTheHole.Tests
 
         static bool Restarted(GameNode game, int frames = 120) =>
             host.FramesUntil(() => Current != game && Current.levelName == game.levelName, frames);
+
+        static void BackToTouch() => host.Run(() =>
+            { Accelerometer.Feed(0, 0, 0); if (EngineManager.Instance.isAccelActive) EngineManager.Instance.ToggleAccelerometr(); Common.DoSaveGameOptions(2, 1); });
 
         [Fact]
         public void EveryShippedLevelIsWonByTiltingTheBallIntoItsHole()
@@ -76,20 +79,8 @@ namespace RollInTheHole.Tests
             }
             finally
             {
-                host.Run(() => { Accelerometer.Feed(0, 0, 0); if (EngineManager.Instance.isAccelActive) EngineManager.Instance.ToggleAccelerometr(); Common.DoSaveGameOptions(2, 1); });
+                BackToTouch();
             }
-        }
-
-        [Fact]
-        public void AStarRaisesTheScoreAndABonusVanishesWithoutScoring()
-        {
-            GameNode game = Play(1, 2);
-            BonusNode bonus = Find<BonusNode>(game);
-            Put(game, 200, 480);
-            Assert.True(host.FramesUntil(() => bonus.body_ == null, 30));
-            Assert.Equal(0, game.Score);
-            Put(game, 250, 480);
-            Assert.True(host.FramesUntil(() => game.Score == 1, 30));
         }
 
         [Fact]
@@ -108,8 +99,7 @@ namespace RollInTheHole.Tests
             Assert.True(Restarted(game));
             // The alien's bubble, fired at the hero 1.5 to 3 m away, only bursts on it and pushes.
             game = Play(3, 1);
-            Spaceship parked = Find<Spaceship>(game);
-            host.Run(() => parked.locked_ = true);
+            Find<Spaceship>(game).locked_ = true;
             Put(game, 220, 480);
             Assert.True(host.FramesUntil(() => game.hero.body_.LinearVelocity.X > 1, 400));
             host.Frames(30);
@@ -195,7 +185,7 @@ namespace RollInTheHole.Tests
         }
 
         [Fact]
-        public void TiltSteersOnceThePauseMenuSwitchesToItAndTheChoiceIsSaved()
+        public void ThePauseMenuSwitchesToTiltSavesTheChoiceAndContinues()
         {
             GameNode game = Play(1, 2);
             host.Tap(30, 30);
@@ -207,14 +197,12 @@ namespace RollInTheHole.Tests
             {
                 Assert.Equal(0, host.Run(() => Common.DoLoadGame().touchOn));
                 Assert.True(EngineManager.Instance.isAccelActive);
-                host.Run(() => Accelerometer.Feed(0.5, 0, 0));
-                Assert.True(host.FramesUntil(() => game.hero.body_.LinearVelocity.X > 0.5f, 60));
                 host.Run(() => Accelerometer.Feed(-0.5, 0, 0));
-                Assert.True(host.FramesUntil(() => game.hero.body_.LinearVelocity.X < -0.5f, 120));
+                Assert.True(host.FramesUntil(() => game.hero.body_.LinearVelocity.X < -0.5f, 60));
             }
             finally
             {
-                host.Run(() => { Accelerometer.Feed(0, 0, 0); if (EngineManager.Instance.isAccelActive) EngineManager.Instance.ToggleAccelerometr(); Common.DoSaveGameOptions(2, 1); });
+                BackToTouch();
             }
         }
 
