@@ -539,9 +539,9 @@ namespace NortaTec
 	
 		public void startNextLevel ()
 		{
-			// Levels run from 1 to 24 within a world, as far as level files ship. After the last one
-			// the game goes to the world menu, or to the outro on the last world.
-			if (currentLevel < 24 && System.IO.File.Exists (System.IO.Path.Combine (AppContext.BaseDirectory, String.Format ("Content/levels/level{0}_{1}.svg", currentWorld, currentLevel + 1)))) {
+			// Levels run from 1 to 24 within a world. After 24 the game goes to the world menu, or
+			// to the outro on the last world.
+			if (currentLevel < 24) {
 				// In trial mode, finishing level 8 or higher raises the buy prompt but still loads
 				// the next level behind it.
 				if (Guide.IsTrialMode &  currentLevel >= 8) {
@@ -562,7 +562,7 @@ namespace NortaTec
 				}
 			
 			} else {
-				if (currentWorld != Common.MAX_WORLD) {
+				if (this.currentLevel >= 24 && currentWorld != Common.MAX_WORLD) {
 					EngineManager.windowStack.ReplaceScene (new SubMenuScene (this.currentWorld));
 				} else {
 					EngineManager.windowStack.ReplaceScene (new Outro ());

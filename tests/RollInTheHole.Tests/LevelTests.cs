@@ -286,10 +286,12 @@ namespace RollInTheHole.Tests
                 Assert.Equal("Content/levels/level1_9.svg", Current.levelName);
                 host.Run(() => { Common.isBuyScreenShown = false; Guide.SimulateTrialMode = false; Common.DoSaveGame(8, 3, 3000); });
                 Assert.Equal(1, host.Run(() => Common.DoLoadGame().scores[8]));
-                // The shipped world 1 ends at level 9; a world's 24th level is its last anyway.
-                Assert.Equal(typeof(SubMenuScene), next("level1_9", 9, 1));
+                // The full game goes on to level 10; a world's 24th level leads to the world menu,
+                // the last world's to the outro.
+                Assert.Equal(typeof(GameNode), next("level1_9", 9, 1));
+                Assert.Equal("Content/levels/level1_10.svg", Current.levelName);
                 Assert.Equal(typeof(SubMenuScene), next("level2_1", 24, 2));
-                Assert.Equal(typeof(Outro), next("level5_1", 1, 5));
+                Assert.Equal(typeof(Outro), next("level5_1", 24, 5));
             }
             finally
             {

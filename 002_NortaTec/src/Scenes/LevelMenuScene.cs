@@ -136,10 +136,9 @@ namespace NortaTec.Scenes
 
                 levelsButton[i].Tag = i;
 
-                // A score above zero marks a level as playable when its file ships; the save data
-                // is indexed world*MAX_LEVELS+level, so MAX_LEVELS must be at least 24.
-                bool open = data.scores[Common.CURRENT_WORLD * Common.MAX_LEVELS + i] > 0 && System.IO.File.Exists(System.IO.Path.Combine(AppContext.BaseDirectory, String.Format("Content/levels/level{0}_{1}.svg", currentWorld, i + 1)));
-                if (open)
+                // A score above zero marks a level as playable; the save data is indexed
+                // world*MAX_LEVELS+level, so MAX_LEVELS must be at least 24.
+                if (data.scores[Common.CURRENT_WORLD * Common.MAX_LEVELS+i] > 0)
                 {
                     levelNumber = new StaticText(levelsButton[i].Position - new Vector2(0, 15), Vector2.Zero);
                     levelNumber.Text = Convert.ToString(i+1);
@@ -149,7 +148,7 @@ namespace NortaTec.Scenes
                     
                 }
 
-                if (open)
+                if (data.scores[Common.CURRENT_WORLD * Common.MAX_LEVELS + i] > 0)
                 {
                     levelsButton[i].setAnchor(new Vector2(0.5f, 0.5f));
                     levelsButton[i].setSprite("ikona-01a", "Content/Sprites/menu_buttons.xml");
