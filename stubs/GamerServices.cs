@@ -73,7 +73,8 @@ namespace Microsoft.Xna.Framework.GamerServices
             LeaderboardWriter = new LeaderboardWriter(this);
         }
 
-        public bool IsSignedInToLive { get { return false; } }
+        // No LIVE here: false, unless a test signs the gamer in.
+        public bool IsSignedInToLive { get; set; }
         public LeaderboardWriter LeaderboardWriter { get; private set; }
 
         public IAsyncResult BeginAwardAchievement(string key, AsyncCallback callback, object state)
@@ -120,7 +121,9 @@ namespace Microsoft.Xna.Framework.GamerServices
     public class LeaderboardEntry
     {
         public Gamer Gamer { get; internal set; }
-        public long Rating { get; set; }
+        long rating;
+        // BestScore holds the highest rating written for this gamer.
+        public long Rating { get { return rating; } set { rating = value; if (value > Columns.GetValueInt64("BestScore")) Columns.SetValue("BestScore", value); } }
         public PropertyDictionary Columns { get; } = new PropertyDictionary();
     }
 

@@ -1,5 +1,6 @@
 // Stand-in for Windows Phone 7 Microsoft.Phone.Net.NetworkInformation: lists this machine's real
-// interfaces (System.Net.NetworkInformation), wireless as Wireless80211/WiFi, Up as Connected.
+// interfaces (System.Net.NetworkInformation), wireless as Wireless80211/WiFi, Up as Connected;
+// a test may add a connected WiFi interface (SimulateWiFi).
 using System.Collections;
 using System.Collections.Generic;
 using SysNet = System.Net.NetworkInformation;
@@ -22,6 +23,8 @@ namespace Microsoft.Phone.Net.NetworkInformation
     public class NetworkInterfaceList : IEnumerable<NetworkInterfaceInfo>
     {
         List<NetworkInterfaceInfo> list = new List<NetworkInterfaceInfo>();
+        // A test may add a connected WiFi interface to the machine's own.
+        public static bool SimulateWiFi;
 
         // Loopback is left out; any other wired interface counts as Ethernet.
         public NetworkInterfaceList()
@@ -37,6 +40,8 @@ namespace Microsoft.Phone.Net.NetworkInformation
                     InterfaceState = n.OperationalStatus == SysNet.OperationalStatus.Up ? ConnectState.Connected : ConnectState.Disconnected
                 });
             }
+            if (SimulateWiFi)
+                list.Add(new NetworkInterfaceInfo { InterfaceType = NetworkInterfaceType.Wireless80211, InterfaceSubtype = NetworkInterfaceSubType.WiFi, InterfaceState = ConnectState.Connected });
         }
 
         public IEnumerator<NetworkInterfaceInfo> GetEnumerator() { return list.GetEnumerator(); }

@@ -1,10 +1,12 @@
 using System.Collections.Generic;
 using System.Linq;
+using Microsoft.Phone.Net.NetworkInformation;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
 using NortaTec;
+using NortaTec.Achievments;
 using NortaTec.InputMgr;
 using NortaTec.Scenes;
 using Xunit;
@@ -80,13 +82,19 @@ namespace RollInTheHole.Tests
                 host.Frames(20);
                 Press(240, 400);
                 Assert.IsType<MenuScene>(GameHost.Top);
+                // The full game, signed in over WiFi: the score sum written at a level's start
+                // stands in the leaderboard's first row.
                 Guide.SimulateTrialMode = false;
+                Gamer.SignedInGamers[PlayerIndex.One].IsSignedInToLive = NetworkInterfaceList.SimulateWiFi = true;
+                host.Run(() => { Common.CURRENT_WORLD = 0; Common.DoSaveGame(2, 3, 54321); Common.leaderBoardTime = -5; LiveSupport.CollectScore(); });
                 TapTo<LeaderBoardScene>(240, 680);
+                Assert.Equal("54321", host.Run(() => ((LeaderBoardScene.LeaderBoardElement)((Sprite)GameHost.Field(GameHost.Top, "list")).Children[0]).descritption.Text));
                 TapTo<MenuScene>(30, 30);
             }
             finally
             {
                 Guide.SimulateTrialMode = true;
+                Gamer.SignedInGamers[PlayerIndex.One].IsSignedInToLive = NetworkInterfaceList.SimulateWiFi = false;
                 host.Run(() => { Common.isBuyScreenShown = false; EngineManager.windowStack.ReplaceScene(new MenuScene()); });
             }
         }
