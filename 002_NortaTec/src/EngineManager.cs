@@ -162,10 +162,10 @@ namespace NortaTec
             }
             else
             {
-                // Idle detection is disabled before isAccelActive is set true, so
-                // IdleDetection(false) sees false and changes nothing.
-                IdleDetection(false);
+                // isAccelActive is set first, since IdleDetection(false) only disables detection
+                // while the accelerometer is active.
                 isAccelActive = true;
+                IdleDetection(false);
                 AccelerometrMgr.Instance.startReading();
             }
            

@@ -41,7 +41,9 @@ namespace NortaTec
 
             // Only direct children of the root are walked, so shapes must sit in a top-level
             // layer, not in nested groups.
-            XDocument xmlSVGDocument = XDocument.Load(TitleContainer.OpenStream(svgFile));
+            XDocument xmlSVGDocument;
+            using (System.IO.Stream stream = TitleContainer.OpenStream(svgFile))
+                xmlSVGDocument = XDocument.Load(stream);
 
             var ret = from points in xmlSVGDocument.Elements()
                       select points;
@@ -105,33 +107,33 @@ namespace NortaTec
                             controls_ = temp[INDEX0 + 1];
 
                         if (temp[INDEX0] == "gravity_x")
-                            gravity_.X = Convert.ToSingle(temp[INDEX0 + 1]);
+                            gravity_.X = Convert.ToSingle(temp[INDEX0 + 1], CultureInfo.InvariantCulture);
 
                         // SVG y grows downward, so the sign is flipped: gravity_y=10 gives a
                         // gravity_.Y of -10.
                         if (temp[INDEX0] == "gravity_y")
-                            gravity_.Y = -Convert.ToSingle(temp[INDEX0 + 1]);
+                            gravity_.Y = -Convert.ToSingle(temp[INDEX0 + 1], CultureInfo.InvariantCulture);
 
 
                         if (temp[INDEX0] == "camera_h")
                         {
                             // Example: camera_h=650 gives 400-(650-250) = 0.
-                            cameraBounds_.Y = 400-(Convert.ToSingle(temp[INDEX0 + 1])-250);
+                            cameraBounds_.Y = 400-(Convert.ToSingle(temp[INDEX0 + 1], CultureInfo.InvariantCulture)-250);
                            
                         }
                         if (temp[INDEX0] == "camera_w")
                         {
                             // Example: camera_w=960 gives 720.
-                            cameraBounds_.X = Convert.ToSingle(temp[INDEX0 + 1])*0.75f;
+                            cameraBounds_.X = Convert.ToSingle(temp[INDEX0 + 1], CultureInfo.InvariantCulture)*0.75f;
                         }
 
                         if (temp[INDEX0] == "camera_start_h")
                         {
-                            cameraStartPos_.Y = Convert.ToSingle(temp[INDEX0 + 1])*0.5f;
+                            cameraStartPos_.Y = Convert.ToSingle(temp[INDEX0 + 1], CultureInfo.InvariantCulture)*0.5f;
                         }
                         if (temp[INDEX0] == "camera_start_w")
                         {
-                            cameraStartPos_.X = Convert.ToSingle(temp[INDEX0 + 1])*0.75f;
+                            cameraStartPos_.X = Convert.ToSingle(temp[INDEX0 + 1], CultureInfo.InvariantCulture)*0.75f;
                         }
 
 
@@ -424,9 +426,8 @@ namespace NortaTec
             Vector2 size = new Vector2(0, 0);
 
             string transformAttribs;
-            // Without a transform this stays all zeros, so the centre collapses to (0,0) and the
-            // radius to 0.
-            float[] transformMartix = new float[6];
+            // Without a transform this stays the identity matrix.
+            float[] transformMartix = new float[] { 1, 0, 0, 1, 0, 0 };
 
 
             foreach (XAttribute atr in atributes)
@@ -469,23 +470,25 @@ namespace NortaTec
 
 
         /// <summary>
-        /// Only matrix(a,b,c,d,e,f) is read; translate, rotate and the like return all zeros, which
-        /// collapses the point. Empty tokens from ", " separators are skipped, but the index still
-        /// advances, so "matrix(1, 0,…)" misplaces values.
+        /// Reads matrix(a,b,c,d,e,f) and translate(e[,f]); rotate and the like give the identity
+        /// matrix. Empty tokens from ", " separators are skipped and do not advance the index.
         /// </summary>
         private float[] parseTransformAttribs(string atribs)
         {
-            float[] transformMatrix=new float[6];
+            float[] transformMatrix = new float[] { 1, 0, 0, 1, 0, 0 };
             
 
-            if (atribs.StartsWith("matrix"))
+            if (atribs.StartsWith("matrix") || atribs.StartsWith("translate"))
             {
                 String[] samplePointsWithspace = atribs.Split('(', ',', ' ', ')');
 
-                int i = 0;
+                // translate's values go to e and f, the matrix's fifth and sixth.
+                int i = atribs.StartsWith("translate") ? 4 : 0;
                 foreach (String s1 in samplePointsWithspace)
                 {
-                    if (i > 0 && s1 != "")
+                    if (s1 == "")
+                        continue;
+                    if (i > 0)
                     {
                         float.TryParse(s1, System.Globalization.NumberStyles.Float, NumberFormatInfo.InvariantInfo, out transformMatrix[i - 1]);
                     }

@@ -53,7 +53,9 @@ namespace NortaTec
         private void LoadTextureParams()
         {
             Boolean found = false;
-            var doc = XDocument.Load(Microsoft.Xna.Framework.TitleContainer.OpenStream(xmlFile_));
+            XDocument doc;
+            using (var stream = Microsoft.Xna.Framework.TitleContainer.OpenStream(xmlFile_))
+                doc = XDocument.Load(stream);
             // Only the root element is visited. Its imagePath names the atlas, and its children
             // are the frames.
             var elements = from el in doc.Elements() select el;
@@ -72,7 +74,7 @@ namespace NortaTec
                         
                     }
                 }
-                foreach (XElement node in element.Nodes())
+                foreach (XElement node in element.Elements())
                 {
                     foreach (XAttribute att in node.Attributes())
                     {

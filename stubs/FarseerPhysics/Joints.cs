@@ -9,13 +9,13 @@ namespace FarseerPhysics.Dynamics.Joints
 {
     /// <summary>
     /// Pins a point of B to a point of A (or to a world point when A is null) and can lock, drive
-    /// or limit the joint angle Sign * (B - A). Two non-dynamic bodies: A simply follows B.
+    /// or limit the angle B - A. Two non-dynamic bodies: A simply follows B.
     /// </summary>
     public abstract class Joint
     {
         internal Body A, B;
         internal Vector2 LocalA, LocalB;
-        internal float RefAngle, Sign = 1;
+        internal float RefAngle;
         internal bool Weld, motorOn, limitOn;
         internal float motorSpeed, maxMotorTorque, lower, upper;
         Vector2 rA, rB, bias, pointImpulse, pA;
@@ -32,11 +32,8 @@ namespace FarseerPhysics.Dynamics.Joints
         float WA { get { return A == null ? 0 : A.w; } }
         Vector2 VA { get { return A == null ? Vector2.Zero : A.v; } }
 
-        float Speed { get { return Sign * (B.w - WA); } }
-
         void ApplyAngular(float L)
         {
-            L *= Sign;
             if (A != null) A.w -= A.invI * L;
             B.w += B.invI * L;
         }
@@ -60,7 +57,7 @@ namespace FarseerPhysics.Dynamics.Joints
             det = k11 * k22 - k12 * k12;
             bias = (pB - pA) * (Settings.Baumgarte / dt);
             angleMass = iA + iB > 0 ? 1 / (iA + iB) : 0;
-            angle = Sign * (B.Rotation - (A == null ? 0 : A.Rotation) - RefAngle);
+            angle = B.Rotation - (A == null ? 0 : A.Rotation) - RefAngle;
             if (!motorOn) motorImpulse = 0;
             if (!limitOn) lowerImpulse = upperImpulse = 0;
             ApplyPoint(pointImpulse);
@@ -78,7 +75,7 @@ namespace FarseerPhysics.Dynamics.Joints
             float L;
             if (Weld)
             {
-                L = -angleMass * (Speed + angle * Settings.Baumgarte / dt);
+                L = -angleMass * (B.w - WA + angle * Settings.Baumgarte / dt);
                 angleImpulse += L;
                 ApplyAngular(L);
             }
@@ -87,17 +84,17 @@ namespace FarseerPhysics.Dynamics.Joints
                 if (motorOn)
                 {
                     float old = motorImpulse, max = maxMotorTorque * dt;
-                    motorImpulse = MathHelper.Clamp(old - angleMass * (Speed - motorSpeed), -max, max);
+                    motorImpulse = MathHelper.Clamp(old - angleMass * (B.w - WA - motorSpeed), -max, max);
                     ApplyAngular(motorImpulse - old);
                 }
                 if (limitOn)
                 {
                     // Speculative: the angle may approach a limit only as fast as it reaches it in this step.
                     float C = angle - lower, old = lowerImpulse;
-                    lowerImpulse = Math.Max(old - angleMass * (Speed + (C > 0 ? C : C * Settings.Baumgarte) / dt), 0);
+                    lowerImpulse = Math.Max(old - angleMass * (B.w - WA + (C > 0 ? C : C * Settings.Baumgarte) / dt), 0);
                     ApplyAngular(lowerImpulse - old);
                     C = upper - angle; old = upperImpulse;
-                    upperImpulse = Math.Max(old + angleMass * (Speed - (C > 0 ? C : C * Settings.Baumgarte) / dt), 0);
+                    upperImpulse = Math.Max(old - angleMass * (WA - B.w + (C > 0 ? C : C * Settings.Baumgarte) / dt), 0);
                     ApplyAngular(old - upperImpulse);
                 }
             }
@@ -113,14 +110,10 @@ namespace FarseerPhysics.Dynamics.Joints
         internal RevoluteJoint(Body a, Vector2 localA, Body b, Vector2 localB) : base(a, localA, b, localB, false) { }
     }
 
-    /// <summary>
-    /// A body turning about a fixed world point, with an optional motor and angle limits. Its angle and
-    /// MotorSpeed run against the body's Rotation (speed -1 turns the body at +1 rad/s), which is what
-    /// Swingingplatform's back-and-forth drive needs.
-    /// </summary>
+    /// <summary>A body turning about a fixed world point, with an optional motor and angle limits.</summary>
     public class FixedRevoluteJoint : Joint
     {
-        internal FixedRevoluteJoint(Body body, Vector2 bodyAnchor, Vector2 worldAnchor) : base(null, worldAnchor, body, bodyAnchor, false) { Sign = -1; }
+        internal FixedRevoluteJoint(Body body, Vector2 bodyAnchor, Vector2 worldAnchor) : base(null, worldAnchor, body, bodyAnchor, false) { }
 
         public bool MotorEnabled { set { motorOn = value; } }
         public float MotorSpeed { set { motorSpeed = value; } }

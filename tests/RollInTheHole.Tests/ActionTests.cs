@@ -141,5 +141,45 @@ namespace RollInTheHole.Tests
             Tick(3, 1);
             Assert.Equal(30, node.Position.X);
         }
+
+        [Fact]
+        public void ExponentialEasesStartSlowOrEndSlow()
+        {
+            Node easedIn = new Node(), easedOut = new Node();
+            ActionManager.Instance.AddAction(new EaseExponentialIn(new MoveTo(4, new Vector2(100, 0))), easedIn);
+            ActionManager.Instance.AddAction(new EaseExponentialOut(new MoveTo(4, new Vector2(100, 0))), easedOut);
+            Tick(1, 1);
+            Tick(2, 1);
+            Assert.InRange(easedIn.Position.X, 0, 10);
+            Assert.InRange(easedOut.Position.X, 90, 100);
+            Tick(2, 1);
+            Assert.InRange(easedIn.Position.X, 99.8f, 100);
+            Assert.Equal(100, easedOut.Position.X);
+        }
+
+        [Fact]
+        public void MoveBy2MovesByItsOffsetOnTopOfOtherMoves()
+        {
+            Node node = new Node();
+            ActionManager.Instance.AddAction(new MoveBy2(4, new Vector2(0, 10)), node);
+            Tick(1, 1);
+            Tick(2, 1);
+            Assert.Equal(new Vector2(0, 5), node.Position);
+            node.Position += new Vector2(100, 0);
+            Tick(3, 1);
+            Assert.Equal(new Vector2(100, 10), node.Position);
+        }
+
+        [Fact]
+        public void RepeatFinishesEveryPassThatASlowFrameSpans()
+        {
+            Node node = new Node();
+            ActionManager.Instance.AddAction(new Repeat(new MoveBy(1, new Vector2(10, 0)), 4), node);
+            Tick(1, 0);
+            Tick(1, 2.5f);
+            Assert.Equal(25, node.Position.X);
+            Tick(1, 1.5f);
+            Assert.Equal(40, node.Position.X);
+        }
     }
 }

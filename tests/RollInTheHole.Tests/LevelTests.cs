@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Devices.Sensors;
+using Microsoft.Phone.Shell;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using FarseerPhysics.Dynamics;
@@ -41,6 +42,10 @@ namespace RollInTheHole.Tests
         /// <summary>Places the hero, at rest, at a point of the level (in pixels).</summary>
         static void Put(GameNode game, float x, float y) =>
             host.Run(() => { game.hero.body_.Position = new Vector2(x, y) / 100; game.hero.body_.LinearVelocity = Vector2.Zero; });
+
+        /// <summary>Plays a level of one object over a floor, the hero resting at its right end.</summary>
+        static GameNode PlayOne(string name, string rect) => ClassesTests.PlayLevel(name, "<rect x=\"0\" y=\"520\" width=\"480\" height=\"40\"/>\n" +
+            "<rect x=\"440\" y=\"480\" width=\"10\" height=\"10\" game_data=\"object=heroround\"/>\n" + rect + "\n");
 
         static T Find<T>(GameNode game) where T : class => host.Run(() => game.world.BodyList.Select(b => b.UserData).OfType<T>().First());
 
@@ -104,6 +109,44 @@ namespace RollInTheHole.Tests
             Assert.True(host.FramesUntil(() => game.hero.body_.LinearVelocity.X > 1, 400));
             host.Frames(30);
             Assert.Same(game, Current);
+        }
+
+        [Fact]
+        public void ALockedAndUnlockedSpaceshipRunsOneRayCycleAndAOneWayShipStaysPut()
+        {
+            GameNode game = PlayOne("level_oneway", "<rect x=\"140\" y=\"200\" width=\"20\" height=\"20\" game_data=\"object=spaceship,objectParams=duration:0.5;translation:200;locked:false;one_way:true\"/>");
+            Spaceship ship = Find<Spaceship>(game);
+            Sprite ray = (Sprite)GameHost.Field(ship, "ray_");
+            // It turns once at 0.5 s, then is locked and unlocked.
+            host.Frames(60);
+            host.Run(() => ship.locked_ = true);
+            host.Frames(10);
+            host.Run(() => ship.locked_ = false);
+            host.Frames(10);
+            host.Run(() =>
+            {
+                Assert.Equal(Vector2.Zero, ship.body_.LinearVelocity);
+                var actions = (List<NortaTec.Actions.Action>)GameHost.Field(NortaTec.Actions.ActionManager.Instance, "_actions");
+                Assert.Single(actions, a => a.Target == ray);
+            });
+        }
+
+        [Fact]
+        public void ASwingingPlatformSwingsToBothSidesUnderItsChains()
+        {
+            GameNode game = PlayOne("level_swing", "<rect x=\"90\" y=\"200\" width=\"300\" height=\"16\" game_data=\"object=swingingplatform,objectParams=platform:snow;max_angle:0.5;velocity:0.3;joint_position:1\"/>");
+            Swingingplatform platform = Find<Swingingplatform>(game);
+            // Each chain points from its platform end to the pivot 1 m above the middle.
+            float chain = host.Run(() => platform.begin_.Children.Single(c => c.Children.Count == 8).Rotation);
+            Assert.Equal((float)Math.Acos(-1.5 / Math.Sqrt(1.5 * 1.5 + 1)) - MathHelper.PiOver2 - 0.1f, chain, 4);
+            float least = 0, most = 0;
+            host.FramesUntil(() =>
+            {
+                least = Math.Min(least, platform.body_.Rotation);
+                most = Math.Max(most, platform.body_.Rotation);
+                return false;
+            }, 900);
+            Assert.True(least < -0.1f && most > 0.1f, least + " to " + most);
         }
 
         [Fact]
@@ -188,6 +231,11 @@ namespace RollInTheHole.Tests
         public void ThePauseMenuSwitchesToTiltSavesTheChoiceAndContinues()
         {
             GameNode game = Play(1, 2);
+            // The accelerometer switched on keeps the phone from locking.
+            Assert.Equal(IdleDetectionMode.Enabled, PhoneApplicationService.Current.UserIdleDetectionMode);
+            host.Run(() => EngineManager.Instance.ToggleAccelerometr());
+            Assert.Equal(IdleDetectionMode.Disabled, PhoneApplicationService.Current.UserIdleDetectionMode);
+            host.Run(() => EngineManager.Instance.ToggleAccelerometr());
             host.Tap(30, 30);
             Assert.Equal(Common.GameState.Paused, game.state);
             host.Tap(240, 435);

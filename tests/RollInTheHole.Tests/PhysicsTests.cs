@@ -125,10 +125,10 @@ namespace RollInTheHole.Tests
             Vector2 pivot = bar.WorldCenter;
             FixedRevoluteJoint j = JointFactory.CreateFixedRevoluteJoint(w, bar, pivot - bar.Position, pivot);
             j.MaxMotorTorque = 1000 * bar.Mass;
-            j.MotorSpeed = -1;
+            j.MotorSpeed = 1;
             j.MotorEnabled = true;
             Run(w, 60);
-            // The joint angle runs against Rotation, so speed -1 turns the body at +1 rad/s.
+            // The joint angle runs with Rotation, so speed 1 turns the body at +1 rad/s.
             Assert.InRange(bar.AngularVelocity, 0.99f, 1.01f);
             Assert.InRange(bar.Rotation, 0.95f, 1.05f);
             Assert.True((bar.WorldCenter - pivot).Length() < 0.01f);

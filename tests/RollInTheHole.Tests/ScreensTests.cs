@@ -66,7 +66,12 @@ namespace RollInTheHole.Tests
                 TapTo<MenuScene>(80, 725);
                 Assert.False(Common.isBuyScreenShown);
                 TapTo<SubMenuScene>(240, 400);
-                TapTo<LevelMenuScene>(240, 400);
+                // Paging waits while the tapped planet pulses into its world.
+                host.Tap(240, 400);
+                host.Tap(430, 740);
+                Assert.True(host.FramesUntil(() => GameHost.Top is LevelMenuScene, 300));
+                Assert.Equal(1, ((LevelMenuScene)GameHost.Top).currentWorld);
+                host.Frames(20);
                 TapTo<VideoScene>(75, 130);
                 Press(240, 100);
                 Assert.NotNull(host.Run(() => EngineManager.windowStack.GetGameNodeWindow));

@@ -34,7 +34,7 @@ namespace NortaTec.Actions
         public override Action Clone()
         { throw new InvalidOperationException("Can't reverse a " + ToString()); }
 
-        public void update(float t)
+        public override void Update(float t)
         {
             // 2^(10(t-1)) is about 0.001 at t=0, so t=0 is special-cased to start exactly at 0.
             other.Update(t == 0 ? 0 : (float)(Math.Pow(2, 10 * (t / 1 - 1)) - 1 * 0.001f));
@@ -73,7 +73,7 @@ namespace NortaTec.Actions
         public override Action Clone()
         { throw new InvalidOperationException("Can't reverse a " + ToString()); }
 
-        public void update(float t)
+        public override void Update(float t)
         {
             // 1-2^(-10t) is about 0.999 at t=1, so t=1 is special-cased to end exactly at 1.
             other.Update(t == 1 ? (float)(1.0) : (float)((-Math.Pow(2, -10 * (t / 1))) + 1));

@@ -123,7 +123,8 @@ namespace NortaTec.Actions
             float updateTime = val%1;
 
             // Crossing into the next pass finishes the inner action at 1, restarts it and places
-            // it at 0. The fraction past the boundary in that frame is dropped.
+            // it at 0; the same progress is then taken again, so a frame that spans several
+            // passes finishes each of them and the last frame ends the inner action at 1.
             if (val > _total + 1)
             {
                 _other.Update(1);
@@ -131,6 +132,7 @@ namespace NortaTec.Actions
                 _other.Stop();
                 _other.Start();
                 _other.Update(0);
+                Update(dt);
             }
             else
             {
@@ -284,6 +286,8 @@ namespace NortaTec.Actions
 
     public class MoveBy2 : MoveTo
     {
+        private float _lastT;
+
         /// <summary>
         /// Constructor that takes the amount of time the actions should take to complete and the amount you want to change the objects position.
         /// </summary>
@@ -302,6 +306,7 @@ namespace NortaTec.Actions
             Vector2 temp = _delta;
             base.Start();
             _delta = temp;
+            _lastT = 0;
         }
 
         /// <summary>
@@ -310,7 +315,7 @@ namespace NortaTec.Actions
         /// <returns>a cloned move by action</returns>
         public override Action Clone()
         {
-            var action = new MoveBy(Duration, _delta);
+            var action = new MoveBy2(Duration, _delta);
             return action;
         }
 
@@ -328,10 +333,11 @@ namespace NortaTec.Actions
         {
             var pos = Target.Position;
 
-            // The offset is added to the current position every frame, so the distance depends on
-            // the frames seen. Delta (0,10) stepped at t 0.5 then 1 moves 5 + 10 = 15.
-            pos.X = pos.X + _delta.X*t;
-            pos.Y = pos.Y + _delta.Y*t;
+            // Only this frame's share of the offset is added to the current position, so moves
+            // made by others in between are kept. Delta (0,10) stepped at t 0.5 then 1 moves 10.
+            pos.X = pos.X + _delta.X*(t - _lastT);
+            pos.Y = pos.Y + _delta.Y*(t - _lastT);
+            _lastT = t;
             Target.SetPosition(pos.X, pos.Y);
         }
     }
@@ -371,7 +377,7 @@ namespace NortaTec.Actions
         /// <returns>A copy of the object</returns>
         public override Action Clone()
         {
-            return new RotateBy(Duration, _angle);
+            return new PausableRotateBy(Duration, _angle);
         }
 
         /// <summary>
@@ -380,7 +386,7 @@ namespace NortaTec.Actions
         /// <returns>a reverserd rotate by action</returns>
         public override Action Reverse()
         {
-            return new RotateBy(Duration, -_angle);
+            return new PausableRotateBy(Duration, -_angle);
         }
 
         /// <summary>

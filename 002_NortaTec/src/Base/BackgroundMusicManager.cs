@@ -112,6 +112,9 @@ public class BackgroundMusicManager : GameComponent
             // Stops further playback only for this manager's own field; the play methods check
             // Common.savedGameTEMP.musicOn.
             soundEnabled = 0;
+            // Cleared so the poll in Update does not start the song again.
+            currentSong = null;
+            MediaPlayer.Stop();
         }
     }
     /// <summary>

@@ -253,9 +253,9 @@ namespace NortaTec.Base
 				TimeSpan _zoomTime = new TimeSpan (0,0,0,0,1800);
 				double ratio = (_totalTime.TotalSeconds - _startTime.TotalSeconds) / _zoomTime.TotalSeconds;
 				
-				float functionValue = (float)ratio;
-				// Ease-out sin(t*pi/2) over 1.8 s, starting from zoom 1. It overshoots back below
-				// once t passes 2.
+				float functionValue = (float)Math.Min(ratio, 1);
+				// Ease-out sin(t*pi/2) over 1.8 s, starting from zoom 1; at 1.8 s it is 1, so the
+				// zoom reaches its target and stops.
 				functionValue = (float)Math.Sin(functionValue*MathHelper.PiOver2);
 				float _minZoom = 1;
 				_currentZoom = _minZoom + (_zoomTo - _minZoom) * functionValue;

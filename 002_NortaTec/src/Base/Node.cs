@@ -215,10 +215,11 @@ namespace NortaTec.Base
         /// </summary>
         public virtual void SetScale(float sx, float sy)
         {
+            Vector2 oldScale = _scale;
             _scale = new Vector2(sx, sy);
-            // ContentSize is multiplied by the new scale, not reset; calling SetScale(2, 2) twice
-            // leaves ContentSize four times larger.
-            ContentSize *= _scale;
+            // ContentSize follows the scale: it is taken back to the unscaled size and then
+            // scaled, so calling SetScale(2, 2) twice leaves it twice the unscaled size.
+            ContentSize *= _scale / oldScale;
         }
 
         /// <summary>
@@ -280,7 +281,7 @@ namespace NortaTec.Base
             anchor *= ContentSize;
             // When ContentSize is still zero, a nonzero fractional anchor is kept as the fraction
             // instead of collapsing to zero.
-            if (anchorx != 0 && anchory != 0)
+            if (anchorx != 0 || anchory != 0)
             {
                 if (anchor.Equals(Vector2.Zero))
                 {
@@ -345,8 +346,9 @@ namespace NortaTec.Base
         }
         public void RemoveChild(Node node)
         {
-            // The removed node keeps its Parent reference, so passing it to AddChild again throws.
-            _children.Remove(node);
+            // The removed node leaves its parent, so it may be added to a node again.
+            if (_children.Remove(node))
+                node.Parent = null;
         }
         public virtual void OnEnter()
         {

@@ -52,10 +52,12 @@ namespace NortaTec.BodyNodes
 			{
                 // The lifetime counts only while playing; a paused game does not age the bullet.
                 elapsedTime_ += gameTime.ElapsedGameTime.Milliseconds;
-				// The lifetime is 200 ms; the counter resets so the burst fires once per lifetime.
-				if (elapsedTime_ > timeToLive)
+				// The lifetime is 200 ms; a bubble that has burst already (by age or on the hero) is
+				// not burst again.
+				if (elapsedTime_ > timeToLive && !dead_)
 				{			
 					elapsedTime_ = 0.0f;
+					dead_ = true;
 					blowAnim();
 				}
             }

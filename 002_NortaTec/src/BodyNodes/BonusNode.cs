@@ -8,7 +8,7 @@ namespace NortaTec.BodyNodes
 
     public class BonusNode : BodyNode
     {
-        private bool triggered;
+        protected bool triggered;
 
         public BonusNode(Body body, GameNode game)
             : base(body, game)
@@ -148,8 +148,10 @@ namespace NortaTec.BodyNodes
 
         public override void touchedByHero()
         {
-            // The base call removes the body first. The score, particles and sounds below run on
-            // every call.
+            // Only the first contact counts; the base call then removes the body, and the score,
+            // particles and sounds below run once.
+            if (triggered)
+                return;
             base.touchedByHero();
             game_.increaseScore();
             emiterCallback();

@@ -68,7 +68,7 @@ namespace NortaTec.BodyNodes
                 String gravityY = parameters["gravity_y"];
                 // Y is negated before it is stored, so a level value of gravity_y 10 becomes a
                 // world gravity Y of -10 before halving.
-                gravity = new Vector2(float.Parse(gravityX), -float.Parse(gravityY));
+                gravity = new Vector2(float.Parse(gravityX, System.Globalization.CultureInfo.InvariantCulture), -float.Parse(gravityY, System.Globalization.CultureInfo.InvariantCulture));
 
                 // The base sits on its bottom edge, and the lever's 0.9 anchor lets it rise out of
                 // the base and sink back into it.

@@ -178,9 +178,11 @@ namespace NortaTec.BodyNodes
                         Vector2 temp = body_.Position;
                         if (bodyshape.TestPoint(ref temp))
                         {
-                            // Kinematic so gravity does not pull the decoration away from the
-                            // platform; fixed rotation keeps it upright while it is pinned.
-                            body_.BodyType = BodyType.Kinematic;
+                            // Dynamic, since a joint moves only dynamic bodies, with gravity
+                            // ignored so it does not pull the decoration away from the platform;
+                            // fixed rotation keeps it upright while it is pinned.
+                            body_.BodyType = BodyType.Dynamic;
+                            body_.IgnoreGravity = true;
                             body_.FixedRotation = true;
 
                             // Pins the decoration to the platform at its own position, so it rides

@@ -92,11 +92,11 @@ namespace NortaTec.BodyNodes
 			string stringDuration, stringTranslation, stringLocked;
 			if(parameters.TryGetValue("duration", out stringDuration ))
 			{
-				duration_ = Convert.ToSingle(stringDuration);
+				duration_ = Convert.ToSingle(stringDuration, System.Globalization.CultureInfo.InvariantCulture);
 			}
 			if(parameters.TryGetValue("translation", out stringTranslation ))
 			{
-				translationInPixels_ = Convert.ToSingle(stringTranslation);
+				translationInPixels_ = Convert.ToSingle(stringTranslation, System.Globalization.CultureInfo.InvariantCulture);
 			}
 			if(parameters.TryGetValue("locked", out stringLocked))
 			{

@@ -131,8 +131,8 @@ namespace NortaTec.BodyNodes
 				// Sensor fixtures on side A produce no bounce feedback.
 				if (!contact.FixtureA.IsSensor)
 				{
-					// Only fixture A's restitution picks the sound, whichever side the hero is on.
-					float fixA = contact.FixtureA.Restitution;
+					// The restitution of the surface the hero hit, not the hero's own, picks the sound.
+					float fixA = (contact.FixtureA.Body == body_ ? contact.FixtureB : contact.FixtureA).Restitution;
 					this.bounceBody();
 					// Under 0.2 plays the no-bounce sound, over 1 the big-bounce sound, anything
 					// else the normal one.

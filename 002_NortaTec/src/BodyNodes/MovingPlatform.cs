@@ -72,9 +72,10 @@ namespace NortaTec.BodyNodes
             String cDur; parameters.TryGetValue("duration", out cDur);
             if (cDur != null)
             {
-                // A failed parse sets the value to zero, leaving the speed division below without
-                // a usable duration.
-                Single.TryParse(cDur, NumberStyles.Float, CultureInfo.InvariantCulture, out duration_);
+                // A value that fails to parse keeps the default duration.
+                float parsed;
+                if (Single.TryParse(cDur, NumberStyles.Float, CultureInfo.InvariantCulture, out parsed))
+                    duration_ = parsed;
             }
             //  Чтение расстояния от левого края до правого трансфера платформы в зависимости от направления move
             String cTrans; parameters.TryGetValue("translation", out cTrans);
@@ -115,7 +116,7 @@ namespace NortaTec.BodyNodes
             
 
             //  Timespan settings
-            timePast = new TimeSpan((long)duration_ * 10000000); 
+            timePast = new TimeSpan((long)(duration_ * 10000000)); 
             // Always flips to false here, so the first leg uses the reversed velocity.
             goingForward_ = goingForward_ ? false : true;
         }
@@ -166,7 +167,7 @@ namespace NortaTec.BodyNodes
 
                         this.locked_ = true;
                         this.running = false;
-                        this.timePast = new TimeSpan((long)this.duration_ * 10000000);
+                        this.timePast = new TimeSpan((long)(this.duration_ * 10000000));
                         return;
                     }
                    running = true;     

@@ -105,7 +105,7 @@ namespace NortaTec.BodyNodes
 
 			// Starting with elapsed time equal to duration makes the first unlocked Update turn
 			// the snail at once.
-			this.timePast = new TimeSpan((long)this.duration_ * TimeSpan.TicksPerSecond);
+			this.timePast = new TimeSpan((long)(this.duration_ * TimeSpan.TicksPerSecond));
 		}
 
 		public override void Update(GameTime gameTime)

@@ -219,12 +219,12 @@ namespace NortaTec.BodyNodes
             string durationString;
             parameters.TryGetValue("duration", out durationString);
             if (durationString != null)
-                duration_ = float.Parse(durationString);
+                duration_ = float.Parse(durationString, System.Globalization.CultureInfo.InvariantCulture);
 
             string translationString;
             parameters.TryGetValue("translation", out translationString);
             if (translationString != null)
-                translationInPixels_ = float.Parse(translationString);
+                translationInPixels_ = float.Parse(translationString, System.Globalization.CultureInfo.InvariantCulture);
 
             // Shortens the path: 200 becomes 170 and -200 becomes -180. A value of 0 becomes 20.
             if (translationInPixels_ > 0)
@@ -247,13 +247,13 @@ namespace NortaTec.BodyNodes
             string rayFrequencyString;
             parameters.TryGetValue("ray_frequency", out rayFrequencyString);
             if (rayFrequencyString != null)
-                rayFrequency_ = float.Parse(rayFrequencyString);
+                rayFrequency_ = float.Parse(rayFrequencyString, System.Globalization.CultureInfo.InvariantCulture);
 
             rayDuration_ = 2.0f;
             string rayDurationString;
             parameters.TryGetValue("ray_duration", out rayDurationString);
             if (rayDurationString != null)
-                rayDuration_ = float.Parse(rayDurationString);
+                rayDuration_ = float.Parse(rayDurationString, System.Globalization.CultureInfo.InvariantCulture);
 
             
 
@@ -262,12 +262,12 @@ namespace NortaTec.BodyNodes
             string moveToString;
             parameters.TryGetValue("moveToX", out moveToString);
             if (moveToString != null)
-                moveX = float.Parse(moveToString);
+                moveX = float.Parse(moveToString, System.Globalization.CultureInfo.InvariantCulture);
 
             moveToString = null;
             parameters.TryGetValue("moveToY", out moveToString);
             if (moveToString != null)
-                moveY = float.Parse(moveToString);
+                moveY = float.Parse(moveToString, System.Globalization.CultureInfo.InvariantCulture);
 
             // Set only when both coordinates are non-zero, so a target on either axis at 0 is
             // ignored.
@@ -352,6 +352,8 @@ namespace NortaTec.BodyNodes
             {
                 body_.LinearVelocity = Vector2.Zero;
                 running = false;
+                // The ray cycle stops too; unlocking starts a new one through showRay.
+                ActionManager.Instance.RemoveAllActionsForTarget(ray_);
             }
             else
             {
@@ -398,12 +400,12 @@ namespace NortaTec.BodyNodes
                                 updateShipInterval = 0;
                                 updateSpeed();
                             }
-                        // A one-way ship is held in place while its animations and ray keep
-                        // running.
-                        if (oneWay_)
-                        {
-                            body_.LinearVelocity = Vector2.Zero;
-                        }
+                    }
+                    // A one-way ship is held in place while its animations and ray keep
+                    // running, also when it starts again after a pause or a lock.
+                    if (oneWay_)
+                    {
+                        body_.LinearVelocity = Vector2.Zero;
                     }
 
                     running = true;

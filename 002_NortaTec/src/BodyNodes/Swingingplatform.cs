@@ -140,11 +140,11 @@ namespace NortaTec.BodyNodes
 
                         if (body_.Rotation > 0)
                         {
-                            goingForward_ = false;
+                            goingForward_ = true;
                         }
                         else
                         {
-                            goingForward_ = true;
+                            goingForward_ = false;
                         }
                     }
                     else if (lastTimeForce_.Ticks > 0)
@@ -167,15 +167,15 @@ namespace NortaTec.BodyNodes
         }
 
         /// <summary>
-        /// Angle of p2 relative to p1 with 0 meaning straight down; uses X alone in Acos, so only
-        /// normalised input gives a true angle.
+        /// Angle of p2 relative to p1 with 0 meaning straight down; the offset is normalised
+        /// before Acos.
         /// </summary>
         public float AngleFromPoints(Vector2 p1, Vector2 p2)
         {
             float yy;    
             Vector2 tempP = new Vector2(p2.X - p1.X, p2.Y - p1.Y);
             float lenght = tempP.Length();
-            yy =(float) Math.Acos(tempP.X * 1.0f + tempP.Y * .0f);
+            yy =(float) Math.Acos(tempP.X / lenght * 1.0f + tempP.Y / lenght * .0f);
             yy -= MathHelper.PiOver2;
             if (tempP.Y < 0)
             {

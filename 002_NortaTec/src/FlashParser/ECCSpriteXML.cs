@@ -29,7 +29,7 @@ namespace NortaTec.FlashParser
 
         public String xmlFile_;
 
-        private List<ECCAnimationsRange> animationNames_;
+        private List<ECCAnimationsRange> animationNames_ = new List<ECCAnimationsRange>();
 
         private bool animationIsRunning;
 
@@ -59,8 +59,9 @@ namespace NortaTec.FlashParser
         /// </summary>
         void parseXMLFile(String filename)
         {
-            System.IO.Stream strm = TitleContainer.OpenStream(filename);
-            XDocument xDoc = XDocument.Load(strm);
+            XDocument xDoc;
+            using (System.IO.Stream strm = TitleContainer.OpenStream(filename))
+                xDoc = XDocument.Load(strm);
             IEnumerable<XElement> xElem =
             from el in xDoc.Elements()
             select el;
@@ -69,10 +70,8 @@ namespace NortaTec.FlashParser
             foreach (var it in xElem)
             {
                 
-                foreach (var itr in it.Nodes())
+                foreach (var itr in it.Elements())
                 {
-                    // Every child node is cast to XElement, so comments or text between elements
-                    // throw.
                     XElement xEle = (XElement)itr;
 
                     if (xEle.Name == "fps")
@@ -111,7 +110,10 @@ namespace NortaTec.FlashParser
                         index++;
 
                         bool pierwszy = false;
-                        foreach (var it2 in xEle.Nodes())
+                        // A label range is opened by a "start" or "single" keyframe and kept in
+                        // animationNames_; later keyframes of the layer set its loop and end frame.
+                        ECCAnimationsRange animRange = new ECCAnimationsRange();
+                        foreach (var it2 in xEle.Elements())
                         {
                             XElement xEle2 = (XElement)it2;
 
@@ -129,11 +131,6 @@ namespace NortaTec.FlashParser
                             {
                                 if (flagiLine)
                                 {
-                                    // A fresh range is created for every attribute, so values from
-                                    // a label and an index on the same keyframe never meet in one
-                                    // object, and none is stored in animationNames_.
-                                    ECCAnimationsRange animRange = new ECCAnimationsRange();
-
                                     if (attribute.Name == "label")
                                     {
                                         String label = attribute.Value;
@@ -148,6 +145,7 @@ namespace NortaTec.FlashParser
                                             animRange = new ECCAnimationsRange();
                                             animRange.name = labelName;
                                             animRange.label = label;
+                                            animationNames_.Add(animRange);
                                             pierwszy = true;
                                         }
                                         else if (labelType.Equals("stop"))
@@ -311,8 +309,6 @@ namespace NortaTec.FlashParser
 
         public void runAnimationWithName(String name)
         {
-            // animationNames_ is never assigned in the code shown, so these lookups throw on a
-            // null list.
             foreach (ECCAnimationsRange range in animationNames_)
             {
                 if (range.name.Equals(name))

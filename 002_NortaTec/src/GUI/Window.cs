@@ -103,7 +103,8 @@ namespace NortaTec.GUI
 			// to bottom with y decreasing.
 			float y = height / 2f;
 			foreach (Node n in controls) {
-                Vector2 size = new Vector2(n.texture.Width, n.texture.Height);
+                Rectangle rect = ((Sprite)n).texture_.GetTextureRect ();
+                Vector2 size = new Vector2(rect.Width, rect.Height);
 				n.Position = new Vector2 (0f, y - size.Y * n.ScaleY / 2);
 				y -= size.Y * n.ScaleY + padding;
 			}

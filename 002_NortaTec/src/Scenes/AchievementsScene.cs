@@ -154,7 +154,7 @@ namespace NortaTec.Scenes {
                 fadeOut += 0.075f;
                 // Fade-in lays a white overlay over the window whose alpha drops 0.075 per draw,
                 // so it clears after about 14 frames.
-                EngineManager.Instance.spriteBatch.Draw(fadeTex, EngineManager.Instance.windowSize, null, new Color((byte)(255 * (1 - fadeOut)), (byte)(255 * (1 - fadeOut)), (byte)(255 * (1 - fadeOut)), (byte)(255 * (1 - fadeOut))), 0f, Vector2.Zero, SpriteEffects.None, 1f);
+                EngineManager.Instance.spriteBatch.Draw(fadeTex, EngineManager.Instance.windowSize, null, new Color((byte)(255 * MathHelper.Max(0, 1 - fadeOut)), (byte)(255 * MathHelper.Max(0, 1 - fadeOut)), (byte)(255 * MathHelper.Max(0, 1 - fadeOut)), (byte)(255 * MathHelper.Max(0, 1 - fadeOut))), 0f, Vector2.Zero, SpriteEffects.None, 1f);
                 if (fadeOut > 1f) {
                     fadeOut = 0f;
                     Color = Color.White;

@@ -333,7 +333,7 @@ namespace NortaTec.Scenes
                 // Fade-in: each frame adds 0.075, so the overlay clears in about 14 frames (14 ×
                 // 0.075 = 1.05 > 1).
                 fadeOut += 0.075f;
-                EngineManager.Instance.spriteBatch.Draw(fadeTex, EngineManager.Instance.windowSize, null, new Color((byte)(255 * (1 - fadeOut)), (byte)(255 * (1 - fadeOut)), (byte)(255 * (1 - fadeOut)), (byte)(255 * (1 - fadeOut))), 0, Vector2.Zero, SpriteEffects.None, 1.0f);
+                EngineManager.Instance.spriteBatch.Draw(fadeTex, EngineManager.Instance.windowSize, null, new Color((byte)(255 * MathHelper.Max(0, 1 - fadeOut)), (byte)(255 * MathHelper.Max(0, 1 - fadeOut)), (byte)(255 * MathHelper.Max(0, 1 - fadeOut)), (byte)(255 * MathHelper.Max(0, 1 - fadeOut))), 0, Vector2.Zero, SpriteEffects.None, 1.0f);
                 if (fadeOut > 1.0f)
                 {
                     fadeOut = 0.0f;

@@ -248,7 +248,7 @@ namespace NortaTec.Scenes
                 // The rectangle reaches well past the screen on every side, so the fade still
                 // covers the screen when the view is rotated or scaled.
                 Rectangle rect = new Rectangle(-240, -400, 960, 1600);
-                EngineManager.Instance.spriteBatch.Draw(fadeTex,rect,null,new Color((byte)(255 * (1 - fadeOut)), (byte)(255 * (1 - fadeOut)), (byte)(255 * (1 - fadeOut)), (byte)(255 * (1 - fadeOut))),0,Vector2.Zero,SpriteEffects.None,1);
+                EngineManager.Instance.spriteBatch.Draw(fadeTex,rect,null,new Color((byte)(255 * MathHelper.Max(0, 1 - fadeOut)), (byte)(255 * MathHelper.Max(0, 1 - fadeOut)), (byte)(255 * MathHelper.Max(0, 1 - fadeOut)), (byte)(255 * MathHelper.Max(0, 1 - fadeOut))),0,Vector2.Zero,SpriteEffects.None,1);
 
                 // If fade complete, Game's Screen State resets to Active
                 if (fadeOut > 1)
@@ -651,6 +651,7 @@ namespace NortaTec.Scenes
 
 					tutorialText.Text = Strings.Strings.Touch_Tutorial;       
                     this.startTutorialPandaBody();
+                    this.startTutorialTouchControl();
                 }
                 EngineManager.Instance.ToggleAccelerometr();
                 Common.DoSaveGameOptions(2, 1);

@@ -179,7 +179,7 @@ namespace NortaTec.Scenes
             AddChild(list, .1f);
 
             // The list stays empty without WiFi or without a Live sign-in on player one.
-            if ((this.IsConnected()) && Gamer.SignedInGamers[PlayerIndex.One].IsSignedInToLive)
+            if ((this.IsConnected()) && Gamer.SignedInGamers[PlayerIndex.One] != null && Gamer.SignedInGamers[PlayerIndex.One].IsSignedInToLive)
             {
                 int numberOfRecords = 10;
                 LeaderboardReader reader = null;
@@ -269,7 +269,7 @@ namespace NortaTec.Scenes
                 // Draws fadeTex over the whole window with colour and alpha falling from 255 to 0
                 // as fadeOut rises.
                 EngineManager.Instance.spriteBatch.Draw(fadeTex, EngineManager.Instance.windowSize, null,
-                                                        new Color((byte)(255 * (1 - fadeOut)), (byte)(255 * (1 - fadeOut)), (byte)(255 * (1 - fadeOut)), (byte)(255 * (1 - fadeOut))),
+                                                        new Color((byte)(255 * MathHelper.Max(0, 1 - fadeOut)), (byte)(255 * MathHelper.Max(0, 1 - fadeOut)), (byte)(255 * MathHelper.Max(0, 1 - fadeOut)), (byte)(255 * MathHelper.Max(0, 1 - fadeOut))),
                                                        0, Vector2.Zero, SpriteEffects.None, 1f);
                 //1 is ontop, everything else is below, 0 on bottom
                 if (fadeOut > 1)
@@ -322,15 +322,15 @@ namespace NortaTec.Scenes
                     // The list follows the finger by the distance moved since touchPoint.
                     list.SetPosition(new Vector2(list.Position.X, list.Position.Y - (touchPoint.Y - location.Position.Y)));
 
-                    // Y is limited to 0 at the top and 800 - maxY at the bottom; with maxY 700 the
-                    // lower limit is 100, above 0, so a full list is pinned to the bottom limit.
+                    // Y is limited to 0 at the top and 800 - maxY at the bottom; a list that fits the
+                    // screen (maxY under 800) has both limits at 0 and stays put.
                     if (list.Position.Y > 0)
                     {
                         list.Position = new Vector2(list.Position.X, 0);
                     }
-                    else if (list.Position.Y < -maxY + 800)
+                    else if (list.Position.Y < Math.Min(0, -maxY + 800))
                     {
-                        list.Position = new Vector2(list.Position.X, -maxY + 800);
+                        list.Position = new Vector2(list.Position.X, Math.Min(0, -maxY + 800));
                     }
                     else
                     {

@@ -331,7 +331,7 @@ namespace NortaTec.Scenes
                     fadeOut += 0.075f;
                     // Calculate the color fading out to -- 255 * (1.0f - fadeOut)
                     
-                    EngineManager.Instance.spriteBatch.Draw(this.fadeTex, EngineManager.Instance.windowSize, null, new Color((byte)(255 * (1 - fadeOut)), (byte)(255 * (1 - fadeOut)), (byte)(255 * (1 - fadeOut)), (byte)(255 * (1 - fadeOut))), 0f, Vector2.Zero, SpriteEffects.None, 1f);
+                    EngineManager.Instance.spriteBatch.Draw(this.fadeTex, EngineManager.Instance.windowSize, null, new Color((byte)(255 * MathHelper.Max(0, 1 - fadeOut)), (byte)(255 * MathHelper.Max(0, 1 - fadeOut)), (byte)(255 * MathHelper.Max(0, 1 - fadeOut)), (byte)(255 * MathHelper.Max(0, 1 - fadeOut))), 0f, Vector2.Zero, SpriteEffects.None, 1f);
                     if (fadeOut > 1.0f)
                     {
                         // Resetting fadeOut here lets a later TransitionOff start darkening from 0

@@ -40,7 +40,7 @@ namespace NortaTec.Scenes
                 fadeOut += 0.075f;
                 // The oversized rectangle covers the screen whatever the camera offset; alpha
                 // falls from 255 towards 0 as fadeOut rises.
-                EngineManager.Instance.spriteBatch.Draw(fadeTex, new Rectangle(-3000, -3000, 9000, 9000), null, new Color((byte)(255 * (1 - fadeOut)), (byte)(255 * (1 - fadeOut)), (byte)(255 * (1 - fadeOut)), (byte)(255 * (1 - fadeOut))), 0f, Vector2.Zero, SpriteEffects.None, 1f);
+                EngineManager.Instance.spriteBatch.Draw(fadeTex, new Rectangle(-3000, -3000, 9000, 9000), null, new Color((byte)(255 * MathHelper.Max(0, 1 - fadeOut)), (byte)(255 * MathHelper.Max(0, 1 - fadeOut)), (byte)(255 * MathHelper.Max(0, 1 - fadeOut)), (byte)(255 * MathHelper.Max(0, 1 - fadeOut))), 0f, Vector2.Zero, SpriteEffects.None, 1f);
                 if (fadeOut > 1)
                 {
                     fadeOut = 0;

@@ -118,7 +118,7 @@ namespace NortaTec.Scenes
             {
                 // Same fade-in as the other menus: a white overlay that clears in about 14 draws.
                 fadeOut += 0.075f;
-                EngineManager.Instance.spriteBatch.Draw(fadeTex, EngineManager.Instance.windowSize, null, new Color((byte)(255 * (1 - fadeOut)), (byte)(255 * (1 - fadeOut)), (byte)(255 * (1 - fadeOut)), (byte)(255 * (1 - fadeOut))), 0f, Vector2.Zero, SpriteEffects.None, 1f);
+                EngineManager.Instance.spriteBatch.Draw(fadeTex, EngineManager.Instance.windowSize, null, new Color((byte)(255 * MathHelper.Max(0, 1 - fadeOut)), (byte)(255 * MathHelper.Max(0, 1 - fadeOut)), (byte)(255 * MathHelper.Max(0, 1 - fadeOut)), (byte)(255 * MathHelper.Max(0, 1 - fadeOut))), 0f, Vector2.Zero, SpriteEffects.None, 1f);
                 if (fadeOut > 1f)
                 {
                     fadeOut = 0f;

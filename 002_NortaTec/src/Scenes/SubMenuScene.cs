@@ -358,6 +358,8 @@ namespace NortaTec.Scenes
                 if (lockButton == false)
                 {
                     EngineManager.Instance.musicManager.PlaySoundEffect("menu_clik");
+                    // Taps and paging wait while the planet pulses into its world.
+                    lockButton = true;
 
                     CallFunc callFunc = new CallFunc(goToPlanet);
                     // Only the planet's sequence ends in the scene change. The two cloud layers
