@@ -109,6 +109,8 @@ namespace RollInTheHole.Tests
             Assert.True(host.FramesUntil(() => game.hero.body_.LinearVelocity.X > 1, 400));
             host.Frames(30);
             Assert.Same(game, Current);
+            // Each burst bubble was taken out of the world once.
+            Assert.DoesNotContain(null, (List<Body>)GameHost.Field(game, "nuke"));
         }
 
         [Fact]
