@@ -352,8 +352,6 @@ namespace NortaTec.BodyNodes
             {
                 body_.LinearVelocity = Vector2.Zero;
                 running = false;
-                // The ray cycle stops too; unlocking starts a new one through showRay.
-                ActionManager.Instance.RemoveAllActionsForTarget(ray_);
             }
             else
             {
@@ -410,6 +408,8 @@ namespace NortaTec.BodyNodes
 
                     running = true;
 
+                    // A cycle still running from before a lock is dropped, so only one runs.
+                    ActionManager.Instance.RemoveAllActionsForTarget(ray_);
                     showRay();
                 }
             }
