@@ -82,8 +82,7 @@ namespace RollInTheHole.Tests
             host.Run(() => CultureInfo.CurrentCulture = comma);
             try
             {
-                GameNode game = PlayLevel("classes_shapes",
-                    "<rect x=\"0\" y=\"520\" width=\"480\" height=\"40\"/>\n" +
+                GameNode game = PlayLevel("classes_shapes", SlipTests.Floor +
                     "<rect x=\"400\" y=\"480\" width=\"10\" height=\"10\" game_data=\"object=heroround\"/>\n" +
                     "<rect x=\"0\" y=\"0\" width=\"20\" height=\"20\" transform=\"translate(100,50)\"/>\n" +
                     "<rect x=\"0\" y=\"0\" width=\"20\" height=\"20\" transform=\"matrix(1, 0, 0, 1, 300, 60)\"/>\n" +
@@ -91,6 +90,8 @@ namespace RollInTheHole.Tests
                     "<rect x=\"40\" y=\"40\" width=\"10\" height=\"10\" game_data=\"object=dragon,objectParams=duration:2.5;translation:100;locked:true\"/>\n" +
                     "<rect x=\"140\" y=\"330\" width=\"20\" height=\"20\" game_data=\"object=spaceship,objectParams=duration:2.5;translation:200;locked:true;one_way:false;ray_frequency:1.5;ray_duration:2\"/>\n",
                     "-10.5");
+                Dragon dragon = LevelTests.Find<Dragon>(game);
+                Spaceship ship = LevelTests.Find<Spaceship>(game);
                 host.Run(() =>
                 {
                     Assert.Equal(new Vector2(0, 5.25f), game.world.Gravity);
@@ -100,8 +101,6 @@ namespace RollInTheHole.Tests
                     FarseerPhysics.Dynamics.Body ball = plain.Single(b => b.FixtureList[0].Shape is FarseerPhysics.Collision.Shapes.CircleShape);
                     Assert.Equal(new Vector2(2, 1), ball.Position);
                     Assert.Equal(0.1f, (float)GameHost.Field(ball.FixtureList[0].Shape, "Radius"));
-                    Dragon dragon = game.world.BodyList.Select(b => b.UserData).OfType<Dragon>().First();
-                    Spaceship ship = game.world.BodyList.Select(b => b.UserData).OfType<Spaceship>().First();
                     Assert.Equal(2.5f, (float)GameHost.Field(dragon, "duration_"));
                     Assert.Equal(2.5f, (float)GameHost.Field(ship, "duration_"));
                     Assert.Equal(1.5f, (float)GameHost.Field(ship, "rayFrequency_"));

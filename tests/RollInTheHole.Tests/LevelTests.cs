@@ -44,10 +44,10 @@ namespace RollInTheHole.Tests
             host.Run(() => { game.hero.body_.Position = new Vector2(x, y) / 100; game.hero.body_.LinearVelocity = Vector2.Zero; });
 
         /// <summary>Plays a level of one object over a floor, the hero resting at its right end.</summary>
-        static GameNode PlayOne(string name, string rect) => ClassesTests.PlayLevel(name, "<rect x=\"0\" y=\"520\" width=\"480\" height=\"40\"/>\n" +
+        static GameNode PlayOne(string name, string rect) => ClassesTests.PlayLevel(name, SlipTests.Floor +
             "<rect x=\"440\" y=\"480\" width=\"10\" height=\"10\" game_data=\"object=heroround\"/>\n" + rect + "\n");
 
-        static T Find<T>(GameNode game) where T : class => host.Run(() => game.world.BodyList.Select(b => b.UserData).OfType<T>().First());
+        internal static T Find<T>(GameNode game) where T : class => host.Run(() => game.world.BodyList.Select(b => b.UserData).OfType<T>().First());
 
         static bool Restarted(GameNode game, int frames = 120) =>
             host.FramesUntil(() => Current != game && Current.levelName == game.levelName, frames);

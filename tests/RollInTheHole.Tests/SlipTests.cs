@@ -12,7 +12,7 @@ namespace RollInTheHole.Tests
 {
     public class SlipTests
     {
-        const string Floor = "<rect x=\"0\" y=\"520\" width=\"480\" height=\"40\"/>\n";
+        internal const string Floor = "<rect x=\"0\" y=\"520\" width=\"480\" height=\"40\"/>\n";
 
         /// <summary>A real tap on the middle of a button, wherever its parents put it.</summary>
         static void TapOn(Button button)
