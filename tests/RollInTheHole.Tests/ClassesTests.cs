@@ -53,7 +53,7 @@ namespace RollInTheHole.Tests
                 "<rect x=\"80\" y=\"380\" width=\"10\" height=\"10\" game_data=\"object=star\"/>\n" +
                 "<rect x=\"40\" y=\"430\" width=\"80\" height=\"80\" game_data=\"object=princessbox\"/>\n");
             GameHost host = GameHost.Instance;
-            Star star = host.Run(() => game.world.BodyList.Select(b => b.UserData).OfType<Star>().Single());
+            Star star = LevelTests.Find<Star>(game);
             Assert.True(host.FramesUntil(() => game.state == Common.GameState.GameOver, 180));
             Assert.Equal(1, game.Score);
             // The star's contact reported once more still counts once.
