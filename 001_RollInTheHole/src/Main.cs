@@ -200,11 +200,8 @@ namespace RollInTheHole
         /// <param name="gameTime">Provides a snapshot of timing values.</param>
         protected override void Update(GameTime gameTime)
         {
-            GamePadState state = GamePad.GetState(PlayerIndex.One);
-            GamePadButtons buttons = state.Buttons;
-
             // Allows the game to exit
-            if (buttons.Back == ButtonState.Pressed && EngineManager.windowStack.get() is MenuScene)
+            if (GamePad.GetState(PlayerIndex.One).Buttons.Back == ButtonState.Pressed && EngineManager.windowStack.get() is MenuScene)
             {
                 Exit();
             }
