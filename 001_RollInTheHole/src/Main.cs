@@ -120,10 +120,8 @@ namespace RollInTheHole
                     }
                     if (screen.Equals("CREDITS"))
                     {
-                        // The format string has no placeholders, so the two -1 arguments are
-                        // ignored and the path is always credits1.svg; -1 for level and world
-                        // marks the credits run.
-                        String levelFile = string.Format("Content/levels/credits1.svg", -1, -1);
+                        // -1 for level and world marks the credits run.
+                        String levelFile = "Content/levels/credits1.svg";
                         EngineManager.windowStack.ReplaceScene(new GameNode(levelFile, -1, -1));
                     }
                 }
