@@ -65,10 +65,10 @@ namespace NortaTec.Scenes {
                 title = "osiagniecia-korean";
             } 
 
-            Sprite texsVis = new Sprite("achievements_clouds", "Content/Sprites/menu_buttons.xml");
-            texsVis.zOrder = 0.9f;
-            texsVis.Position = new Vector2(240,92);
-            AddChild(texsVis);
+            Sprite clouds = new Sprite("achievements_clouds", "Content/Sprites/menu_buttons.xml");
+            clouds.zOrder = 0.9f;
+            clouds.Position = new Vector2(240,92);
+            AddChild(clouds);
 
             Sprite text = new Sprite(title, "Content/Sprites/menu_buttons.xml");
             text.zOrder = 0.9f;
@@ -126,10 +126,10 @@ namespace NortaTec.Scenes {
             background = new Sprite();
             background.anchor = new Vector2(0.5f, 0.5f);
             background.Position = new Vector2(240, 400);
-            Sprite back = new Sprite("achievements_bg", "Content\\Sprites\\menu_buttons.xml");
-            back.anchor = new Vector2(0.5f, 0.5f);
-            back.Scale = new Vector2(4,4);
-            background.AddChild(back, 0f);
+            Sprite backgroundMap = new Sprite("achievements_bg", "Content\\Sprites\\menu_buttons.xml");
+            backgroundMap.anchor = new Vector2(0.5f, 0.5f);
+            backgroundMap.Scale = new Vector2(4,4);
+            background.AddChild(backgroundMap, 0f);
             AddChild(background, 0f);
         }
 
