@@ -79,9 +79,9 @@ namespace NortaTec.GUI
             // it is shown.
             if (Common.isBuyScreenShown)
             {
-                // Prepared once on the first frame it is shown; avai is cleared again when it is
+                // Prepared once on the first frame it is shown; cyclingStarted is cleared again when it is
                 // hidden, so it is prepared anew the next time.
-                if (!buy.avai) buy.a();
+                if (!buy.cyclingStarted) buy.startCycling();
                 EngineManager.Instance.spriteBatch.Begin(SpriteSortMode.FrontToBack, BlendState.AlphaBlend);
                 buy.onDraw(gameTime);
                 EngineManager.Instance.spriteBatch.End();
@@ -89,7 +89,7 @@ namespace NortaTec.GUI
             else
             {
                 if (buy != null)
-                    buy.avai = false;
+                    buy.cyclingStarted = false;
                 // Drawn from the top window down to the bottom, each in its own sprite batch.
                 for (int i = windows.Count - 1; i >= 0; i--)
                 {

@@ -30,7 +30,7 @@ namespace NortaTec.Scenes
 
 
         Sprite background;
-        public bool avai = false;
+        public bool cyclingStarted = false;
 
         Sprite malpa;
         Sprite alien;
@@ -41,7 +41,7 @@ namespace NortaTec.Scenes
         /// Current advert index, always 1 to 3 once cycleImages has run; it starts at 1 so the
         /// first call moves to advert 2.
         /// </summary>
-        int i = 1;
+        int currentAdvert = 1;
 
         public BuyFullGameScene()
             : base(Vector2.Zero, Vector2.Zero, FILL_TYPE.FILL_SCREEN)
@@ -150,9 +150,9 @@ namespace NortaTec.Scenes
 
             /// SPRITY ///
 
-            Sprite ac = new Sprite(actKup, "Content/Sprites/menu_buttons.xml");
-            ac.zOrder = 0.1f;
-            buyGame.AddChild(ac);
+            Sprite buyText = new Sprite(actKup, "Content/Sprites/menu_buttons.xml");
+            buyText.zOrder = 0.1f;
+            buyGame.AddChild(buyText);
             // DODAJ TO DO STEROWANIA //
             addControl(buyGame);
 
@@ -186,14 +186,14 @@ namespace NortaTec.Scenes
         }
 
         /// <summary>
-        /// Starts a second cycling loop at most once, guarded by avai; the constructor loop keeps
+        /// Starts a second cycling loop at most once, guarded by cyclingStarted; the constructor loop keeps
         /// running alongside it.
         /// </summary>
-        public void a()
+        public void startCycling()
         {
-            if (!avai)
+            if (!cyclingStarted)
                 ActionManager.Instance.AddAction(new RepeatForever(Sequence.Construct(new CallFunc(cycleImages), new DelayTime(55.0f))), this);
-            avai = true;
+            cyclingStarted = true;
         }
 
         /// <summary>
@@ -202,16 +202,16 @@ namespace NortaTec.Scenes
         /// </summary>
         private void cycleImages()
         {
-            i++;
-            if (i == 4)
+            currentAdvert++;
+            if (currentAdvert == 4)
             {
-                i = 1;
+                currentAdvert = 1;
             }
             // Background sprite names follow "trial_" plus the index, so trial_1 to trial_3 must
             // exist in the sheet.
-            background.setSprite("trial_" + i.ToString(), "Content/Sprites/trial_TPS.xml");
+            background.setSprite("trial_" + currentAdvert.ToString(), "Content/Sprites/trial_TPS.xml");
 
-            if (i == 1)
+            if (currentAdvert == 1)
             {
                 panda.Visible = true;
                 malpa.Visible = false;
@@ -234,7 +234,7 @@ namespace NortaTec.Scenes
                 zim.Visible = false;
                 kosm.Visible = false;
             }
-            else if (i == 2)
+            else if (currentAdvert == 2)
             {
                 malpa.Visible = true;
                 alien.Visible = false;
@@ -252,7 +252,7 @@ namespace NortaTec.Scenes
                 zim.Visible = true;
                 kosm.Visible = false;
             }
-            else if (i == 3)
+            else if (currentAdvert == 3)
             {
                 alien.Visible = true;
                 malpa.Visible = false;
