@@ -69,7 +69,7 @@ namespace NortaTec.Scenes
             for (int i = 24; i <= 31; i++)
             {
                 string animName = string.Format("alien_00{0}", i);               
-                Sprite test = new Sprite(animName, "Content/Sprites/sprites.xml");
+                Sprite frame = new Sprite(animName, "Content/Sprites/sprites.xml");
             }
 
             string name = "";
@@ -86,7 +86,7 @@ namespace NortaTec.Scenes
                 {
                     name = string.Format("swiatelka_00{0}", i);
                 }
-                Sprite test = new Sprite(name, "Content/Sprites/sprites.xml");
+                Sprite frame = new Sprite(name, "Content/Sprites/sprites.xml");
             }
 
 
@@ -102,60 +102,60 @@ namespace NortaTec.Scenes
                 {
                     name = string.Format("alien_00{0}", i);
                 }
-                Sprite test = new Sprite(name, "Content/Sprites/sprites.xml");
+                Sprite frame = new Sprite(name, "Content/Sprites/sprites.xml");
             }
            
 
             for (int i = 16; i <= 24; i++)
             {
                 string animName = string.Format("alien_00{0}", i);               
-                Sprite test = new Sprite(animName, "Content/Sprites/sprites.xml");
+                Sprite frame = new Sprite(animName, "Content/Sprites/sprites.xml");
             }
 
 
             for (int i = 25; i <= 31; i++)
             {
                 string animName = string.Format("alien_00{0}", i);               
-                Sprite test = new Sprite(animName, "Content/Sprites/sprites.xml");
+                Sprite frame = new Sprite(animName, "Content/Sprites/sprites.xml");
             }
 
             for (int i = 32; i <= 40; i++)
             {
                 string animName = string.Format("alien_00{0}", i);
                
-                Sprite test = new Sprite(animName, "Content/Sprites/sprites.xml");
+                Sprite frame = new Sprite(animName, "Content/Sprites/sprites.xml");
             }
 
             for (int i = 41; i <= 49; i++)
             {
                 string animName = string.Format("alien_00{0}", i);
               
-                Sprite test = new Sprite(animName, "Content/Sprites/sprites.xml");
+                Sprite frame = new Sprite(animName, "Content/Sprites/sprites.xml");
             }
 
 
             for (int i = 1; i <= 11; i++)
             {
                 string dragonHead = string.Format("smok-glowa-zuje-{0}", i);               
-                Sprite tmp = new Sprite(dragonHead, "Content/Sprites/sprites.xml");
+                Sprite frame = new Sprite(dragonHead, "Content/Sprites/sprites.xml");
             }
 
             for (int i = 1; i <= 3; i++)
             {
                 string dragonHead = string.Format("smok-glowa-{0}", i);              
-                Sprite tmp = new Sprite(dragonHead, "Content/Sprites/sprites.xml");
+                Sprite frame = new Sprite(dragonHead, "Content/Sprites/sprites.xml");
             }
 
             for (int i = 1; i <= 3; i++)
             {
                 string dragonHead = string.Format("smok-oczka-{0}", i);           
-                Sprite tmp = new Sprite(dragonHead, "Content/Sprites/sprites.xml");
+                Sprite frame = new Sprite(dragonHead, "Content/Sprites/sprites.xml");
             }
 
             for (int i = 1; i <= 16; i++)
             {
                 string dragonHead = string.Format("smok-wings-{0}", i);              
-                Sprite tmp = new Sprite(dragonHead, "Content/Sprites/sprites.xml");
+                Sprite frame = new Sprite(dragonHead, "Content/Sprites/sprites.xml");
             }
            
         }
