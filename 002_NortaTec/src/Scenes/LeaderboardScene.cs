@@ -392,9 +392,9 @@ namespace NortaTec.Scenes
 
             NetworkInterfaceList NIList = new NetworkInterfaceList();
 
-            foreach (NetworkInterfaceInfo nist in NIList)
+            foreach (NetworkInterfaceInfo networkInterface in NIList)
             {
-                NII = nist;
+                NII = networkInterface;
                 if (NII.InterfaceType == NetworkInterfaceType.Wireless80211 || NII.InterfaceSubtype == NetworkInterfaceSubType.WiFi)
                 {
                     if (NII.InterfaceState == ConnectState.Connected)
