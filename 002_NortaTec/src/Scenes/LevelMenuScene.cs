@@ -122,7 +122,7 @@ namespace NortaTec.Scenes
             // Uses the literal 24; it must stay at least LEVELS_PER_PAGE.
             levelsButton = new Button[24];
 
-            int offsetZ = 2;
+            int offsetY = 2;
             int offsetX = 1;
      
             //SaveGame system
@@ -132,7 +132,7 @@ namespace NortaTec.Scenes
             {
                 // Buttons go 4 per row with columns 110 px apart (x = 75, 185, 295, 405) and rows
                 // 100 px apart, starting at y=130.
-                levelsButton[i] = new Button(20 + offsetX * offsetXLeft, (offsetZ) * offsetYDown+30);
+                levelsButton[i] = new Button(20 + offsetX * offsetXLeft, (offsetY) * offsetYDown+30);
 
                 levelsButton[i].Tag = i;
 
@@ -155,7 +155,7 @@ namespace NortaTec.Scenes
 
 
 
-                    levelsButton[i].Position = new Vector2(20+offsetX * offsetXLeft, (offsetZ) * offsetYDown + 30);
+                    levelsButton[i].Position = new Vector2(20+offsetX * offsetXLeft, (offsetY) * offsetYDown + 30);
                     levelsButton[i].zOrder = 0.5f;
                     levelsButton[i].Clicked += new OnClickEventHandler(candy_Clicked);
 
@@ -175,7 +175,7 @@ namespace NortaTec.Scenes
                 {
                     levelsButton[i].setAnchor(new Vector2(0.5f, 0.5f));
                     levelsButton[i].setSprite("ikona-02", "Content/Sprites/menu_buttons.xml");
-                    levelsButton[i].Position = new Vector2(20 + offsetX * offsetXLeft, (offsetZ) * offsetYDown+30);
+                    levelsButton[i].Position = new Vector2(20 + offsetX * offsetXLeft, (offsetY) * offsetYDown+30);
                     levelsButton[i].zOrder = 0.8f;
                     levelsButton[i].Clicked +=  new OnClickEventHandler(locked_Clicked);
                     
@@ -189,7 +189,7 @@ namespace NortaTec.Scenes
                 if ((i + 1)% 4 == 0 && i!=0)
                 {
                     offsetX = 1;
-                    offsetZ += 2;
+                    offsetY += 2;
                 }
             }     
         }
