@@ -125,9 +125,9 @@ namespace NortaTec.Scenes
                     buy.Position = new Vector2(240, 300);
                     buy.zOrder = 0.99f;
                     buy.Clicked += new OnClickEventHandler(buy_Clicked);
-                    Sprite btext = new Sprite(btnkup, "Content/Sprites/menu_buttons.xml");                   
-                    btext.zOrder = 0.1f;
-                    buy.AddChild(btext);
+                    Sprite buyText = new Sprite(btnkup, "Content/Sprites/menu_buttons.xml");                   
+                    buyText.zOrder = 0.1f;
+                    buy.AddChild(buyText);
                     this.addControl(buy);
                 }
 
@@ -142,11 +142,11 @@ namespace NortaTec.Scenes
                 startButton.setSprite("przycisk-play", "Content/Sprites/menu_buttons.xml");                
                 startButton.zOrder = 0.5f;
                 startButton.Position = new Vector2(240, 400);
-                Sprite btext1 = new Sprite(btngraj, "Content/Sprites/menu_buttons.xml");                
+                Sprite playText = new Sprite(btngraj, "Content/Sprites/menu_buttons.xml");                
                 // As with every button here, the label's zOrder is set just under its button's own
                 // value.
-                btext1.zOrder = 0.49f;
-                startButton.AddChild(btext1);
+                playText.zOrder = 0.49f;
+                startButton.AddChild(playText);
                 this.addControl(startButton);
 
                 // Menu buttons step down by 90 to 100 from play at 400, ending with leaderboards
@@ -156,10 +156,10 @@ namespace NortaTec.Scenes
                 settingsButton.setSprite("przycisk-reszta", "Content/Sprites/menu_buttons.xml");
                 settingsButton.Clicked += new OnClickEventHandler(settingsButton_Clicked);
                 settingsButton.Position = new Vector2(240, 500);
-                Sprite btext2 = new Sprite(btnpomoc, "Content/Sprites/menu_buttons.xml");
+                Sprite settingsText = new Sprite(btnpomoc, "Content/Sprites/menu_buttons.xml");
                 
-                btext2.zOrder = 0.1f;
-                settingsButton.AddChild(btext2); 
+                settingsText.zOrder = 0.1f;
+                settingsButton.AddChild(settingsText); 
                 this.addControl(settingsButton);
 
                 Button achievement = new Button(240, 590);
@@ -168,10 +168,10 @@ namespace NortaTec.Scenes
                 achievement.Position = new Vector2(240, 590);
                 achievement.zOrder = 0.99f;
                 achievement.Clicked += new OnClickEventHandler(achievement_Clicked);
-                Sprite btext3 = new Sprite(btnachevement, "Content/Sprites/menu_buttons.xml");
+                Sprite achievementText = new Sprite(btnachevement, "Content/Sprites/menu_buttons.xml");
                 
-                btext3.zOrder = 0.1f;
-                achievement.AddChild(btext3);
+                achievementText.zOrder = 0.1f;
+                achievement.AddChild(achievementText);
                 this.addControl(achievement);
 
                 Button leaderboard = new Button(240, 680);
@@ -180,10 +180,10 @@ namespace NortaTec.Scenes
                 leaderboard.Position = new Vector2(240, 680);
                 leaderboard.zOrder = 0.99f;
                 leaderboard.Clicked += new OnClickEventHandler(leaderboards_Clicked);
-                Sprite btext4 = new Sprite(btnleaderboard, "Content/Sprites/menu_buttons.xml");
+                Sprite leaderboardText = new Sprite(btnleaderboard, "Content/Sprites/menu_buttons.xml");
                 
-                btext4.zOrder = 0.1f;
-                leaderboard.AddChild(btext4);
+                leaderboardText.zOrder = 0.1f;
+                leaderboard.AddChild(leaderboardText);
                 this.addControl(leaderboard);
 
                 //social network
@@ -362,10 +362,10 @@ namespace NortaTec.Scenes
             private void changeFaceSmile()
             {
 
-                Random rofl = new Random();
+                Random random = new Random();
                 Animation anim=null;
                 // Next() is non-negative, so rand is always 0, 1 or 2 and anim is never left null.
-                int rand=rofl.Next()%3;
+                int rand=random.Next()%3;
                 if (rand == 0)
                 {
                     anim = new Animation(6f, frames1);
@@ -382,7 +382,7 @@ namespace NortaTec.Scenes
                
                 ActionManager.Instance.AddAction(anim, head);
                 //now callback to this
-                ActionManager.Instance.AddAction(new Sequence(new DelayTime((rofl.Next()%7+3)*10), new CallFunc(faceChangeTimer)), head);
+                ActionManager.Instance.AddAction(new Sequence(new DelayTime((random.Next()%7+3)*10), new CallFunc(faceChangeTimer)), head);
 
             }
             /// <summary>
