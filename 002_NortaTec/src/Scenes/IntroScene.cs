@@ -28,9 +28,7 @@ namespace NortaTec.Scenes
 
             // The first logo shows during the first delay, the second logo during the second
             // delay, and then the menu opens. Both delays use the same units as the other actions.
-            Sequence seq = Sequence.Construct(new DelayTime(15f), new CallFunc(showZalrizo), new DelayTime(10f), new CallFunc(goNextScene));
-
-            ActionManager.Instance.AddAction(seq, this);
+            ActionManager.Instance.AddAction(Sequence.Construct(new DelayTime(15f), new CallFunc(showZalrizo), new DelayTime(10f), new CallFunc(goNextScene)), this);
         }
 
 
@@ -68,8 +66,7 @@ namespace NortaTec.Scenes
 
             for (int i = 24; i <= 31; i++)
             {
-                string animName = string.Format("alien_00{0}", i);               
-                Sprite frame = new Sprite(animName, "Content/Sprites/sprites.xml");
+                Sprite frame = new Sprite(string.Format("alien_00{0}", i), "Content/Sprites/sprites.xml");
             }
 
             string name = "";
@@ -108,54 +105,44 @@ namespace NortaTec.Scenes
 
             for (int i = 16; i <= 24; i++)
             {
-                string animName = string.Format("alien_00{0}", i);               
-                Sprite frame = new Sprite(animName, "Content/Sprites/sprites.xml");
+                Sprite frame = new Sprite(string.Format("alien_00{0}", i), "Content/Sprites/sprites.xml");
             }
 
 
             for (int i = 25; i <= 31; i++)
             {
-                string animName = string.Format("alien_00{0}", i);               
-                Sprite frame = new Sprite(animName, "Content/Sprites/sprites.xml");
+                Sprite frame = new Sprite(string.Format("alien_00{0}", i), "Content/Sprites/sprites.xml");
             }
 
             for (int i = 32; i <= 40; i++)
             {
-                string animName = string.Format("alien_00{0}", i);
-               
-                Sprite frame = new Sprite(animName, "Content/Sprites/sprites.xml");
+                Sprite frame = new Sprite(string.Format("alien_00{0}", i), "Content/Sprites/sprites.xml");
             }
 
             for (int i = 41; i <= 49; i++)
             {
-                string animName = string.Format("alien_00{0}", i);
-              
-                Sprite frame = new Sprite(animName, "Content/Sprites/sprites.xml");
+                Sprite frame = new Sprite(string.Format("alien_00{0}", i), "Content/Sprites/sprites.xml");
             }
 
 
             for (int i = 1; i <= 11; i++)
             {
-                string dragonHead = string.Format("smok-glowa-zuje-{0}", i);               
-                Sprite frame = new Sprite(dragonHead, "Content/Sprites/sprites.xml");
+                Sprite frame = new Sprite(string.Format("smok-glowa-zuje-{0}", i), "Content/Sprites/sprites.xml");
             }
 
             for (int i = 1; i <= 3; i++)
             {
-                string dragonHead = string.Format("smok-glowa-{0}", i);              
-                Sprite frame = new Sprite(dragonHead, "Content/Sprites/sprites.xml");
+                Sprite frame = new Sprite(string.Format("smok-glowa-{0}", i), "Content/Sprites/sprites.xml");
             }
 
             for (int i = 1; i <= 3; i++)
             {
-                string dragonHead = string.Format("smok-oczka-{0}", i);           
-                Sprite frame = new Sprite(dragonHead, "Content/Sprites/sprites.xml");
+                Sprite frame = new Sprite(string.Format("smok-oczka-{0}", i), "Content/Sprites/sprites.xml");
             }
 
             for (int i = 1; i <= 16; i++)
             {
-                string dragonHead = string.Format("smok-wings-{0}", i);              
-                Sprite frame = new Sprite(dragonHead, "Content/Sprites/sprites.xml");
+                Sprite frame = new Sprite(string.Format("smok-wings-{0}", i), "Content/Sprites/sprites.xml");
             }
            
         }
