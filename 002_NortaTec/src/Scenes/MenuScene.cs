@@ -235,9 +235,7 @@ namespace NortaTec.Scenes
                 //anims for faces
                 this.prepareAnims();
                 //animate heads
-                Sequence headFaceSeq=new Sequence(new CallFunc(faceChangeTimer),new DelayTime(10));
-                RepeatForever headRep=new RepeatForever(headFaceSeq);
-                ActionManager.Instance.AddAction(headRep, head);
+                ActionManager.Instance.AddAction(new RepeatForever(new Sequence(new CallFunc(faceChangeTimer),new DelayTime(10))), head);
             }
 
             /// <summary>
@@ -294,8 +292,7 @@ namespace NortaTec.Scenes
                 // Exit menu scene
                 this.ScreenState = ScreenState.TransitionOff;
                 // Call settings scene after delay
-                Sequence seq = new Sequence(new DelayTime(1.0f),new CallFuncN(this.settings));
-                ActionManager.Instance.AddAction(seq, this);
+                ActionManager.Instance.AddAction(new Sequence(new DelayTime(1.0f),new CallFuncN(this.settings)), this);
             }
             public void settings(object sender)
             {
