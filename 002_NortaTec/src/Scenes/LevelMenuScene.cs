@@ -241,8 +241,7 @@ namespace NortaTec.Scenes
             // A 4 px wide strip is placed every 4 px across the screen width.
             for (int i = 0; i < size.X / 4; ++i)
             {
-                String fileName = String.Format("tlo-0{0}",currentWorld);
-                Sprite sprite = new Sprite(fileName, "Content/Sprites/menu_buttons.xml");
+                Sprite sprite = new Sprite(String.Format("tlo-0{0}",currentWorld), "Content/Sprites/menu_buttons.xml");
                 sprite.anchor = new Vector2(0.0f, 0.5f);
                 sprite.Position = new Vector2(4 * i, size.Y / 2);
                 sprite.Scale = sprite.Scale*new Vector2(1.127f);
