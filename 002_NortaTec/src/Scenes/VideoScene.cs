@@ -51,8 +51,7 @@ namespace NortaTec.Scenes
 
                 fadeOut += 0.075f;
                 // The fade overlay is oversized so it covers the screen whatever the strip offset.
-                Rectangle ble = new Rectangle(-3000, -3000, 9000, 9000);
-                EngineManager.Instance.spriteBatch.Draw(fadeTex, ble, null, new Color((byte)(255 * MathHelper.Max(0, 1 - fadeOut)), (byte)(255 * MathHelper.Max(0, 1 - fadeOut)), (byte)(255 * MathHelper.Max(0, 1 - fadeOut)), (byte)(255 * MathHelper.Max(0, 1 - fadeOut))), 0, Vector2.Zero, SpriteEffects.None, 1.0f);
+                EngineManager.Instance.spriteBatch.Draw(fadeTex, new Rectangle(-3000, -3000, 9000, 9000), null, new Color((byte)(255 * MathHelper.Max(0, 1 - fadeOut)), (byte)(255 * MathHelper.Max(0, 1 - fadeOut)), (byte)(255 * MathHelper.Max(0, 1 - fadeOut)), (byte)(255 * MathHelper.Max(0, 1 - fadeOut))), 0, Vector2.Zero, SpriteEffects.None, 1.0f);
                 if (fadeOut > 1.0f)
                 {
                     fadeOut = 0.0f;
