@@ -91,10 +91,10 @@ namespace NortaTec.FlashParser
         }
 
         /// <summary>
-        /// dt is the absolute animation time, not a delta. Needs at least two keyframes, since it
+        /// animationTime is the absolute animation time, not a delta. Needs at least two keyframes, since it
         /// reads the frame after indexAnim.
         /// </summary>
-        public void updateAnimation(float dt)
+        public void updateAnimation(float animationTime)
         {
             ECCAnimationXML nextFrame = animationsXML[indexAnim + 1];
             ECCAnimationXML currentFrame = animationsXML[indexAnim];
@@ -103,7 +103,7 @@ namespace NortaTec.FlashParser
             float nextFrameTime = (float)nextFrame.frameIndex / (float)frameRate;
 
             // Stops at Count - 2 so indexAnim + 1 stays a valid index.
-            while (dt > nextFrameTime && indexAnim < animationsXML.Count - 2)
+            while (animationTime > nextFrameTime && indexAnim < animationsXML.Count - 2)
             {
                 indexAnim++;
                 currentFrame = animationsXML[indexAnim];
@@ -118,7 +118,7 @@ namespace NortaTec.FlashParser
             // interpolate.
             if (diffIndex != 1)
             {
-                deltaTimePercentage = Math.Min(1.0f, (dt - currentFrameTime) / (nextFrameTime - currentFrameTime));
+                deltaTimePercentage = Math.Min(1.0f, (animationTime - currentFrameTime) / (nextFrameTime - currentFrameTime));
             }
 
             if (currentFrame.ease == 1)
