@@ -82,12 +82,10 @@ namespace NortaTec.FlashParser
                 animTime = animXML.frameIndex / ((float)frameRate);
             }
 
-            float positionScale = positionScale_;
-            float scale = 1;
             this.Opacity = (byte)(animXML.alpha);
-            Position = animXML.position * positionScale;
+            Position = animXML.position * positionScale_;
             Rotation = MathHelper.ToRadians(animXML.rotation);
-            this.Scale = animXML.scale * scale;
+            this.Scale = animXML.scale;
         }
 
         /// <summary>
