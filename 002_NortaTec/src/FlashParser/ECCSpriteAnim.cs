@@ -97,17 +97,17 @@ namespace NortaTec.FlashParser
             ECCAnimationXML nextFrame = animationsXML[indexAnim + 1];
             ECCAnimationXML currentFrame = animationsXML[indexAnim];
 
-            float currentFrameTime = (float)currentFrame.frameIndex / (float)frameRate;
-            float nextFrameTime = (float)nextFrame.frameIndex / (float)frameRate;
+            float currentFrameTime = currentFrame.frameIndex / (float)frameRate;
+            float nextFrameTime = nextFrame.frameIndex / (float)frameRate;
 
             // Stops at Count - 2 so indexAnim + 1 stays a valid index.
             while (animationTime > nextFrameTime && indexAnim < animationsXML.Count - 2)
             {
                 indexAnim++;
                 currentFrame = animationsXML[indexAnim];
-                currentFrameTime = (float)currentFrame.frameIndex / (float)frameRate;
+                currentFrameTime = currentFrame.frameIndex / (float)frameRate;
                 nextFrame = animationsXML[indexAnim + 1];
-                nextFrameTime = (float)nextFrame.frameIndex / (float)frameRate;
+                nextFrameTime = nextFrame.frameIndex / (float)frameRate;
             }
 
             int diffIndex = nextFrame.frameIndex - currentFrame.frameIndex;
