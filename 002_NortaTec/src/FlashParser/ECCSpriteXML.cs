@@ -115,7 +115,7 @@ namespace NortaTec.FlashParser
                         ECCAnimationsRange animRange = new ECCAnimationsRange();
                         foreach (var it2 in xEle.Elements())
                         {
-                            XElement xEle2 = (XElement)it2;
+                            XElement keyframe = (XElement)it2;
 
                             ECCSpriteAnim anim = currentParsingSprite_;
                             ECCAnimationXML animXML = new ECCAnimationXML();
@@ -127,7 +127,7 @@ namespace NortaTec.FlashParser
                                 anim.animationsXML.Add(animXML);
                             }
 
-                            foreach (XAttribute attribute in xEle2.Attributes())
+                            foreach (XAttribute attribute in keyframe.Attributes())
                             {
                                 if (flagiLine)
                                 {
@@ -235,15 +235,15 @@ namespace NortaTec.FlashParser
                                     }
                                     else if (attribute.Name == "alpha")
                                     {
-                                        float tempFloat = 0;
+                                        float alpha = 0;
 
                                         float.TryParse(attribute.Value,
                                             NumberStyles.Float, NumberFormatInfo.InvariantInfo,
-                                            out tempFloat);
+                                            out alpha);
 
                                         // Source alpha is 0..1 and is scaled to 0..255, e.g. 0.5
                                         // gives 127.
-                                        animXML.alpha = (int)(tempFloat * 255);
+                                        animXML.alpha = (int)(alpha * 255);
                                     }
                                     else if (attribute.Name == "ease")
                                     {
