@@ -72,7 +72,7 @@ namespace NortaTec.FlashParser
                 
                 foreach (var itr in it.Elements())
                 {
-                    XElement xEle = (XElement)itr;
+                    XElement xEle = itr;
 
                     if (xEle.Name == "fps")
                     {
@@ -103,7 +103,7 @@ namespace NortaTec.FlashParser
                             {
                                 // Depth is turned into a small draw-order offset, e.g. depth 30
                                 // gives 0.0003.
-                                AddChild(this.currentParsingSprite_, 0.00001f * (int)Int32.Parse(attribute.Value));
+                                AddChild(this.currentParsingSprite_, 0.00001f * Int32.Parse(attribute.Value));
                             }
 
                         }
@@ -115,7 +115,7 @@ namespace NortaTec.FlashParser
                         ECCAnimationsRange animRange = new ECCAnimationsRange();
                         foreach (var it2 in xEle.Elements())
                         {
-                            XElement keyframe = (XElement)it2;
+                            XElement keyframe = it2;
 
                             ECCSpriteAnim anim = currentParsingSprite_;
                             ECCAnimationXML animXML = new ECCAnimationXML();
@@ -178,7 +178,7 @@ namespace NortaTec.FlashParser
                                 {
                                     if (attribute.Name == "index")
                                     {
-                                        animXML.frameIndex = (int)Int32.Parse(attribute.Value);
+                                        animXML.frameIndex = Int32.Parse(attribute.Value);
 
                                         // Tracks the latest keyframe across all layers; Update
                                         // uses it as the hard end of playback.
@@ -355,7 +355,7 @@ namespace NortaTec.FlashParser
             if (animationIsRunning)
             {
                 // Accumulates absolute playback time in seconds, which updateAnimation expects.
-                timeToken_ += (float)((float)gameTime.ElapsedGameTime.TotalMilliseconds / 1000);
+                timeToken_ += (float)gameTime.ElapsedGameTime.TotalMilliseconds / 1000;
 
                 foreach (var it in Children)
                 {
