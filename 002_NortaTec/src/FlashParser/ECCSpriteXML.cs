@@ -76,8 +76,7 @@ namespace NortaTec.FlashParser
 
                     if (xEle.Name == "fps")
                     {
-                        int value = Int32.Parse(xEle.Value);
-                        fps = value;
+                        fps = Int32.Parse(xEle.Value);
                     }
                     else
                     {
@@ -117,14 +116,13 @@ namespace NortaTec.FlashParser
                         {
                             XElement keyframe = it2;
 
-                            ECCSpriteAnim anim = currentParsingSprite_;
                             ECCAnimationXML animXML = new ECCAnimationXML();
 
                             // Keyframes are added before their attributes are read; the object is
                             // filled in place afterwards.
                             if (!flagiLine)
                             {
-                                anim.animationsXML.Add(animXML);
+                                currentParsingSprite_.animationsXML.Add(animXML);
                             }
 
                             foreach (XAttribute attribute in keyframe.Attributes())
