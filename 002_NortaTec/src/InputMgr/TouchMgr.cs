@@ -61,7 +61,7 @@ namespace NortaTec.InputMgr
         {
             // Reference time of one second; it is reset to the timestamp of the last drag seen on
             // SubMenuScene.
-            TimeSpan tempTime = new TimeSpan(0, 0, 1);
+            TimeSpan lastDragTime = new TimeSpan(0, 0, 1);
             
             {
                 TouchCollection tcol = TouchPanel.GetState();
@@ -92,15 +92,15 @@ namespace NortaTec.InputMgr
                     gs = TouchPanel.ReadGesture();
                     TimeSpan temp = gs.Timestamp;
                     // Compares only the seconds fields of the timestamps, not the whole time.
-                    if(temp.Seconds + 2 <= tempTime.Seconds)
-                        if(Math.Abs(gs.Timestamp.Seconds - tempTime.Seconds) <=5)
+                    if(temp.Seconds + 2 <= lastDragTime.Seconds)
+                        if(Math.Abs(gs.Timestamp.Seconds - lastDragTime.Seconds) <=5)
                             continue;
                     switch (gs.GestureType)
                     {
                         case GestureType.HorizontalDrag:
                             if (EngineManager.windowStack.get() is SubMenuScene)
                             {
-                                tempTime = gs.Timestamp;
+                                lastDragTime = gs.Timestamp;
                                 // Delta2 compared with Delta chooses the direction; without a
                                 // prior release no move happens.
                                 if (gs.Delta2.X > gs.Delta.X && released)
