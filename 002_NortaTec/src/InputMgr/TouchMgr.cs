@@ -90,9 +90,8 @@ namespace NortaTec.InputMgr
                 {
 
                     gs = TouchPanel.ReadGesture();
-                    TimeSpan temp = gs.Timestamp;
                     // Compares only the seconds fields of the timestamps, not the whole time.
-                    if(temp.Seconds + 2 <= lastDragTime.Seconds)
+                    if(gs.Timestamp.Seconds + 2 <= lastDragTime.Seconds)
                         if(Math.Abs(gs.Timestamp.Seconds - lastDragTime.Seconds) <=5)
                             continue;
                     switch (gs.GestureType)
