@@ -103,9 +103,7 @@ namespace NortaTec.GUI
 
                 if (!isClicked && Visible && inArea)
                 {
-                    Rectangle clickRect = rect;
-                    Vector2 point = clickPoint;
-                    if (clickRect.Contains((int)point.X, (int)point.Y))
+                    if (rect.Contains((int)clickPoint.X, (int)clickPoint.Y))
                     {
                         MouseState mouse = EngineManager.Instance.mouseManager.currentMouseState;
                         // A click needs both the press and the release inside the rectangle, with
@@ -140,8 +138,7 @@ namespace NortaTec.GUI
         {
             // Greys the button while pressed; alpha is taken from the blue channel of the current
             // colour, which is white here, so it stays 255.
-            Color color = new Color(180, 180, 180, (int)Color.B);
-            Color = color;
+            Color = new Color(180, 180, 180, (int)Color.B);
         }
 
         public override void onUpdate(GameTime gameTime)
