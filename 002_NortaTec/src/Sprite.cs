@@ -100,20 +100,20 @@ namespace NortaTec
             Rotation = 0;
 
             //  Проверка имен текстур на совпадения
-            Texture2D tempT = null;
-            TextureFromXML texture = getTexture(spriteName, xmlFile, ref tempT);
+            Texture2D sheetTexture = null;
+            TextureFromXML texture = getTexture(spriteName, xmlFile, ref sheetTexture);
             // Three cases: neither frame nor sheet known loads the sheet fresh; sheet known reuses
             // its texture for a new frame; frame known reuses the cached entry.
-            if (texture == null && tempT == null)
+            if (texture == null && sheetTexture == null)
             {
                 texture_ = new TextureFromXML(spriteName, xmlFile);
                 textureSheets.AddLast(new KeyValuePair<String, TextureFromXML>(spriteName, texture_));
             }
             else
             {
-                if (texture == null && tempT != null)
+                if (texture == null && sheetTexture != null)
                 {
-                    texture_ = new TextureFromXML(spriteName, xmlFile, ref tempT);
+                    texture_ = new TextureFromXML(spriteName, xmlFile, ref sheetTexture);
                     textureSheets.AddLast(new KeyValuePair<String, TextureFromXML>(spriteName, texture_));
                 }
                 else
