@@ -148,9 +148,9 @@ namespace NortaTec
             return texture_;
         }
 
-        public void SetTexture(Texture2D name)
+        public void SetTexture(Texture2D texture)
         {
-            texture_ = name;
+            texture_ = texture;
         }
 
 
