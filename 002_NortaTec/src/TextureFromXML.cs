@@ -30,8 +30,7 @@ namespace NortaTec
             textureRectangle_ = new Rectangle(orgin_.X, orgin_.Y, size_.X, size_.Y);
             // The image path comes from the XML, with ".png" removed so that it names the content
             // asset.
-            String textureFile = "Sprites/" + textureFileName_;
-            texture_ = EngineManager.Instance.Content.Load<Texture2D>(textureFile);
+            texture_ = EngineManager.Instance.Content.Load<Texture2D>("Sprites/" + textureFileName_);
             
            
         }
@@ -46,7 +45,6 @@ namespace NortaTec
             rotate_ = false;
             LoadTextureParams();
             textureRectangle_ = new Rectangle(orgin_.X, orgin_.Y, size_.X, size_.Y);
-            String textureFile = "Sprites/" + textureFileName_;
             texture_ = texture;
         }
 
