@@ -24,8 +24,7 @@ namespace NortaTec.Achievments
 
 		public static void TryToReportACHIEVMENT15()
 		{
-			int sum = Common.starsCollected;
-			if (sum >= 15)
+			if (Common.starsCollected >= 15)
 			AwardAchivement(LOLLIPOPS_15);
 		}
 
