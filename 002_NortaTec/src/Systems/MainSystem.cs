@@ -36,17 +36,17 @@ namespace NortaTec.Systems
 
         public void Init()
         {
-            _s.hardware = _system.HARDWARE.PC;
+            settings.hardware = _system.HARDWARE.PC;
             // INPUT_TYPE values are bit flags combined with |. Here 0 means no input flag is set.
-            _s.input = 0;
-            _s.resolution = _system.RESOLUTION._1024x768;
+            settings.input = 0;
+            settings.resolution = _system.RESOLUTION._1024x768;
         }
 
         /// <summary>
-        /// _s is a struct in a static field. Writing through _s changes it in place, but a copy
+        /// settings is a struct in a static field. Writing through settings changes it in place, but a copy
         /// held elsewhere won't see the change.
         /// </summary>
-        internal static _system _s = new _system();
+        internal static _system settings = new _system();
 
         public struct _system
         {
