@@ -103,7 +103,7 @@ namespace NortaTec.Actions
 
                 // The clamp keeps the last frame from passing the end. For example, Duration 2 and
                 // elapsed 2.1 give Update(1), not 1.05.
-                Update((float)Math.Min(1, Elapsed / Duration));
+                Update(Math.Min(1, Elapsed / Duration));
             }
         }
 
