@@ -144,8 +144,8 @@ namespace NortaTec.Actions
         /// <summary>
         /// Called every frame with it's delta time. DON'T override unless you call base
         /// </summary>
-        /// <param name="t">time in seconds since the last frame</param>
-        public override void Step(float t)
+        /// <param name="dt">time in seconds since the last frame</param>
+        public override void Step(float dt)
         {
             // Progress is always full, so the frame's dt is ignored.
             Update(1);
