@@ -114,12 +114,12 @@ namespace NortaTec.Actions
         /// <summary>
         /// Handles updating the action.
         /// </summary>
-        /// <param Name="dt">Delta time passed.</param>
-        public override void Update(float dt)
+        /// <param Name="t">Progress from 0 to 1.</param>
+        public override void Update(float t)
         {
-            // dt is overall progress from 0 to 1. With times 3 and dt 0.5, val is 1.5: the inner
+            // t is overall progress from 0 to 1. With times 3 and t 0.5, val is 1.5: the inner
             // action is on pass 2 at 0.5.
-            float val = dt*_times;
+            float val = t*_times;
             float updateTime = val%1;
 
             // Crossing into the next pass finishes the inner action at 1, restarts it and places
@@ -132,12 +132,12 @@ namespace NortaTec.Actions
                 _other.Stop();
                 _other.Start();
                 _other.Update(0);
-                Update(dt);
+                Update(t);
             }
             else
             {
                 // on completion, use the full update
-                if (dt == 1.0f)
+                if (t == 1.0f)
                 {
                     updateTime = 1.0f;
                     _total += 1;
