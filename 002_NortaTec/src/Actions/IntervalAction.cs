@@ -258,9 +258,9 @@ namespace NortaTec.Actions
         {
             // The base Start would overwrite _delta with (0 - start), so the given offset is saved
             // and restored. The move is then relative to the position at Start.
-            Vector2 temp = _delta;
+            Vector2 offset = _delta;
             base.Start();
-            _delta = temp;
+            _delta = offset;
         }
 
         /// <summary>
@@ -303,9 +303,9 @@ namespace NortaTec.Actions
         /// </summary>
         public override void Start()
         {
-            Vector2 temp = _delta;
+            Vector2 offset = _delta;
             base.Start();
-            _delta = temp;
+            _delta = offset;
             _lastT = 0;
         }
 
