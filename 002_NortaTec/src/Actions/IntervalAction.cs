@@ -269,8 +269,7 @@ namespace NortaTec.Actions
         /// <returns>a cloned move by action</returns>
         public override Action Clone()
         {
-            var action = new MoveBy(Duration, _delta);
-            return action;
+            return new MoveBy(Duration, _delta);
         }
 
 
@@ -315,8 +314,7 @@ namespace NortaTec.Actions
         /// <returns>a cloned move by action</returns>
         public override Action Clone()
         {
-            var action = new MoveBy2(Duration, _delta);
-            return action;
+            return new MoveBy2(Duration, _delta);
         }
 
 
