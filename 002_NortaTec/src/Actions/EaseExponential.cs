@@ -76,7 +76,7 @@ namespace NortaTec.Actions
         public override void Update(float t)
         {
             // 1-2^(-10t) is about 0.999 at t=1, so t=1 is special-cased to end exactly at 1.
-            other.Update(t == 1 ? (float)(1.0) : (float)((-Math.Pow(2, -10 * (t / 1))) + 1));
+            other.Update(t == 1 ? 1 : (float)((-Math.Pow(2, -10 * (t / 1))) + 1));
         }
         public IntervalAction reverse()
         { throw new InvalidOperationException("Can't reverse a " + ToString()); }
