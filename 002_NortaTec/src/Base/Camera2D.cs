@@ -263,8 +263,8 @@ namespace NortaTec.Base
 				Vector2 vDistance = _targetPosition-_actualPostition;
 				// The camera drifts halfway from the pre-zoom position toward the target as the
 				// zoom rises.
-				Vector2 v0 = vDistance * 1.0f/(2.0f);
-				_currentPosition = _actualPostition + v0 * functionValue;
+				Vector2 halfDistance = vDistance * 1.0f/(2.0f);
+				_currentPosition = _actualPostition + halfDistance * functionValue;
 				
 				
 			} else if(!showLevel)
@@ -280,18 +280,18 @@ namespace NortaTec.Base
 
 		public Vector2 ConvertScreenToWorld (Vector2 location)
 		{
-			Vector3 v3 = new Vector3 (location, 0);
+			Vector3 point = new Vector3 (location, 0);
 			// Returns simulation units, because the projection and view are both built in them.
-			v3 = _graphics.Viewport.Unproject (v3, _projection, _view, Matrix.Identity);
+			point = _graphics.Viewport.Unproject (point, _projection, _view, Matrix.Identity);
 
-			return new Vector2 (v3.X, v3.Y);
+			return new Vector2 (point.X, point.Y);
 		}
 		public Vector2 ConvertWorldToScreen (Vector2 location)
 		{
-			Vector3 v3 = new Vector3 (location, 0);
-			v3 = _graphics.Viewport.Project (v3, _projection, _view, Matrix.Identity);
+			Vector3 point = new Vector3 (location, 0);
+			point = _graphics.Viewport.Project (point, _projection, _view, Matrix.Identity);
 			
-			return new Vector2 (v3.X, v3.Y);
+			return new Vector2 (point.X, point.Y);
 		}
 		
 	}
