@@ -30,7 +30,7 @@ namespace NortaTec.Base
 
             for (int i = (int)start.Y; i < end.Y; i = i + spacing)
             {
-                float ble = Vector2.Distance(start, new Vector2(i,spacing));
+                float distance = Vector2.Distance(start, new Vector2(i,spacing));
                 
                 start = new Vector2(240, i);
                
