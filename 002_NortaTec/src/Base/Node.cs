@@ -78,7 +78,7 @@ namespace NortaTec.Base
         /// </summary>
         public Vector2 getParentPosition()
         {
-            Vector2 p1 = new Vector2(0, 0);
+            Vector2 parentPosition = new Vector2(0, 0);
             float parentR = 0.0f;
 
             // Only strict subclasses of Sprite pass this test; a plain Sprite instance never gets
@@ -96,13 +96,13 @@ namespace NortaTec.Base
             
             Vector2 parentS = new Vector2(1f, 1f);
 
-            Vector2 p2 = Position;
-            Vector2 p3 = Position;
+            Vector2 offset = Position;
+            Vector2 localPosition = Position;
             // A root node returns its own Position unrotated and unscaled; any rotation set above
             // for a rotated frame is discarded at the root.
             if (Parent != null)
             {
-                p1 = Parent.getParentPosition();
+                parentPosition = Parent.getParentPosition();
                 // This overwrites the rotated-frame correction set above, so it has effect only
                 // when there is no parent.
                 parentR =Parent.getParentRotation();
@@ -110,11 +110,11 @@ namespace NortaTec.Base
                 // Rotates the local position by the accumulated parent angle, then scales per
                 // axis. Example: position (10, 0) under a parent at PiOver2 with scale (2, 2)
                 // gives (0, 20) before adding the parent's position.
-                p2.X = (p3.X * (float)Math.Cos(parentR) - p3.Y * (float)Math.Sin(parentR)) * parentS.X;
-                p2.Y = (p3.X * (float)Math.Sin(parentR) + p3.Y * (float)Math.Cos(parentR)) * parentS.Y;
+                offset.X = (localPosition.X * (float)Math.Cos(parentR) - localPosition.Y * (float)Math.Sin(parentR)) * parentS.X;
+                offset.Y = (localPosition.X * (float)Math.Sin(parentR) + localPosition.Y * (float)Math.Cos(parentR)) * parentS.Y;
             }
 
-            return p2 + p1;
+            return offset + parentPosition;
         }
 
         /// <summary>
