@@ -365,9 +365,9 @@ namespace NortaTec.Base
         {
             int i = 0;
             bool added = false;
-            foreach (Node @this in _children)
+            foreach (Node node in _children)
             {
-                if (@this.zOrder > z)
+                if (node.zOrder > z)
                 {
                     added = true;
                     _children.Insert(i, child);
@@ -453,22 +453,22 @@ namespace NortaTec.Base
         private Matrix getParentTransformation()
         {
             Vector3 vec = new Vector3(Position.X, Position.Y, 0);
-            Matrix mat1 = Matrix.CreateTranslation(vec);
+            Matrix transform = Matrix.CreateTranslation(vec);
             Matrix matrixX = Matrix.CreateRotationX(Rotation);
             Matrix matrixY = Matrix.CreateRotationY(Rotation);
 
-            mat1 = Matrix.Add(mat1, matrixX);
-            mat1 = Matrix.Add(mat1, matrixY);
+            transform = Matrix.Add(transform, matrixX);
+            transform = Matrix.Add(transform, matrixY);
 
             Vector3 vec2 = new Vector3(0, 0, 0);
-            Matrix mat2 = Matrix.CreateTranslation(vec2);
+            Matrix parentTransform = Matrix.CreateTranslation(vec2);
 
             if (Parent != null)
             {
-                mat2 = Parent.getParentTransformation();
+                parentTransform = Parent.getParentTransformation();
             }
             
-            return Matrix.Add(mat1, mat2);
+            return Matrix.Add(transform, parentTransform);
         }
 
         public virtual void onUpdate(GameTime gameTime)
@@ -476,9 +476,9 @@ namespace NortaTec.Base
 
         }
 
-        public virtual void setColor(Color cc)
+        public virtual void setColor(Color color)
         {
-            Color = cc;
+            Color = color;
         }
 
     }
