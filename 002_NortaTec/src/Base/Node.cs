@@ -452,16 +452,14 @@ namespace NortaTec.Base
         /// </summary>
         private Matrix getParentTransformation()
         {
-            Vector3 vec = new Vector3(Position.X, Position.Y, 0);
-            Matrix transform = Matrix.CreateTranslation(vec);
+            Matrix transform = Matrix.CreateTranslation(new Vector3(Position.X, Position.Y, 0));
             Matrix matrixX = Matrix.CreateRotationX(Rotation);
             Matrix matrixY = Matrix.CreateRotationY(Rotation);
 
             transform = Matrix.Add(transform, matrixX);
             transform = Matrix.Add(transform, matrixY);
 
-            Vector3 vec2 = new Vector3(0, 0, 0);
-            Matrix parentTransform = Matrix.CreateTranslation(vec2);
+            Matrix parentTransform = Matrix.CreateTranslation(new Vector3(0, 0, 0));
 
             if (Parent != null)
             {
