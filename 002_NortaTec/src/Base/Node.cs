@@ -308,7 +308,7 @@ namespace NortaTec.Base
             // Every call through this overload nudges the child's own zOrder up before insertion,
             // so re-adding the same node slowly raises it.
             node.zOrder += 0.000001f;
-            return AddChild(node, (float)node.zOrder, node.Tag);
+            return AddChild(node, node.zOrder, node.Tag);
         }
         public Node AddChild(Node node, float z)
         {
