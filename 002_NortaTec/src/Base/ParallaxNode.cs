@@ -134,29 +134,29 @@ namespace NortaTec.Base
                 // as no movement.
                 if (Convert.ToInt32(pos.X) != Convert.ToInt32(lastPosition.X) || Convert.ToInt32(pos.Y) != Convert.ToInt32(lastPosition.Y))
                 {
-                    float nextRatioX=point.getChild().getPosition().X;
-                    float nextRatioY=point.getChild().getPosition().Y;
+                    float nextX=point.getChild().getPosition().X;
+                    float nextY=point.getChild().getPosition().Y;
                     if (Convert.ToInt32(pos.X) != Convert.ToInt32(lastPosition.X))
                     {
                         // With ratio 1 and a 16 ms frame: 3*1*16/100 + 1 = 1.48 pixels; moving
                         // towards lower X halves this to 0.74.
-                        nextRatioX = point.getChild().getPosition().X + s * point.getRatioX() * gameTime.ElapsedGameTime.Milliseconds / 100 + point.getRatioX();
+                        nextX = point.getChild().getPosition().X + s * point.getRatioX() * gameTime.ElapsedGameTime.Milliseconds / 100 + point.getRatioX();
                         if (Convert.ToInt32(pos.X) < Convert.ToInt32(lastPosition.X))
-                            nextRatioX = point.getChild().getPosition().X +( s * point.getRatioX() * gameTime.ElapsedGameTime.Milliseconds / 100 + point.getRatioX())/2;
+                            nextX = point.getChild().getPosition().X +( s * point.getRatioX() * gameTime.ElapsedGameTime.Milliseconds / 100 + point.getRatioX())/2;
                     }
                     if (Convert.ToInt32(pos.Y) != Convert.ToInt32(lastPosition.Y))
                     {
-                        nextRatioY = point.getChild().getPosition().Y + 5 * point.getRatioY() * gameTime.ElapsedGameTime.Milliseconds / 100 + point.getRatioY();
+                        nextY = point.getChild().getPosition().Y + 5 * point.getRatioY() * gameTime.ElapsedGameTime.Milliseconds / 100 + point.getRatioY();
                     }
-                    point.getChild().Position = new Vector2(nextRatioX,nextRatioY);
+                    point.getChild().Position = new Vector2(nextX,nextY);
                 }
                 else
                 {
                     // When still, layers keep drifting at the time-scaled rate without the extra
                     // ratio step.
-                    float nextRatioX = point.getChild().getPosition().X + s * point.getRatioX() * gameTime.ElapsedGameTime.Milliseconds / 100;
-                    float nextRatioY = point.getChild().getPosition().Y;
-                    point.getChild().Position = new Vector2(nextRatioX, nextRatioY);
+                    float nextX = point.getChild().getPosition().X + s * point.getRatioX() * gameTime.ElapsedGameTime.Milliseconds / 100;
+                    float nextY = point.getChild().getPosition().Y;
+                    point.getChild().Position = new Vector2(nextX, nextY);
                 }
 
                 point.lastPos = lastPosition;
