@@ -104,21 +104,21 @@ namespace NortaTec.Base
         {
             Vector2 ret = getPosition();
 
-            Node cn = this;
+            Node current = this;
 
-            while (cn.Parent != null)
+            while (current.Parent != null)
             {
-                cn = cn.Parent;
-                Vector2 t = cn.getPosition();
-                ret.X += t.X;
-                ret.Y += t.Y;
+                current = current.Parent;
+                Vector2 parentPosition = current.getPosition();
+                ret.X += parentPosition.X;
+                ret.Y += parentPosition.Y;
             }
 
             return ret;
         }
         public override void onUpdate(GameTime gameTime)
         {
-            float s = 3;
+            float speed = 3;
             for (int i = 0; i < parallaxArray_.Count; i++)
             {
                 PointObject point = parallaxArray_[i];
@@ -140,9 +140,9 @@ namespace NortaTec.Base
                     {
                         // With ratio 1 and a 16 ms frame: 3*1*16/100 + 1 = 1.48 pixels; moving
                         // towards lower X halves this to 0.74.
-                        nextX = point.getChild().getPosition().X + s * point.getRatioX() * gameTime.ElapsedGameTime.Milliseconds / 100 + point.getRatioX();
+                        nextX = point.getChild().getPosition().X + speed * point.getRatioX() * gameTime.ElapsedGameTime.Milliseconds / 100 + point.getRatioX();
                         if (Convert.ToInt32(pos.X) < Convert.ToInt32(lastPosition.X))
-                            nextX = point.getChild().getPosition().X +( s * point.getRatioX() * gameTime.ElapsedGameTime.Milliseconds / 100 + point.getRatioX())/2;
+                            nextX = point.getChild().getPosition().X +( speed * point.getRatioX() * gameTime.ElapsedGameTime.Milliseconds / 100 + point.getRatioX())/2;
                     }
                     if (Convert.ToInt32(pos.Y) != Convert.ToInt32(lastPosition.Y))
                     {
@@ -154,7 +154,7 @@ namespace NortaTec.Base
                 {
                     // When still, layers keep drifting at the time-scaled rate without the extra
                     // ratio step.
-                    float nextX = point.getChild().getPosition().X + s * point.getRatioX() * gameTime.ElapsedGameTime.Milliseconds / 100;
+                    float nextX = point.getChild().getPosition().X + speed * point.getRatioX() * gameTime.ElapsedGameTime.Milliseconds / 100;
                     float nextY = point.getChild().getPosition().Y;
                     point.getChild().Position = new Vector2(nextX, nextY);
                 }
