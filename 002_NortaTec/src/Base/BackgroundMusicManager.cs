@@ -235,7 +235,7 @@ public class BackgroundMusicManager : GameComponent
     /// <summary>
     /// Lowered by a tenth, giving 0.9, and used only for "pucharek -".
     /// </summary>
-    const float beamVolume = 1.0f - 0.1f;
+    const float medalVolume = 1.0f - 0.1f;
 
     public void registerAllSounds()
     {
@@ -314,7 +314,7 @@ public class BackgroundMusicManager : GameComponent
 
         sound = EngineManager.Instance.Content.Load<SoundEffect>("sounds/WMA/pucharek -");
         instance = sound.CreateInstance();
-        instance.Volume = beamVolume;
+        instance.Volume = medalVolume;
         sounds.AddLast(new KeyValuePair<string, SoundEffectInstance>("pucharek -", instance));
 
         sound = EngineManager.Instance.Content.Load<SoundEffect>("sounds/WMA/rolling_blades_v2");
