@@ -32,7 +32,7 @@ namespace NortaTec
 	public class GameNode : Window, IEnumerable
 	{
 		private int rockTAG = 10000;
-		List<Body> nuke;
+		List<Body> bodiesToRemove;
 		public ParticleList particles;
 
 		public struct ObjectData
@@ -65,7 +65,7 @@ namespace NortaTec
 		
 		public World world;
 		public HUD hud;
-		Color al = new Color(180, 180, 180, 255);
+		Color pausedColor = new Color(180, 180, 180, 255);
 		
 		public Common.GameState state
 		{
@@ -130,13 +130,13 @@ namespace NortaTec
 				this.currentWorld = cworld;
 			}
 			Random r = new Random ();
-			int q = r.Next () % 199;
+			int displacement = r.Next () % 199;
 			
 			// The random offset from 0 to 198 and the preview counter reset only when the level
 			// number changes. A restart of the same level keeps the earlier offset and skips the
 			// preview.
 			if (currentLevel != Common.CURRENT_LEVEL) {
-				Common.levelDisplacement = new Vector2 (q, q);
+				Common.levelDisplacement = new Vector2 (displacement, displacement);
 				Common.showLevel = 0;
 			}
 			
@@ -158,7 +158,7 @@ namespace NortaTec
 			tutorialText.Color = Color.Black;
 			
 			
-			nuke = new List<Body> ();
+			bodiesToRemove = new List<Body> ();
 			parallax = new ParallaxNode ();
 			particles = new ParticleList ();
 
@@ -204,11 +204,11 @@ namespace NortaTec
 			Vector2 gravity = new Vector2 (0.0f, 10.0f);
 			world = new World (gravity);
 			
-			ContactListner sdf = new ContactListner ();
-			world.ContactManager.PreSolve += sdf.PreSolve;
-			world.ContactManager.PostSolve += sdf.PostSolve;
-			world.ContactManager.BeginContact += sdf.BeginContact;
-			world.ContactManager.EndContact += sdf.EndContact;
+			ContactListner contactListener = new ContactListner ();
+			world.ContactManager.PreSolve += contactListener.PreSolve;
+			world.ContactManager.PostSolve += contactListener.PostSolve;
+			world.ContactManager.BeginContact += contactListener.BeginContact;
+			world.ContactManager.EndContact += contactListener.EndContact;
 			previousGrav = world.Gravity;
 		}
 
@@ -245,32 +245,32 @@ namespace NortaTec
 			parallax.SetPosition (0, 0);
 			Random rnd = new Random ();
 			int cloudCount = 4;
-			// clouds picks which of the three cloud sprites comes first. Sprite names cycle
+			// firstCloud picks which of the three cloud sprites comes first. Sprite names cycle
 			// through chmura01 to chmura03.
-			int clouds = rnd.Next (int.MaxValue) % 3;
-			int yy = rnd.Next (int.MaxValue) % (int)(EngineManager.Instance.windowWidthHeight.Y / cloudCount);
+			int firstCloud = rnd.Next (int.MaxValue) % 3;
+			int cloudY = rnd.Next (int.MaxValue) % (int)(EngineManager.Instance.windowWidthHeight.Y / cloudCount);
 			for (int i = 0; i < cloudCount; i++) {
-				string bg = String.Format ("chmura0{0}", ((clouds + i) % 3) + 1);
+				string bg = String.Format ("chmura0{0}", ((firstCloud + i) % 3) + 1);
 				Sprite cloud = new Sprite (bg, "Content/Sprites/menu_buttons.xml");
 				// Heights wrap within one fifth of the screen height. With an 800 px screen the
 				// step is 800/7 ≈ 114 and the wrap is 160, which keeps the clouds near the top.
-				yy = (int)(yy + EngineManager.Instance.windowWidthHeight.Y / (cloudCount + 3)) % (int)(EngineManager.Instance.windowWidthHeight.Y / (cloudCount + 1));
-				cloud.Position = new Vector2 ((EngineManager.Instance.windowWidthHeight.X / cloudCount) * i, yy);
+				cloudY = (int)(cloudY + EngineManager.Instance.windowWidthHeight.Y / (cloudCount + 3)) % (int)(EngineManager.Instance.windowWidthHeight.Y / (cloudCount + 1));
+				cloud.Position = new Vector2 ((EngineManager.Instance.windowWidthHeight.X / cloudCount) * i, cloudY);
 				cloud.Color = new Color (255, 255, 255, 245);
 				cloud.isControl = true;
 				if (this.currentWorld == 2) {
-					int r = (rnd.Next () % 7);
+					int shade = (rnd.Next () % 7);
 					// Snow-world clouds get a small random blue tint (R and G from 244 to 250).
-					cloud.Color = new Color ((byte)(244 + r), (byte)(244 + r), (byte)255, (byte)245);
+					cloud.Color = new Color ((byte)(244 + shade), (byte)(244 + shade), (byte)255, (byte)245);
 				}
 				rnd = new Random ();
-				float offRate = (
+				float ratioX = (
 					(rnd.Next (2) + 1) / 10.0f
 				);
-				float offCam = (rnd.Next (2) + 1) / 10.0f;
+				float ratioY = (rnd.Next (2) + 1) / 10.0f;
 				// Each cloud's parallax factor grows with its index, so the clouds further right
 				// drift a little faster.
-				parallax.AddChild (cloud, ((i / 10.0f) + 1 + offRate + offCam) / 1000.0f, offRate, offCam, 0, 0);
+				parallax.AddChild (cloud, ((i / 10.0f) + 1 + ratioX + ratioY) / 1000.0f, ratioX, ratioY, 0, 0);
 			}
 		}
 
@@ -280,15 +280,15 @@ namespace NortaTec
 			pointer = new Sprite ("toutorial_arrow", "Content/Sprites/menu_buttons.xml");
 			pointer.Color = Color.Black;
 			Trigger tr = (Trigger)sender;
-			NortaTec.Actions.Sequence action = new NortaTec.Actions.Sequence (
+			NortaTec.Actions.Sequence textFade = new NortaTec.Actions.Sequence (
                 new NortaTec.Actions.DelayTime (60f), 
                 new NortaTec.Actions.FadeOutToAlpha (30f)
 			);
-			NortaTec.Actions.Sequence action2 = new NortaTec.Actions.Sequence (
+			NortaTec.Actions.Sequence pointerFade = new NortaTec.Actions.Sequence (
                 new NortaTec.Actions.DelayTime (60f),
                 new NortaTec.Actions.FadeOutToAlpha (30f)
 			);
-			NortaTec.Actions.Sequence action3 = new NortaTec.Actions.Sequence (
+			NortaTec.Actions.Sequence whiteTextFade = new NortaTec.Actions.Sequence (
 	                new NortaTec.Actions.DelayTime (60f),
 	                new NortaTec.Actions.FadeOut (30f)
 			);
@@ -307,21 +307,21 @@ namespace NortaTec
 				pointer.Position = new Vector2 (250, 100);
 				pointer.Rotation = MathHelper.ToRadians (-45);
 				AddChild (pointer, 0.9f);
-				NortaTec.Actions.ActionManager.Instance.AddAction (action, tutorialText);
-				NortaTec.Actions.ActionManager.Instance.AddAction (action2, pointer);
+				NortaTec.Actions.ActionManager.Instance.AddAction (textFade, tutorialText);
+				NortaTec.Actions.ActionManager.Instance.AddAction (pointerFade, pointer);
 				break;
 			case 9:
 				tutorialText.Text = Strings.Strings.Tutorial_1_1;
 				tutorialText.Position = new Vector2 (240, 300);
 				tutorialText.Visible = true;
-				NortaTec.Actions.ActionManager.Instance.AddAction (action, tutorialText);
+				NortaTec.Actions.ActionManager.Instance.AddAction (textFade, tutorialText);
 				break;
 			
 			case 12:
 				tutorialText.Text = Strings.Strings.Tutorial_2_6;
 				tutorialText.Position = new Vector2 (250, 100);
 				tutorialText.Visible = true;
-				NortaTec.Actions.ActionManager.Instance.AddAction (action, tutorialText);
+				NortaTec.Actions.ActionManager.Instance.AddAction (textFade, tutorialText);
 				
 				break;
 			case 776:
@@ -331,7 +331,7 @@ namespace NortaTec
 					tutorialText.Position = new Vector2 (100, -100);
 				}
 				tutorialText.Visible = true;
-				NortaTec.Actions.ActionManager.Instance.AddAction (action, tutorialText);
+				NortaTec.Actions.ActionManager.Instance.AddAction (textFade, tutorialText);
 				
 				break;
 			case 5444:
@@ -341,8 +341,8 @@ namespace NortaTec
 				pointer.Position = new Vector2 (430, -150);
 				pointer.Rotation = MathHelper.ToRadians (15);
 				AddChild (pointer, 0.9f);
-				NortaTec.Actions.ActionManager.Instance.AddAction (action, tutorialText);
-				NortaTec.Actions.ActionManager.Instance.AddAction (action2, pointer);
+				NortaTec.Actions.ActionManager.Instance.AddAction (textFade, tutorialText);
+				NortaTec.Actions.ActionManager.Instance.AddAction (pointerFade, pointer);
 				break;
 			case 17:
 				tutorialText.Text = Strings.Strings.Tutorial_1_7;
@@ -351,68 +351,68 @@ namespace NortaTec
 				pointer.Position = new Vector2 (125, -50);
 				pointer.Rotation = MathHelper.ToRadians (180);
 				AddChild (pointer, 0.9f);
-				NortaTec.Actions.ActionManager.Instance.AddAction (action, tutorialText);
-				NortaTec.Actions.ActionManager.Instance.AddAction (action2, pointer);
+				NortaTec.Actions.ActionManager.Instance.AddAction (textFade, tutorialText);
+				NortaTec.Actions.ActionManager.Instance.AddAction (pointerFade, pointer);
 				break;
 			case 8:
 				tutorialText.Text = Strings.Strings.Tutorial_1_10;
 				tutorialText.Position = new Vector2 (250, 400);
 				tutorialText.Visible = true;
-				NortaTec.Actions.ActionManager.Instance.AddAction (action, tutorialText);
+				NortaTec.Actions.ActionManager.Instance.AddAction (textFade, tutorialText);
 				break;
 			
 			case 14:
 				tutorialText.Text = Strings.Strings.Tutorial_2_15;
 				tutorialText.Position = new Vector2 (250, 50);
 				tutorialText.Visible = true;
-				NortaTec.Actions.ActionManager.Instance.AddAction (action, tutorialText);
+				NortaTec.Actions.ActionManager.Instance.AddAction (textFade, tutorialText);
 				break;
 			case 24:
 				tutorialText.Text = Strings.Strings.Tutorial_2_13;
 				tutorialText.Position = new Vector2 (300, 150);
 				tutorialText.Visible = true;
-				NortaTec.Actions.ActionManager.Instance.AddAction (action, tutorialText);
+				NortaTec.Actions.ActionManager.Instance.AddAction (textFade, tutorialText);
 				break;
 			case 26:
 				tutorialText.Text = Strings.Strings.Tutorial_3_1;
 				tutorialText.Position = new Vector2 (250, 380);
 				tutorialText.Visible = true;
 				tutorialText.Color = Color.White;
-				NortaTec.Actions.ActionManager.Instance.AddAction (action3, tutorialText);
+				NortaTec.Actions.ActionManager.Instance.AddAction (whiteTextFade, tutorialText);
 				break;
 			case 27:
 				tutorialText.Text = Strings.Strings.Tutorial_3_4;
 				tutorialText.Position = new Vector2 (250, -100);
 				tutorialText.Visible = true;
 				tutorialText.Color = Color.White;
-				NortaTec.Actions.ActionManager.Instance.AddAction (action3, tutorialText);
+				NortaTec.Actions.ActionManager.Instance.AddAction (whiteTextFade, tutorialText);
 				break;
 			case 25:
 				tutorialText.Text = Strings.Strings.Tutorial_3_7;
 				tutorialText.Position = new Vector2 (250, 160);
 				tutorialText.Visible = true;
 				tutorialText.Color = Color.White;
-				NortaTec.Actions.ActionManager.Instance.AddAction (action3, tutorialText);
+				NortaTec.Actions.ActionManager.Instance.AddAction (whiteTextFade, tutorialText);
 				break;
 			case 333:
 				tutorialText.Text = Strings.Strings.Tutorial_4_1;
 				tutorialText.Position = new Vector2 (250, 160);
 				tutorialText.Visible = true;
-				NortaTec.Actions.ActionManager.Instance.AddAction (action, tutorialText);
+				NortaTec.Actions.ActionManager.Instance.AddAction (textFade, tutorialText);
 				break;
 			// Credit lines are centred at x 240, with 30 px between a role and its name and 50 px
 			// between groups.
 			case 118:
-				StaticText thanks = new StaticText (new Vector2 (240, 200), Vector2.Zero);
+				StaticText studio = new StaticText (new Vector2 (240, 200), Vector2.Zero);
 
-				thanks.Position = new Vector2 (240, 40);
-				thanks.setScale (.35f);
-				thanks.Font.Spacing = 1;
-				thanks.zOrder = 1;
-				thanks.anchor = new Vector2 (.5f, .5f);
-				thanks.Text = "Sample Studio";
-				thanks.Color = Color.Black;
-				addControl (thanks);
+				studio.Position = new Vector2 (240, 40);
+				studio.setScale (.35f);
+				studio.Font.Spacing = 1;
+				studio.zOrder = 1;
+				studio.anchor = new Vector2 (.5f, .5f);
+				studio.Text = "Sample Studio";
+				studio.Color = Color.Black;
+				addControl (studio);
 				
 				StaticText producer = new StaticText (new Vector2 (240, 400), Vector2.Zero);
 
@@ -480,49 +480,49 @@ namespace NortaTec
 				leadProgrammer2.Color = Color.Black;
 				addControl (leadProgrammer2);
 
-				StaticText low = new StaticText (new Vector2 (240, 400), Vector2.Zero);
+				StaticText juniorProgrammer = new StaticText (new Vector2 (240, 400), Vector2.Zero);
 
-				low.Position = new Vector2 (240, 330);
-				low.setScale (.35f);
-				low.Font.Spacing = 1;
-				low.zOrder = 1;
-				low.anchor = new Vector2 (.5f, .5f);
-				low.Text = Strings.Strings.Junior_Programmer;
-				low.Color = Color.Black;
-				addControl (low);
+				juniorProgrammer.Position = new Vector2 (240, 330);
+				juniorProgrammer.setScale (.35f);
+				juniorProgrammer.Font.Spacing = 1;
+				juniorProgrammer.zOrder = 1;
+				juniorProgrammer.anchor = new Vector2 (.5f, .5f);
+				juniorProgrammer.Text = Strings.Strings.Junior_Programmer;
+				juniorProgrammer.Color = Color.Black;
+				addControl (juniorProgrammer);
 
-				StaticText low1 = new StaticText (new Vector2 (240, 400), Vector2.Zero);
+				StaticText juniorProgrammer1 = new StaticText (new Vector2 (240, 400), Vector2.Zero);
 
-				low1.Position = new Vector2 (240, 360);
-				low1.setScale (.35f);
-				low1.Font.Spacing = 1;
-				low1.zOrder = 1;
-				low1.anchor = new Vector2 (.5f, .5f);
-				low1.Text = "Sam Sample";
-				low1.Color = Color.Black;
-				addControl (low1);
+				juniorProgrammer1.Position = new Vector2 (240, 360);
+				juniorProgrammer1.setScale (.35f);
+				juniorProgrammer1.Font.Spacing = 1;
+				juniorProgrammer1.zOrder = 1;
+				juniorProgrammer1.anchor = new Vector2 (.5f, .5f);
+				juniorProgrammer1.Text = "Sam Sample";
+				juniorProgrammer1.Color = Color.Black;
+				addControl (juniorProgrammer1);
 
-				StaticText musiq = new StaticText (new Vector2 (240, 400), Vector2.Zero);
+				StaticText sound = new StaticText (new Vector2 (240, 400), Vector2.Zero);
 
-				musiq.Position = new Vector2 (240, 410);
-				musiq.setScale (.35f);
-				musiq.Font.Spacing = 1;
-				musiq.zOrder = 1;
-				musiq.anchor = new Vector2 (.5f, .5f);
-				musiq.Text = Strings.Strings.Sound;
-				musiq.Color = Color.Black;
-				addControl (musiq);
+				sound.Position = new Vector2 (240, 410);
+				sound.setScale (.35f);
+				sound.Font.Spacing = 1;
+				sound.zOrder = 1;
+				sound.anchor = new Vector2 (.5f, .5f);
+				sound.Text = Strings.Strings.Sound;
+				sound.Color = Color.Black;
+				addControl (sound);
 
-				StaticText ique = new StaticText (new Vector2 (240, 400), Vector2.Zero);
+				StaticText sound1 = new StaticText (new Vector2 (240, 400), Vector2.Zero);
 
-				ique.Position = new Vector2 (240, 440);
-				ique.setScale (.35f);
-				ique.Font.Spacing = 1;
-				ique.zOrder = 1;
-				ique.anchor = new Vector2 (.5f, .5f);
-				ique.Text = "Taylor Sample";
-				ique.Color = Color.Black;
-				addControl (ique);
+				sound1.Position = new Vector2 (240, 440);
+				sound1.setScale (.35f);
+				sound1.Font.Spacing = 1;
+				sound1.zOrder = 1;
+				sound1.anchor = new Vector2 (.5f, .5f);
+				sound1.Text = "Taylor Sample";
+				sound1.Color = Color.Black;
+				addControl (sound1);
 				break;
 			}
 		}
@@ -587,30 +587,30 @@ namespace NortaTec
 			// alpha, while white text (worlds with a dark background) uses FadeOut.
 			if (state == Common.GameState.GameOver && !didGameOver && tutorialText.Visible) {
 				didGameOver = true;
-				NortaTec.Actions.Sequence action1 = new NortaTec.Actions.Sequence (
+				NortaTec.Actions.Sequence textFade = new NortaTec.Actions.Sequence (
 	                new NortaTec.Actions.DelayTime (0f), 
 	                new NortaTec.Actions.FadeOutToAlpha2 (4)
 				);
-				NortaTec.Actions.Sequence action2 = new NortaTec.Actions.Sequence (
+				NortaTec.Actions.Sequence pointerFade = new NortaTec.Actions.Sequence (
 	                new NortaTec.Actions.DelayTime (0f),
 	                new NortaTec.Actions.FadeOutToAlpha2 (4)
 				);
-				NortaTec.Actions.Sequence action3 = new NortaTec.Actions.Sequence (
+				NortaTec.Actions.Sequence whiteTextFade = new NortaTec.Actions.Sequence (
 		                new NortaTec.Actions.DelayTime (0f),
 		                new NortaTec.Actions.FadeOut (4)
 				);
 				
 				if (tutorialText.Color.R == 0) {
 					NortaTec.Actions.ActionManager.Instance.RemoveAllActionsForTarget (tutorialText);
-					NortaTec.Actions.ActionManager.Instance.AddAction (action1, tutorialText);
+					NortaTec.Actions.ActionManager.Instance.AddAction (textFade, tutorialText);
 					if (pointer != null) {
 						NortaTec.Actions.ActionManager.Instance.RemoveAllActionsForTarget (pointer);
-						NortaTec.Actions.ActionManager.Instance.AddAction (action2, pointer);
+						NortaTec.Actions.ActionManager.Instance.AddAction (pointerFade, pointer);
 					}
 				}
 				if (tutorialText.Color.R == 255) {
 					NortaTec.Actions.ActionManager.Instance.RemoveAllActionsForTarget (tutorialText);
-					NortaTec.Actions.ActionManager.Instance.AddAction (action3, tutorialText);
+					NortaTec.Actions.ActionManager.Instance.AddAction (whiteTextFade, tutorialText);
 				}
 			}
 			// Play starts only once, after the fade-in has finished and no level preview, tutorial
@@ -669,8 +669,8 @@ namespace NortaTec
 				hud.levelLabel.Color = new Color (0, 0, 0, 0);
 			} else if (state == Common.GameState.Paused) {
 				if (parallax.Color.Equals (Color.White)) {
-					setColor (al);
-					parallax.setColor (al);
+					setColor (pausedColor);
+					parallax.setColor (pausedColor);
 					hud.levelLabel.Color = Color.White;
 				}
 			}
@@ -760,8 +760,8 @@ namespace NortaTec
 			
 			if (currentWorld == 1 && currentLevel <= 3 && !levelName.Contains ("credits")) {
 				// The guide line fades across levels 1 to 3, with alpha 255, 127 and 85.
-				Color al = new Color (0, 0, 0, 255 / (currentLevel));
-				line.DrawDottedLine (3, al, new Vector2 (240, -200), new Vector2 (240, 800), 20);
+				Color lineColor = new Color (0, 0, 0, 255 / (currentLevel));
+				line.DrawDottedLine (3, lineColor, new Vector2 (240, -200), new Vector2 (240, 800), 20);
 			}
 			
 			if (this.ScreenState == ScreenState.TransitionOff) {
@@ -865,12 +865,12 @@ namespace NortaTec
 		{
 			// Queuing the same body twice is ignored, so each body is removed from the world and
 			// from its parent only once.
-			for (int i = 0; i < nuke.Count; i++) {
-				if (nuke [i] == body) {
+			for (int i = 0; i < bodiesToRemove.Count; i++) {
+				if (bodiesToRemove [i] == body) {
 					return;
 				}
 			}
-			nuke.Add (body);
+			bodiesToRemove.Add (body);
 		}
 		
 		public void removeB2Bodies ()
@@ -878,17 +878,17 @@ namespace NortaTec
 			// Bodies queued by removeB2Body are taken out of the physics world here, after the
 			// step and sprite update, so no body leaves the world while Step or a contact callback
 			// is still running.
-			for (int i = 0; i < nuke.Count; i++) {
-				if (nuke [i] != null) {
-					BodyNode bn = (BodyNode)nuke [i].UserData;
-					world.RemoveBody (nuke [i]);
+			for (int i = 0; i < bodiesToRemove.Count; i++) {
+				if (bodiesToRemove [i] != null) {
+					BodyNode bn = (BodyNode)bodiesToRemove [i].UserData;
+					world.RemoveBody (bodiesToRemove [i]);
 					// The node's body reference is cleared before it leaves its parent, so the
 					// node no longer points at a body that has been taken out of the world.
 					bn.body_ = null;
 					bn.Parent.RemoveChild (bn);
 					// Removing the entry while index i keeps going means the next queued body
 					// slides into slot i and is not reached until a later frame.
-					nuke.Remove (nuke [i]);
+					bodiesToRemove.Remove (bodiesToRemove [i]);
 				}
 			}
 		}
@@ -902,12 +902,12 @@ namespace NortaTec
 
 		public void snowEmitterCall ()
 		{
-			// ccy always ends up at -600 from the fixed values set here, whatever the camera
+			// emitterY always ends up at -600 from the fixed values set here, whatever the camera
 			// gives.
-			int ccy = (int)Camera.MinPosition.Y;
-			ccy = -400;
-			if (ccy != 170) {
-				ccy = -600;
+			int emitterY = (int)Camera.MinPosition.Y;
+			emitterY = -400;
+			if (emitterY != 170) {
+				emitterY = -600;
 			}
 			
 			// A single-screen level gets four emitters at x 80 to 320. Wider levels get one
@@ -915,16 +915,16 @@ namespace NortaTec
 			if (Convert.ToInt32 (Camera.MaxPosition.X) == 240) {
 				snowing = new Snowing (4);
 				
-				snowing.AddParticles (new Vector2 (80, ccy));
-				snowing.AddParticles (new Vector2 (160, ccy));
-				snowing.AddParticles (new Vector2 (240, ccy));
-				snowing.AddParticles (new Vector2 (320, ccy));
+				snowing.AddParticles (new Vector2 (80, emitterY));
+				snowing.AddParticles (new Vector2 (160, emitterY));
+				snowing.AddParticles (new Vector2 (240, emitterY));
+				snowing.AddParticles (new Vector2 (320, emitterY));
 				particles.Add (snowing);
 				return;
 			}
 			snowing = new Snowing (Convert.ToInt32 (Camera.MaxPosition.X + 80) / 80);
 			for (int ii = 80; ii < Convert.ToInt32 (Camera.MaxPosition.X + 80); ii += 80) {
-				snowing.AddParticles (new Vector2 (ii, ccy));
+				snowing.AddParticles (new Vector2 (ii, emitterY));
 			}
 			particles.Add (snowing);
 		}
@@ -944,14 +944,14 @@ namespace NortaTec
 			// When gravity has flipped, every rock (Tag 10000 or more) already on screen is given
 			// a new move, so it falls toward the new "down".
 			if (!previousGrav.Equals (world.Gravity)) {
-				foreach (Sprite f in Children) {
-					if (f.Tag >= 10000) {
-						setMoveRocks (f);
+				foreach (Sprite child in Children) {
+					if (child.Tag >= 10000) {
+						setMoveRocks (child);
 					}
 				}
 				previousGrav = world.Gravity;
 			}
-			Vector2 gw = EngineManager.Instance.windowWidthHeight;
+			Vector2 screenSize = EngineManager.Instance.windowWidthHeight;
 			Random rnd = new Random ();
 			string bg = String.Format ("rock{0}", ((rnd.Next ()) % 6));
 			Sprite rock = new Sprite (bg, "Content/Sprites/menu_buttons.xml");
@@ -962,15 +962,15 @@ namespace NortaTec
 			if (rnd.Next () % 2 == 0) {
 				rock.effects = SpriteEffects.FlipVertically;
 			}
-			Vector2 p = world.Gravity;
+			Vector2 gravity = world.Gravity;
 			Vector2 size = EngineManager.Instance.windowWidthHeight;
 			// Rocks spawn above the screen under downward gravity and below it under upward
 			// gravity. If Y gravity is zero the rock keeps its default position.
-			if (p.Y > 0) {
+			if (gravity.Y > 0) {
 				rock.Position = new Vector2 ((rnd.Next () % (int)Camera.MaxPosition.X) + 80, -600);
 			}
-			if (p.Y < 0) {
-				rock.Position = new Vector2 ((rnd.Next () % (int)Camera.MaxPosition.X) + 80, gw.Y);
+			if (gravity.Y < 0) {
+				rock.Position = new Vector2 ((rnd.Next () % (int)Camera.MaxPosition.X) + 80, screenSize.Y);
 			}
 			setMoveRocks (rock);
 			
@@ -980,14 +980,14 @@ namespace NortaTec
 		
 		public void setMoveRocks (Sprite sprite)
 		{
-			Vector2 p = world.Gravity;
+			Vector2 gravity = world.Gravity;
 			
 			// Earlier move and rotate actions are cleared first, so a flipped rock does not run
 			// two moves at once.
 			NortaTec.Actions.ActionManager.Instance.RemoveAllActionsForTarget (sprite);
 			Random rnd = new Random ();
 			NortaTec.Actions.MoveTo move = null;
-			if (p.Y > 0) {
+			if (gravity.Y > 0) {
 				// The fall lasts 160 to 239 ticks. The spin takes 30 to 59 ticks per full turn, in
 				// a random direction.
 				move = new NortaTec.Actions.MoveTo (
@@ -995,7 +995,7 @@ namespace NortaTec
 				new Vector2 (sprite.Position.X, EngineManager.Instance.windowWidthHeight.Y)
 				);
 			}
-			if (p.Y < 0) {
+			if (gravity.Y < 0) {
 				move = new NortaTec.Actions.MoveTo (
 						(160 + (rnd.Next () % 80)),
 				new Vector2 (sprite.Position.X, -400 + 0)
