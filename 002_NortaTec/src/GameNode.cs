@@ -110,9 +110,7 @@ namespace NortaTec
 			int world = 2;
 			int level = 11;
 			
-			string l = String.Format ("Content/levels/level{0}_{1}.svg", world, level);
-			
-			InitGameNode (l, level, world);
+			InitGameNode (String.Format ("Content/levels/level{0}_{1}.svg", world, level), level, world);
 		}
 		Sprite backgroundS;
 		public void InitGameNode (string levelName, int lvl, int cworld)
@@ -250,8 +248,7 @@ namespace NortaTec
 			int firstCloud = rnd.Next (int.MaxValue) % 3;
 			int cloudY = rnd.Next (int.MaxValue) % (int)(EngineManager.Instance.windowWidthHeight.Y / cloudCount);
 			for (int i = 0; i < cloudCount; i++) {
-				string bg = String.Format ("chmura0{0}", ((firstCloud + i) % 3) + 1);
-				Sprite cloud = new Sprite (bg, "Content/Sprites/menu_buttons.xml");
+				Sprite cloud = new Sprite (String.Format ("chmura0{0}", ((firstCloud + i) % 3) + 1), "Content/Sprites/menu_buttons.xml");
 				// Heights wrap within one fifth of the screen height. With an 800 px screen the
 				// step is 800/7 ≈ 114 and the wrap is 160, which keeps the clouds near the top.
 				cloudY = (int)(cloudY + EngineManager.Instance.windowWidthHeight.Y / (cloudCount + 3)) % (int)(EngineManager.Instance.windowWidthHeight.Y / (cloudCount + 1));
@@ -725,8 +722,7 @@ namespace NortaTec
 		{
 			
 						
-			List<Body> body = world.BodyList;
-			foreach (Body currentBody in body) {
+			foreach (Body currentBody in world.BodyList) {
 				BodyNode userData = (BodyNode)currentBody.UserData;
 				if (userData != null) {
 					userData.Update (gameTime);
@@ -740,8 +736,7 @@ namespace NortaTec
 
 		public void onEnterTransitionDidFinish ()
 		{
-			List<Body> body = world.BodyList;
-			foreach (Body currentBody in body) {
+			foreach (Body currentBody in world.BodyList) {
 				BodyNode userData = (BodyNode)currentBody.UserData;
 				if (userData != null) {
 					userData.onEnterTransitionDidFinish ();
@@ -768,7 +763,7 @@ namespace NortaTec
 				this.fadeOut += 0.075f;
 				
 				// On fade-out the scene colour is scaled toward black by 0.075 per frame.
-				Color = new Color ((byte)(Color.R * (1 - fadeOut)), (byte)(Color.G * (1 - fadeOut)), (byte)(Color.B * (1 - fadeOut)), (byte)Color.A);
+				Color = new Color ((byte)(Color.R * (1 - fadeOut)), (byte)(Color.G * (1 - fadeOut)), (byte)(Color.B * (1 - fadeOut)), Color.A);
 				this.setColor (Color);
 			}
 			
@@ -776,12 +771,11 @@ namespace NortaTec
 				// On fade-in a full-screen overlay fades out over about 14 frames (0.075 each).
 				// After that the scene becomes Active and the enter hooks run.
 				this.fadeOut += 0.075f;
-				Rectangle level = new Rectangle (-3000, -3000, 9000, 9000);
 				
 				
 				EngineManager.Instance.spriteBatch.Draw (
 					this.fadeTex,
-					level,
+					new Rectangle (-3000, -3000, 9000, 9000),
 					null,
 					new Color ((byte)(255 * (1 - fadeOut)), (byte)(255 * (1 - fadeOut)), (byte)(255 * (1 - fadeOut)), (byte)(255 * (1 - fadeOut))),
 					0,
@@ -953,8 +947,7 @@ namespace NortaTec
 			}
 			Vector2 screenSize = EngineManager.Instance.windowWidthHeight;
 			Random rnd = new Random ();
-			string bg = String.Format ("rock{0}", ((rnd.Next ()) % 6));
-			Sprite rock = new Sprite (bg, "Content/Sprites/menu_buttons.xml");
+			Sprite rock = new Sprite (String.Format ("rock{0}", ((rnd.Next ()) % 6)), "Content/Sprites/menu_buttons.xml");
 			// Rock tags start at 10000 and go up by one each time, which is how runRocks finds
 			// existing rocks.
 			rock.Tag = rockTAG++;
