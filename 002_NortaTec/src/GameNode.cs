@@ -538,7 +538,7 @@ namespace NortaTec
 		{
 			// Levels run from 1 to 24 within a world. After 24 the game goes to the world menu, or
 			// to the outro on the last world.
-			if (currentLevel < 24) {
+			if (currentLevel < Common.MAX_LEVELS) {
 				// In trial mode, finishing level 8 or higher raises the buy prompt but still loads
 				// the next level behind it.
 				if (Guide.IsTrialMode &  currentLevel >= 8) {
@@ -559,7 +559,7 @@ namespace NortaTec
 				}
 			
 			} else {
-				if (this.currentLevel >= 24 && currentWorld != Common.MAX_WORLD) {
+				if (this.currentLevel >= Common.MAX_LEVELS && currentWorld != Common.MAX_WORLD) {
 					EngineManager.windowStack.ReplaceScene (new SubMenuScene (this.currentWorld));
 				} else {
 					EngineManager.windowStack.ReplaceScene (new Outro ());
