@@ -23,11 +23,11 @@ namespace NortaTec.Scenes
         public bool showedInGameMenu, summaryShowed, tutorialShowed, showedAreYouSure;
         private GameNode gameNode;
 
-        private StaticText summaryText, summaryText2;
+        private StaticText summaryText, summaryScoreText;
 
         private Sprite tiltSprite, touchSprite;
 
-        public StaticText levelLabel, levelLabel2;
+        public StaticText levelLabel, scoreLabel;
         public StaticText debugText;
 
         private static bool touch = true;
@@ -52,7 +52,7 @@ namespace NortaTec.Scenes
 
         private Button yes, no;
         private Sprite bgNode_1, bgNode_2;
-        private StaticText yesText, noText, levelP;
+        private StaticText yesText, noText, progressLostText;
         private RepeatForever rightFingerSeq, leftFingerSeq;
 
         private float time;
@@ -77,7 +77,7 @@ namespace NortaTec.Scenes
             initLabels();
         
             levelLabel.Visible = false;
-            levelLabel2.Visible = false;
+            scoreLabel.Visible = false;
 
             if (!gameNode.levelName.Contains("credits"))
             {
@@ -139,13 +139,13 @@ namespace NortaTec.Scenes
             if (score == 1)
                 score = 0;
 
-			int tempyPos = 45;
+			int bottomOffset = 45;
 
 			// Polish text is placed 5 pixels higher at the bottom of the screen.
 			if (System.Globalization.CultureInfo.CurrentCulture.TwoLetterISOLanguageName.Equals("pl"))
-				tempyPos = 50;
+				bottomOffset = 50;
 
-            levelLabel = new StaticText(new Vector2(30, EngineManager.Instance.windowWidthHeight.Y - tempyPos), new Vector2(0, 0));
+            levelLabel = new StaticText(new Vector2(30, EngineManager.Instance.windowWidthHeight.Y - bottomOffset), new Vector2(0, 0));
             levelLabel.Visible = false;
             levelLabel.setAnchor(new Vector2(0.0f, 0.5f));
             levelLabel.Text = String.Format("{0}-{1}", gameNode.currentWorld, gameNode.currentLevel);
@@ -154,14 +154,14 @@ namespace NortaTec.Scenes
             levelLabel.setScale(0.4f);
             addControl(levelLabel);
 
-            levelLabel2 = new StaticText(new Vector2(280, EngineManager.Instance.windowWidthHeight.Y - tempyPos), new Vector2(0, 0));
-            levelLabel2.Visible = false;
-			levelLabel2.setAnchor(new Vector2(0.0f, 0.5f));
-			levelLabel2.Text = String.Format(Strings.Strings.Score + ": {0}", score);
-            levelLabel2.Color = Color.White;
-            levelLabel2.zOrder = 1;
-            levelLabel2.setScale(0.4f);
-            addControl(levelLabel2);
+            scoreLabel = new StaticText(new Vector2(280, EngineManager.Instance.windowWidthHeight.Y - bottomOffset), new Vector2(0, 0));
+            scoreLabel.Visible = false;
+			scoreLabel.setAnchor(new Vector2(0.0f, 0.5f));
+			scoreLabel.Text = String.Format(Strings.Strings.Score + ": {0}", score);
+            scoreLabel.Color = Color.White;
+            scoreLabel.zOrder = 1;
+            scoreLabel.setScale(0.4f);
+            addControl(scoreLabel);
         }
 
         private void initDebugText()
@@ -214,7 +214,7 @@ namespace NortaTec.Scenes
 			{
 
 				summaryText.onDraw(gameTime);
-				summaryText2.onDraw(gameTime);
+				summaryScoreText.onDraw(gameTime);
 
 				nextButton.onHandleInput(gameTime);
 				backButton.onHandleInput(gameTime);
@@ -277,9 +277,9 @@ namespace NortaTec.Scenes
                     createInGameMenu();
                     gameNode.TogglePause();
                     ActionManager.Instance.RemoveAllActionsForTarget(levelLabel);
-                    ActionManager.Instance.RemoveAllActionsForTarget(levelLabel2);
+                    ActionManager.Instance.RemoveAllActionsForTarget(scoreLabel);
                     levelLabel.Color = Color.White;
-                    levelLabel2.Color = Color.White;
+                    scoreLabel.Color = Color.White;
                 }
         }
 
@@ -329,7 +329,7 @@ namespace NortaTec.Scenes
                 no.Visible = true;
                 yesText.Visible = true;
                 noText.Visible = true;
-                levelP.Visible = true;
+                progressLostText.Visible = true;
             }
             else
             {
@@ -387,13 +387,13 @@ namespace NortaTec.Scenes
                 messageBoxNode.AddChild(yes);
                 messageBoxNode.AddChild(no);
 
-				levelP = new StaticText(new Vector2(-40, 0), new Vector2(0, 0));
-				levelP.Text = Strings.Strings.UI_LevelProgresswillbeLost;
-				levelP.setScale(0.40f);
-                levelP.Font.LineSpacing = 100;
-				levelP.Rotation = (float)-(Math.PI / 2);
+				progressLostText = new StaticText(new Vector2(-40, 0), new Vector2(0, 0));
+				progressLostText.Text = Strings.Strings.UI_LevelProgresswillbeLost;
+				progressLostText.setScale(0.40f);
+                progressLostText.Font.LineSpacing = 100;
+				progressLostText.Rotation = (float)-(Math.PI / 2);
 
-                messageBoxNode.AddChild(levelP,1);
+                messageBoxNode.AddChild(progressLostText,1);
             }
         }
         public void destroyMessageBox()
@@ -405,7 +405,7 @@ namespace NortaTec.Scenes
             no.Visible = false;
             yesText.Visible = false;
             noText.Visible = false;
-            levelP.Visible = false;
+            progressLostText.Visible = false;
             showedAreYouSure = false;
             for (int i = 0; i < 4; i++)
                 fromWhere[i] = false;
@@ -487,12 +487,12 @@ namespace NortaTec.Scenes
 			playButton.Color = Color.White;
 			playButton.Clicked += new OnClickEventHandler(playButton_Clicked);
 
-			Sprite temp3 = new Sprite("continue", "Content/Sprites/menu_buttons.xml");
-			temp3.zOrder = 0.1f;
-			temp3.Tag = 109;
-			temp3.isControl = true;
-			temp3.Color = Color.White;
-			playButton.AddChild(temp3);
+			Sprite continueTexture = new Sprite("continue", "Content/Sprites/menu_buttons.xml");
+			continueTexture.zOrder = 0.1f;
+			continueTexture.Tag = 109;
+			continueTexture.isControl = true;
+			continueTexture.Color = Color.White;
+			playButton.AddChild(continueTexture);
 
 			backgroundNode.AddChild(playButton);
            
@@ -684,9 +684,9 @@ namespace NortaTec.Scenes
             showedInGameMenu = false;
 
             ActionManager.Instance.RemoveAllActionsForTarget(levelLabel);
-            ActionManager.Instance.RemoveAllActionsForTarget(levelLabel2);
+            ActionManager.Instance.RemoveAllActionsForTarget(scoreLabel);
             levelLabel.Color = new Color(0,0,0,0);
-            levelLabel2.Color = new Color(0,0,0,0);
+            scoreLabel.Color = new Color(0,0,0,0);
         }
         public void hideTutorial()
         {
@@ -815,14 +815,14 @@ namespace NortaTec.Scenes
         {
             // The panda moves 120 to the right and back with easing. The body also spins a full
             // turn each way. Each cycle repeats 1000 times.
-            Repeat rep = new Repeat(Sequence.Construct(new EaseSineInOut(new MoveBy(30, new Vector2(120, 0))), new EaseSineInOut(new MoveBy(30, new Vector2(-120, 0)))),1000);
-            Repeat repRot = new Repeat(Sequence.Construct(new EaseSineInOut(new RotateBy(30, (float)(2*Math.PI))), new EaseSineInOut(new RotateBy(30, (float)(-2* Math.PI)))), 1000);
-            Repeat rep2 = new Repeat(Sequence.Construct(new EaseSineInOut(new MoveBy(30, new Vector2(120, 0))),new EaseSineInOut(new MoveBy(30, new Vector2(-120, 0)))),1000);
+            Repeat bodyMove = new Repeat(Sequence.Construct(new EaseSineInOut(new MoveBy(30, new Vector2(120, 0))), new EaseSineInOut(new MoveBy(30, new Vector2(-120, 0)))),1000);
+            Repeat bodySpin = new Repeat(Sequence.Construct(new EaseSineInOut(new RotateBy(30, (float)(2*Math.PI))), new EaseSineInOut(new RotateBy(30, (float)(-2* Math.PI)))), 1000);
+            Repeat headMove = new Repeat(Sequence.Construct(new EaseSineInOut(new MoveBy(30, new Vector2(120, 0))),new EaseSineInOut(new MoveBy(30, new Vector2(-120, 0)))),1000);
             
 
-            ActionManager.Instance.AddAction(rep, this.pandaBodySprite);
-            ActionManager.Instance.AddAction(repRot, this.pandaBodySprite);
-            ActionManager.Instance.AddAction(rep2, this.pandaHeadSprite);
+            ActionManager.Instance.AddAction(bodyMove, this.pandaBodySprite);
+            ActionManager.Instance.AddAction(bodySpin, this.pandaBodySprite);
+            ActionManager.Instance.AddAction(headMove, this.pandaHeadSprite);
         }
         private void startTutorialTouchControl()
         {
@@ -844,13 +844,13 @@ namespace NortaTec.Scenes
             ActionManager.Instance.RemoveAllActionsForTarget(this.pandaBodySprite);
             ActionManager.Instance.RemoveAllActionsForTarget(this.pandaHeadSprite);
 
-            Repeat rep = new Repeat(Sequence.Construct(new EaseSineInOut(new MoveBy(30, new Vector2(120, 0))), new EaseSineInOut(new MoveBy(30, new Vector2(-120, 0)))),1000);
-            Repeat repRot = new Repeat(Sequence.Construct(new EaseSineInOut(new RotateBy(30, (float)(2* Math.PI))), new EaseSineInOut(new RotateBy(30, (float)(-2* Math.PI)))),1000);
-            Repeat rep2 = new Repeat(Sequence.Construct(new EaseSineInOut(new MoveBy(30, new Vector2(120, 0))), new EaseSineInOut(new MoveBy(30, new Vector2(-120, 0)))),1000);
+            Repeat bodyMove = new Repeat(Sequence.Construct(new EaseSineInOut(new MoveBy(30, new Vector2(120, 0))), new EaseSineInOut(new MoveBy(30, new Vector2(-120, 0)))),1000);
+            Repeat bodySpin = new Repeat(Sequence.Construct(new EaseSineInOut(new RotateBy(30, (float)(2* Math.PI))), new EaseSineInOut(new RotateBy(30, (float)(-2* Math.PI)))),1000);
+            Repeat headMove = new Repeat(Sequence.Construct(new EaseSineInOut(new MoveBy(30, new Vector2(120, 0))), new EaseSineInOut(new MoveBy(30, new Vector2(-120, 0)))),1000);
             
-            ActionManager.Instance.AddAction(rep, this.pandaBodySprite);
-            ActionManager.Instance.AddAction(repRot, this.pandaBodySprite);
-            ActionManager.Instance.AddAction(rep2, this.pandaHeadSprite);
+            ActionManager.Instance.AddAction(bodyMove, this.pandaBodySprite);
+            ActionManager.Instance.AddAction(bodySpin, this.pandaBodySprite);
+            ActionManager.Instance.AddAction(headMove, this.pandaHeadSprite);
 
             this.pandaBodySprite.Position = new Vector2(-60, -45);
             this.pandaHeadSprite.Position = new Vector2(-60, -45);
@@ -864,7 +864,7 @@ namespace NortaTec.Scenes
             // The device picture first tilts 15 degrees one way, then 30 degrees back, so it ends
             // 15 degrees the other way. It then keeps swinging 30 degrees each way around the
             // middle, with a 20-unit pause at each side.
-            Sequence rep3 = new Sequence(new RotateBy(10, MathHelper.ToRadians(15)),
+            Sequence deviceSwing = new Sequence(new RotateBy(10, MathHelper.ToRadians(15)),
                         new Sequence(new DelayTime(20),
                         new Sequence(new RotateBy(10, MathHelper.ToRadians(-30)),
                         new Sequence(new DelayTime(20),
@@ -872,7 +872,7 @@ namespace NortaTec.Scenes
                         new Sequence(new DelayTime(20),
                         new Sequence(new RotateBy(10, MathHelper.ToRadians(-30)),
                         new DelayTime(20)))),1000)))));
-            ActionManager.Instance.AddAction(rep3, this.tut);
+            ActionManager.Instance.AddAction(deviceSwing, this.tut);
         }
         public void showLevelSummary()
         {
@@ -887,18 +887,18 @@ namespace NortaTec.Scenes
                 this.levelSummary();
                 ActionManager.Instance.RemoveAllActionsForTarget(levelLabel);
 				levelLabel.Color = new Color(0,0,0,0);
-                ActionManager.Instance.RemoveAllActionsForTarget(levelLabel2);
-				levelLabel2.Color = new Color(0,0,0,0);
+                ActionManager.Instance.RemoveAllActionsForTarget(scoreLabel);
+				scoreLabel.Color = new Color(0,0,0,0);
             }
         }
         public void levelSummary()
         {
             levelLabel.Visible = false;
-            levelLabel2.Visible = false;
+            scoreLabel.Visible = false;
             // Start of the level score: 700 per collected star. Example: 3 stars give 2100 before
             // the time bonus.
-            int oldLevelScore = 700 * gameNode.Score;
-            int oldScore = Common.savedGameTEMP.scores[Common.CURRENT_WORLD*Common.MAX_LEVELS + gameNode.currentLevel - 1];
+            int newLevelScore = 700 * gameNode.Score;
+            int storedScore = Common.savedGameTEMP.scores[Common.CURRENT_WORLD*Common.MAX_LEVELS + gameNode.currentLevel - 1];
 
             time = gameNode.Time;
             timeSprCurrentTime = 0;
@@ -913,24 +913,24 @@ namespace NortaTec.Scenes
             while (timeSprCurrentTime < (3000 / time))
             {
                 timeSprCurrentTime += timeSumaryStep;
-                oldLevelScore += (int)timeSprCurrentTime;
+                newLevelScore += (int)timeSprCurrentTime;
             }
             // The last pass pushes timeSprCurrentTime past the limit. Taking it back out leaves
             // only the steps that stayed under the limit, as summaryTime does when it stops adding
             // at the limit.
-            oldLevelScore -= (int)timeSprCurrentTime;
+            newLevelScore -= (int)timeSprCurrentTime;
 
             // The score is saved only when it beats the stored score for this slot. The slot index
             // is world * MAX_LEVELS + level - 1, so levels here count from 1.
-            if(oldLevelScore >Common.savedGameTEMP.scores[Common.CURRENT_WORLD*Common.MAX_LEVELS + gameNode.currentLevel - 1])
-                Common.DoSaveGame(gameNode.currentLevel, gameNode.Score, oldLevelScore);
+            if(newLevelScore >Common.savedGameTEMP.scores[Common.CURRENT_WORLD*Common.MAX_LEVELS + gameNode.currentLevel - 1])
+                Common.DoSaveGame(gameNode.currentLevel, gameNode.Score, newLevelScore);
 			summaryShowed = true;
             Scale = Vector2.One;
             
-			Sprite back = new Sprite("menu plansza 01", "Content/Sprites/menu_buttons.xml");
-			back.Position = EngineManager.Instance.windowWidthHeight / 2;
-			back.Color = Color.White;
-			AddChild(back, 0.5f, 25);
+			Sprite summaryPanel = new Sprite("menu plansza 01", "Content/Sprites/menu_buttons.xml");
+			summaryPanel.Position = EngineManager.Instance.windowWidthHeight / 2;
+			summaryPanel.Color = Color.White;
+			AddChild(summaryPanel, 0.5f, 25);
 
 			backButton = new Button(0, 0);
 			backButton.setSprite("small_button", "Content/Sprites/menu_buttons.xml");
@@ -945,7 +945,7 @@ namespace NortaTec.Scenes
 			backButton.AddChild(backTexture);
 			backTexture.Color = Color.White;
 
-			back.AddChild(backButton);
+			summaryPanel.AddChild(backButton);
 
 			restartButton2 = new Button(0, 75);
 			restartButton2.setAnchor(new Vector2(0.5f,0.5f));
@@ -954,13 +954,13 @@ namespace NortaTec.Scenes
 			restartButton2.Color = Color.White;
 			restartButton2.Clicked += new OnClickEventHandler(restartButton_Clicked);
 
-			Sprite temp = new Sprite("replay", "Content/Sprites/menu_buttons.xml");
-			temp.zOrder = 1f;
-			temp.isControl = true;
-			temp.Color = Color.White;
-			restartButton2.AddChild(temp);
+			Sprite replayTexture = new Sprite("replay", "Content/Sprites/menu_buttons.xml");
+			replayTexture.zOrder = 1f;
+			replayTexture.isControl = true;
+			replayTexture.Color = Color.White;
+			restartButton2.AddChild(replayTexture);
 
-            back.AddChild(restartButton2);
+            summaryPanel.AddChild(restartButton2);
 
 			nextButton = new Button(0, 150);
             nextButton.setAnchor(new Vector2(0.5f,0.5f));
@@ -975,7 +975,7 @@ namespace NortaTec.Scenes
             nextLevelTexture.Color = Color.White;
             nextButton.AddChild(nextLevelTexture);
 
-            back.AddChild(nextButton);
+            summaryPanel.AddChild(nextButton);
 
             summaryText = new StaticText(new Vector2(0, -80), new Vector2(0, 0));
             summaryText.setAnchor(0.5f, 0.5f);
@@ -983,33 +983,33 @@ namespace NortaTec.Scenes
             summaryText.Text = Strings.Strings.Ice_Bonus;
             summaryText.zOrder = 0.9f;
             summaryText.Color = Color.White;
-            back.AddChild(summaryText);
+            summaryPanel.AddChild(summaryText);
 
-            summaryText2 = new StaticText(new Vector2(0, -50), new Vector2(0, 0));
-            summaryText2.setAnchor(0.5f, 0.5f);
-            summaryText2.setScale(0.4f);
-            summaryText2.Text = "";
-            summaryText2.zOrder = 0.9f;
-            summaryText2.Color = Color.White;
-            back.AddChild(summaryText2);
+            summaryScoreText = new StaticText(new Vector2(0, -50), new Vector2(0, 0));
+            summaryScoreText.setAnchor(0.5f, 0.5f);
+            summaryScoreText.setScale(0.4f);
+            summaryScoreText.Text = "";
+            summaryScoreText.zOrder = 0.9f;
+            summaryScoreText.Color = Color.White;
+            summaryPanel.AddChild(summaryScoreText);
 
             if(System.Globalization.CultureInfo.CurrentCulture.TwoLetterISOLanguageName.Equals("pl")){
                 summaryText.Font.LineSpacing = 80;
-                summaryText2.Font.LineSpacing = 80;
+                summaryScoreText.Font.LineSpacing = 80;
             }
             if (System.Globalization.CultureInfo.CurrentCulture.TwoLetterISOLanguageName.Equals("es"))
             {
                 summaryText.Font.LineSpacing = 80;
-                summaryText2.Font.LineSpacing = 80;
+                summaryScoreText.Font.LineSpacing = 80;
             }
             if (System.Globalization.CultureInfo.CurrentCulture.TwoLetterISOLanguageName.Equals("fr"))
             {
                 summaryText.Font.LineSpacing = 80;
-                summaryText2.Font.LineSpacing = 80;
+                summaryScoreText.Font.LineSpacing = 80;
             }
 
             CallFuncN temp2 = new CallFuncN(new NortaTec.Actions.CallFuncSender(showPopupWindow));
-            ActionManager.Instance.AddAction(temp2, back);
+            ActionManager.Instance.AddAction(temp2, summaryPanel);
 
 			EngineManager.Instance.musicManager.PlaySoundEffect("score");
             for (int i = 0; i < gameNode.Score; i++)
@@ -1046,13 +1046,13 @@ namespace NortaTec.Scenes
 
 			// The high-score badge is compared against the stored score read before the save
 			// above. Reading it after the save would hide the badge on every new record.
-			if (oldLevelScore > oldScore)
+			if (newLevelScore > storedScore)
 			{
 				medal = new Sprite("new_highscore", "Content/Sprites/menu_buttons.xml");
 				medal.Visible = false;
-				medal.Position = new Vector2(back.texture_.GetTextureRect().Width / 2 -12, -back.texture_.GetTextureRect().Height / 2 + 18);
+				medal.Position = new Vector2(summaryPanel.texture_.GetTextureRect().Width / 2 -12, -summaryPanel.texture_.GetTextureRect().Height / 2 + 18);
 				medal.Scale = Vector2.One * 0.75f;
-				back.AddChild(medal, 0.1f);
+				summaryPanel.AddChild(medal, 0.1f);
 			}
 
 			this.setColor(Color.White);
@@ -1076,7 +1076,7 @@ namespace NortaTec.Scenes
 			if (this.timeSprCurrentTime >= 3000 / this.time)
 			{
                 summaryText.Text = Strings.Strings.Final_Score;
-                summaryText2.Text = this.levelScore.ToString();
+                summaryScoreText.Text = this.levelScore.ToString();
 
                 if (medal != null)
                 {
@@ -1092,12 +1092,12 @@ namespace NortaTec.Scenes
                 if (System.Globalization.CultureInfo.CurrentCulture.TwoLetterISOLanguageName.Equals("pl"))
                 {
                     summaryText.Text = Strings.Strings.Time_Bonus;
-                    summaryText2.Text =  levelScore.ToString();
+                    summaryScoreText.Text =  levelScore.ToString();
                 }
                 else
                 {
                     summaryText.Text = Strings.Strings.Time_Bonus;
-                    summaryText2.Text = levelScore.ToString();
+                    summaryScoreText.Text = levelScore.ToString();
                 }
 				CallFuncN showSumeryTime = new CallFuncN(new NortaTec.Actions.CallFuncSender(summaryTime));
 				// Each tick schedules the next one, so the count runs until the limit is reached
@@ -1112,9 +1112,9 @@ namespace NortaTec.Scenes
         private void showPopup(object sender)
         {
 			EngineManager.Instance.musicManager.PlaySoundEffect("star");
-            Sprite sender2 = (Sprite)sender;
-            sender2.Visible = true;
-            Vector2 oldScale = sender2.Scale;
+            Sprite star = (Sprite)sender;
+            star.Visible = true;
+            Vector2 oldScale = star.Scale;
             int step = 15;
             // This is a squash-and-stretch bounce. Each ScaleTo multiplies the scale captured
             // before it, and the last step brings it back to that scale. A step of 15 makes this
@@ -1127,58 +1127,58 @@ namespace NortaTec.Scenes
             this.summaryText.Text = Strings.Strings.Ice_Bonus;
             // The Tag holds the star index from zero, so star n shows (n + 1) * 700. Example: the
             // third star, Tag 2, shows 2100.
-            this.summaryText2.Text = ((sender2.Tag +1)*700).ToString();
-            this.levelScore = (1 + sender2.Tag) * 700;
-            ActionManager.Instance.AddAction(action, sender2);
+            this.summaryScoreText.Text = ((star.Tag +1)*700).ToString();
+            this.levelScore = (1 + star.Tag) * 700;
+            ActionManager.Instance.AddAction(action, star);
         }
         private void totalScore(object sender)
         {
             levelScore += (int)(3000 / gameNode.Time);
             summaryText.Text = Strings.Strings.Final_Score;
-            summaryText2.Text = levelScore.ToString();
+            summaryScoreText.Text = levelScore.ToString();
         }
         private void showPopupWindow(object sender)
         {
-            Node sender2 = (Node)sender;
-            sender2.Visible = true;
-            Vector2 oldScale = sender2.Scale;
+            Node node = (Node)sender;
+            node.Visible = true;
+            Vector2 oldScale = node.Scale;
             int step = 10;
             Sequence action = new Sequence(new ScaleTo(0.06f * step, oldScale.X * 1.2f, oldScale.Y * 0.8f),
 						new Sequence(new ScaleTo(0.07f * step, oldScale.X * 0.85f, oldScale.Y * 1.15f),
 						new Sequence(new ScaleTo(0.09f * step, oldScale.X * 1.10f, oldScale.Y * 0.9f),
 						new Sequence(new ScaleTo(0.1f * step, oldScale.X * 0.95f, oldScale.Y * 1.05f), new ScaleTo(0.12f * step, oldScale.X * 1, oldScale.Y * 1)))));
-            ActionManager.Instance.AddAction(action, sender2);
+            ActionManager.Instance.AddAction(action, node);
         }
         public void onUpdateScore(int newScore)
         {
             // Milestones count all stars collected in total, plus the stars from this level. Each
             // milestone checks for an exact value, so it is awarded only when the total lands on
             // that number.
-            int tempScore = Common.starsCollected + newScore;
+            int totalStars = Common.starsCollected + newScore;
 
-            if (tempScore == 15)
+            if (totalStars == 15)
                 LiveSupport.AwardAchivement(LiveSupport.LOLLIPOPS_15);
             else
-                if (tempScore == 40)
+                if (totalStars == 40)
                     LiveSupport.AwardAchivement(LiveSupport.LOLLIPOPS_40);
                 else
-                    if (tempScore == 80)
+                    if (totalStars == 80)
                         LiveSupport.AwardAchivement(LiveSupport.LOLLIPOPS_80);
                     else
-                        if (tempScore == 160)
+                        if (totalStars == 160)
                             LiveSupport.AwardAchivement(LiveSupport.LOLLIPOPS_160);
                         else
-                            if (tempScore == 240)
+                            if (totalStars == 240)
                                 LiveSupport.AwardAchivement(LiveSupport.LOLLIPOPS_240);
                             else
-                                if (tempScore == 363)
+                                if (totalStars == 363)
                                     LiveSupport.AwardAchivement(LiveSupport.LOLLIPOPS_ALL);
                 
             // World 1, level 0 checks for milestones but never draws the star row.
             if (gameNode.currentWorld == 1 && gameNode.currentLevel == 0)
                 return;
 
-            Vector2 wHeight = EngineManager.Instance.windowWidthHeight;
+            Vector2 windowSize = EngineManager.Instance.windowWidthHeight;
             // The old star row is unlinked by hand, by removing it from Children and clearing
             // Parent, before a new row is built. Without this, each score update would stack
             // another row on top.
@@ -1210,7 +1210,7 @@ namespace NortaTec.Scenes
                 // Example: on a 480-wide screen with 50-pixel stars, the slots sit at x = 290, 340
                 // and 390.
                 scoreSprite.Position = new Vector2(
-                                            wHeight.X + scoreSprite.texture_.GetTextureRect().Width * i - 3 * scoreSprite.texture_.GetTextureRect().Width - 40,
+                                            windowSize.X + scoreSprite.texture_.GetTextureRect().Width * i - 3 * scoreSprite.texture_.GetTextureRect().Width - 40,
                                             scoreSprite.texture_.GetTextureRect().Height / 2 + 10);
                 score.AddChild(scoreSprite);
             }
@@ -1266,9 +1266,9 @@ namespace NortaTec.Scenes
                 Sequence fadeOut = new Sequence(new DelayTime(1.0f), new FadeOut(40));
                 ActionManager.Instance.AddAction(fadeOut, levelLabel);
 
-                levelLabel2.Visible = true;
+                scoreLabel.Visible = true;
                 Sequence fadeOut2 = new Sequence(new DelayTime(1.0f), new FadeOut(40));
-                ActionManager.Instance.AddAction(fadeOut2, levelLabel2);
+                ActionManager.Instance.AddAction(fadeOut2, scoreLabel);
             }
         }
 
