@@ -168,8 +168,7 @@ namespace NortaTec.Scenes
         {
             debugText = new StaticText(new Vector2(0, 45), new Vector2(0, 0));
             debugText.anchor = new Vector2(0.0f, 0.5f);
-            float d = 0;
-            debugText.Text = String.Format("Debug:{0}", d);
+            debugText.Text = String.Format("Debug:{0}", 0f);
             debugText.Color = Color.Magenta;
             debugText.zOrder = 1;
             debugText.setScale(0.4f);
@@ -517,14 +516,14 @@ namespace NortaTec.Scenes
 			controlButton.Clicked += new OnClickEventHandler(controlButton_Clicked);
 
 			touchSprite = new Sprite("touch", "Content/Sprites/menu_buttons.xml");
-			touchSprite.Position = new Vector2(-(float)touchSprite.texture_.GetTextureRect().Width / 1.25f, 0);
+			touchSprite.Position = new Vector2(-touchSprite.texture_.GetTextureRect().Width / 1.25f, 0);
 			touchSprite.zOrder = 0.02f;
 			touchSprite.Color = Color.White;
 			touchSprite.isControl = true;
 			controlButton.AddChild(touchSprite);
 
 			tiltSprite = new Sprite("tilt", "Content/Sprites/menu_buttons.xml");
-			tiltSprite.Position = new Vector2((float)touchSprite.texture_.GetTextureRect().Width / 1.25f, 0);
+			tiltSprite.Position = new Vector2(touchSprite.texture_.GetTextureRect().Width / 1.25f, 0);
 			tiltSprite.zOrder = 0.01f;
 			tiltSprite.Color = Color.White;
 			tiltSprite.isControl = true;
@@ -555,8 +554,7 @@ namespace NortaTec.Scenes
 				pauseButton.Color = new Color(180, 180, 180, 255);
 			}
 
-			CallFuncN temp = new CallFuncN(new NortaTec.Actions.CallFuncSender(showPopupWindow));
-			ActionManager.Instance.AddAction(temp, backgroundNode);
+			ActionManager.Instance.AddAction(new CallFuncN(new NortaTec.Actions.CallFuncSender(showPopupWindow)), backgroundNode);
 
             // The saved option decides the control mode: 1 means touch and anything else means
             // tilt. The choice lit here must match the static touch flag.
@@ -715,13 +713,13 @@ namespace NortaTec.Scenes
             controlButton.Clicked += new OnClickEventHandler(controlButton_Clicked);
 
             touchSprite = new Sprite("touch", "Content/Sprites/menu_buttons.xml");
-            touchSprite.Position = new Vector2(-(float)touchSprite.texture_.GetTextureRect().Width / 1.25f, 0);
+            touchSprite.Position = new Vector2(-touchSprite.texture_.GetTextureRect().Width / 1.25f, 0);
             touchSprite.zOrder = 0.01f;
             touchSprite.isControl = true;
             controlButton.AddChild(touchSprite);
 
             tiltSprite = new Sprite("tilt", "Content/Sprites/menu_buttons.xml");
-            tiltSprite.Position = new Vector2((float)touchSprite.texture_.GetTextureRect().Width / 1.25f, 0);
+            tiltSprite.Position = new Vector2(touchSprite.texture_.GetTextureRect().Width / 1.25f, 0);
             tiltSprite.zOrder = 0.01f;
             tiltSprite.Color = new Color(180, 180, 180, 255);
             tiltSprite.isControl = true;
@@ -1008,8 +1006,7 @@ namespace NortaTec.Scenes
                 summaryScoreText.Font.LineSpacing = 80;
             }
 
-            CallFuncN temp2 = new CallFuncN(new NortaTec.Actions.CallFuncSender(showPopupWindow));
-            ActionManager.Instance.AddAction(temp2, summaryPanel);
+            ActionManager.Instance.AddAction(new CallFuncN(new NortaTec.Actions.CallFuncSender(showPopupWindow)), summaryPanel);
 
 			EngineManager.Instance.musicManager.PlaySoundEffect("score");
             for (int i = 0; i < gameNode.Score; i++)
@@ -1029,9 +1026,9 @@ namespace NortaTec.Scenes
 				// before it: 5, 10, 15. The summary timer below starts after 5.4 units per star,
 				// so it runs once the last star has shown.
 				if (i == 0) {
-					ActionManager.Instance.AddAction (new Sequence (new DelayTime (10f*(float)(i)+5), actionGwiazdki), gwiazdki);
+					ActionManager.Instance.AddAction (new Sequence (new DelayTime (10f*i+5), actionGwiazdki), gwiazdki);
 				} else {
-					ActionManager.Instance.AddAction (new Sequence (new DelayTime (5f*(float)(i)+5), actionGwiazdki), gwiazdki);
+					ActionManager.Instance.AddAction (new Sequence (new DelayTime (5f*i+5), actionGwiazdki), gwiazdki);
 				}
             }
             // These are reset because the loop above used up timeSprCurrentTime. summaryTime
@@ -1039,8 +1036,7 @@ namespace NortaTec.Scenes
             this.timeSprCurrentTime = 0;
             this.timeSumaryStep = 3000 / gameNode.Time / 20f;
 
-            CallFuncN showSumaryTime = new CallFuncN(new NortaTec.Actions.CallFuncSender(summaryTime));
-			ActionManager.Instance.AddAction(new Sequence(new DelayTime(5.4f*gameNode.Score), showSumaryTime), this);
+			ActionManager.Instance.AddAction(new Sequence(new DelayTime(5.4f*gameNode.Score), new CallFuncN(new NortaTec.Actions.CallFuncSender(summaryTime))), this);
 
 
 
@@ -1080,8 +1076,7 @@ namespace NortaTec.Scenes
 
                 if (medal != null)
                 {
-                    CallFuncN temp2 = new CallFuncN(new NortaTec.Actions.CallFuncSender(showPopupMedal));
-                    ActionManager.Instance.AddAction(new Sequence(new DelayTime(1), temp2), this.medal);
+                    ActionManager.Instance.AddAction(new Sequence(new DelayTime(1), new CallFuncN(new NortaTec.Actions.CallFuncSender(showPopupMedal))), this.medal);
                 }
 			}
 			else
@@ -1099,10 +1094,9 @@ namespace NortaTec.Scenes
                     summaryText.Text = Strings.Strings.Time_Bonus;
                     summaryScoreText.Text = levelScore.ToString();
                 }
-				CallFuncN showSumeryTime = new CallFuncN(new NortaTec.Actions.CallFuncSender(summaryTime));
 				// Each tick schedules the next one, so the count runs until the limit is reached
 				// and then stops scheduling.
-				ActionManager.Instance.AddAction(new Sequence(new DelayTime(0.5f), showSumeryTime), this);
+				ActionManager.Instance.AddAction(new Sequence(new DelayTime(0.5f), new CallFuncN(new NortaTec.Actions.CallFuncSender(summaryTime))), this);
 			}
         }
 		private void showPopupMedal(object sender) {
@@ -1263,12 +1257,10 @@ namespace NortaTec.Scenes
                 levelLabel.Visible = true;
                 // The level and score labels show for one time unit and then fade out. The menu
                 // and summary code stop this fade before changing their colour.
-                Sequence fadeOut = new Sequence(new DelayTime(1.0f), new FadeOut(40));
-                ActionManager.Instance.AddAction(fadeOut, levelLabel);
+                ActionManager.Instance.AddAction(new Sequence(new DelayTime(1.0f), new FadeOut(40)), levelLabel);
 
                 scoreLabel.Visible = true;
-                Sequence fadeOut2 = new Sequence(new DelayTime(1.0f), new FadeOut(40));
-                ActionManager.Instance.AddAction(fadeOut2, scoreLabel);
+                ActionManager.Instance.AddAction(new Sequence(new DelayTime(1.0f), new FadeOut(40)), scoreLabel);
             }
         }
 
