@@ -136,23 +136,23 @@ namespace NortaTec.Scenes
                     lockedSprite[i].Rotation = 0;
                     this.AddChild(lockedSprite[i], 0.899f);
 
-                    String value;
+                    String costText;
                     // The cost of world i is i * UNLOCKWORLDSTARS. Three-digit results get one
                     // leading space and shorter ones get two, so the number keeps roughly the same
                     // left edge. A cost of exactly 100 takes the two-space branch.
                     if (i * Common.UNLOCKWORLDSTARS > 100)
-                        value = string.Format(" {0}", i * Common.UNLOCKWORLDSTARS);
+                        costText = string.Format(" {0}", i * Common.UNLOCKWORLDSTARS);
                     else
-                        value = string.Format("  {0}", i * Common.UNLOCKWORLDSTARS);
+                        costText = string.Format("  {0}", i * Common.UNLOCKWORLDSTARS);
 
-                    String str1 = " " + Strings.Strings.Collect;
-                    String str2 = Strings.Strings.To_Unlock;
+                    String collectLabel = " " + Strings.Strings.Collect;
+                    String unlockLabel = Strings.Strings.To_Unlock;
 
                     collectText[i, 0] = new StaticText(new Vector2(-5, -15), Vector2.Zero);
                     collectText[i, 0].Visible = true;
                     collectText[i, 0].zOrder = 1f;
                     collectText[i, 0].setAnchor(0.5f, 0.5f);
-                    collectText[i, 0].Text = str1;
+                    collectText[i, 0].Text = collectLabel;
                     collectText[i, 0].setScale(0.45f);
                     lockedSprite[i].AddChild(collectText[i, 0]);
 
@@ -160,7 +160,7 @@ namespace NortaTec.Scenes
                     collectText[i, 1].Visible = true;
                     collectText[i, 1].zOrder = 1f;
                     collectText[i, 1].setAnchor(0.5f, 0.5f);
-                    collectText[i, 1].Text = value;
+                    collectText[i, 1].Text = costText;
                     collectText[i, 1].setScale(0.45f);
                     lockedSprite[i].AddChild(collectText[i, 1]);
 
@@ -168,7 +168,7 @@ namespace NortaTec.Scenes
                     collectText[i, 2].Visible = true;
                     collectText[i, 2].zOrder = 1f;
                     collectText[i, 2].setAnchor(0.5f, 0.5f);
-                    collectText[i, 2].Text = str2;
+                    collectText[i, 2].Text = unlockLabel;
                     collectText[i, 2].setScale(0.45f);
                     lockedSprite[i].AddChild(collectText[i, 2]);
 
@@ -405,16 +405,16 @@ namespace NortaTec.Scenes
 
                         // Multiplier for every duration in this wobble. For example 0.06f * 10
                         // gives 0.6 for the first squash step.
-                        int OX_val = 10;
+                        int durationScale = 10;
                         // A squash-and-stretch that shrinks step by step: 1.2/0.8, 0.85/1.15,
                         // 1.1/0.9, 0.95/1.05, and finally back to the starting scale that was
                         // captured above.
                         Sequence sq = new Sequence(
-                            new ScaleTo(0.06f * OX_val, scale.X * 1.2f, scale.Y * 0.8f),
-                            new Sequence(new ScaleTo(0.07f * OX_val, scale.X * 0.85f, scale.Y * 1.15f),
-                            new Sequence(new ScaleTo(0.09f * OX_val, scale.X * 1.1f, scale.Y * 0.9f),
-                            new Sequence(new ScaleTo(0.1f * OX_val, scale.X * 0.95f, scale.Y * 1.05f),
-                            new ScaleTo(0.12f * OX_val, scale.X * 1, scale.Y * 1)))));
+                            new ScaleTo(0.06f * durationScale, scale.X * 1.2f, scale.Y * 0.8f),
+                            new Sequence(new ScaleTo(0.07f * durationScale, scale.X * 0.85f, scale.Y * 1.15f),
+                            new Sequence(new ScaleTo(0.09f * durationScale, scale.X * 1.1f, scale.Y * 0.9f),
+                            new Sequence(new ScaleTo(0.1f * durationScale, scale.X * 0.95f, scale.Y * 1.05f),
+                            new ScaleTo(0.12f * durationScale, scale.X * 1, scale.Y * 1)))));
 
                         ActionManager.Instance.AddAction(sq, lockedSprite[currentPlanet]);
 
@@ -422,13 +422,13 @@ namespace NortaTec.Scenes
                         // settles to an absolute scale of 1.
                         scale = planet[currentPlanet].Scale;
 
-                        Sequence sq1 = new Sequence(new ScaleTo(0.1f * OX_val, scale.X * 0.8f, scale.Y * 0.8f), new ScaleTo(0.1f * OX_val, 1, 1));
+                        Sequence sq1 = new Sequence(new ScaleTo(0.1f * durationScale, scale.X * 0.8f, scale.Y * 0.8f), new ScaleTo(0.1f * durationScale, 1, 1));
                         ActionManager.Instance.AddAction(sq1, planet[currentPlanet]);
 
-                        Sequence sq2 = new Sequence(new ScaleTo(0.1f * OX_val, scale.X * 0.8f, scale.Y * 0.8f), new ScaleTo(0.1f * OX_val, 1, 1));
+                        Sequence sq2 = new Sequence(new ScaleTo(0.1f * durationScale, scale.X * 0.8f, scale.Y * 0.8f), new ScaleTo(0.1f * durationScale, 1, 1));
                         ActionManager.Instance.AddAction(sq2, cloudsNode[currentPlanet]);
 
-                        Sequence sq3 = new Sequence(new ScaleTo(0.1f * OX_val, scale.X * 0.8f, scale.Y * 0.8f), new ScaleTo(0.1f * OX_val, 1, 1));
+                        Sequence sq3 = new Sequence(new ScaleTo(0.1f * durationScale, scale.X * 0.8f, scale.Y * 0.8f), new ScaleTo(0.1f * durationScale, 1, 1));
                         ActionManager.Instance.AddAction(sq3, cloudsNode2[currentPlanet]);
 
                         Sequence sqU = new Sequence(new DelayTime(5), new CallFunc(unlockButton));
@@ -566,19 +566,19 @@ namespace NortaTec.Scenes
             // cost. For example, world index 3 with UNLOCKWORLDSTARS 10 needs 30.
             if (currentPlanet > unlockedPlanets && Common.starsCollected >= currentPlanet * Common.UNLOCKWORLDSTARS)
             {
-                int OX_val = 10;
+                int durationScale = 10;
                 // The lock pops to 1.2 and then shrinks to 0 after a delay of 5. Both durations
                 // are scaled by 10 in the same way as in planet_Clicked.
-                Sequence sq = new Sequence(new DelayTime(0.5f * OX_val),
+                Sequence sq = new Sequence(new DelayTime(0.5f * durationScale),
                                             new EaseSineOut(
-                                                new Sequence(new ScaleTo(0.2f * OX_val, 1.2f), new ScaleTo(0.8f * OX_val, 0)
+                                                new Sequence(new ScaleTo(0.2f * durationScale, 1.2f), new ScaleTo(0.8f * durationScale, 0)
                                             )));
 
 
                 ActionManager.Instance.AddAction(sq, lockedSprite[currentPlanet]);
 
-                Sequence rotSq = new Sequence(new DelayTime(0.7f * OX_val),
-                                                new EaseSineOut(new RotateBy(1f * OX_val, MathHelper.ToRadians(500f))));
+                Sequence rotSq = new Sequence(new DelayTime(0.7f * durationScale),
+                                                new EaseSineOut(new RotateBy(1f * durationScale, MathHelper.ToRadians(500f))));
 
                 ActionManager.Instance.AddAction(rotSq, lockedSprite[currentPlanet]);
 
@@ -1207,58 +1207,58 @@ namespace NortaTec.Scenes
         }
 
         /// <summary>
-        /// Rebuilds the eight cloud sprites for world a, four on each layer. Clearing first keeps
+        /// Rebuilds the eight cloud sprites for worldIndex, four on each layer. Clearing first keeps
         /// repeated paging from piling up sprites.
         /// </summary>
-        private void createClouds(int a)
+        private void createClouds(int worldIndex)
         {
-            cloudsNode[a].RemoveAllChildren();
-            cloudsNode2[a].RemoveAllChildren();
+            cloudsNode[worldIndex].RemoveAllChildren();
+            cloudsNode2[worldIndex].RemoveAllChildren();
 
-            clouds[a, 0] = new Sprite("cloud5", "Content/Sprites/menu_buttons.xml");
-            clouds[a, 0].Position = new Vector2(186, -105);
-            clouds[a, 0].zOrder = 0.9f;
-            cloudsNode[a].AddChild(clouds[a, 0]);
+            clouds[worldIndex, 0] = new Sprite("cloud5", "Content/Sprites/menu_buttons.xml");
+            clouds[worldIndex, 0].Position = new Vector2(186, -105);
+            clouds[worldIndex, 0].zOrder = 0.9f;
+            cloudsNode[worldIndex].AddChild(clouds[worldIndex, 0]);
 
-            clouds[a, 1] = new Sprite("cloud6", "Content/Sprites/menu_buttons.xml");
-            clouds[a, 1].Position = new Vector2(-105, -204);
-            clouds[a, 1].zOrder = 0.9f;
-            cloudsNode[a].AddChild(clouds[a, 1]);
+            clouds[worldIndex, 1] = new Sprite("cloud6", "Content/Sprites/menu_buttons.xml");
+            clouds[worldIndex, 1].Position = new Vector2(-105, -204);
+            clouds[worldIndex, 1].zOrder = 0.9f;
+            cloudsNode[worldIndex].AddChild(clouds[worldIndex, 1]);
 
-            clouds[a, 2] = new Sprite("cloud7", "Content/Sprites/menu_buttons.xml");
-            clouds[a, 2].Position = new Vector2(-60, 180);
-            clouds[a, 2].zOrder = 0.9f;
-            cloudsNode[a].AddChild(clouds[a, 2]);
+            clouds[worldIndex, 2] = new Sprite("cloud7", "Content/Sprites/menu_buttons.xml");
+            clouds[worldIndex, 2].Position = new Vector2(-60, 180);
+            clouds[worldIndex, 2].zOrder = 0.9f;
+            cloudsNode[worldIndex].AddChild(clouds[worldIndex, 2]);
 
-            clouds[a, 3] = new Sprite("cloud8", "Content/Sprites/menu_buttons.xml");
-            clouds[a, 3].Position = new Vector2(112.5f, 195);
-            clouds[a, 3].zOrder = 0.9f;
-            cloudsNode[a].AddChild(clouds[a, 3]);
+            clouds[worldIndex, 3] = new Sprite("cloud8", "Content/Sprites/menu_buttons.xml");
+            clouds[worldIndex, 3].Position = new Vector2(112.5f, 195);
+            clouds[worldIndex, 3].zOrder = 0.9f;
+            cloudsNode[worldIndex].AddChild(clouds[worldIndex, 3]);
 
-            clouds[a, 4] = new Sprite("cloud1", "Content/Sprites/menu_buttons.xml");
-            clouds[a, 4].Position = new Vector2(-195, 115.5f);
-            clouds[a, 4].zOrder = 0.7f;
-            cloudsNode2[a].AddChild(clouds[a, 4]);
+            clouds[worldIndex, 4] = new Sprite("cloud1", "Content/Sprites/menu_buttons.xml");
+            clouds[worldIndex, 4].Position = new Vector2(-195, 115.5f);
+            clouds[worldIndex, 4].zOrder = 0.7f;
+            cloudsNode2[worldIndex].AddChild(clouds[worldIndex, 4]);
 
-            clouds[a, 5] = new Sprite("cloud2", "Content/Sprites/menu_buttons.xml");
-            clouds[a, 5].Position = new Vector2(-120, -142.5f);
-            clouds[a, 5].zOrder = 0.7f;
-            cloudsNode2[a].AddChild(clouds[a, 5]);
+            clouds[worldIndex, 5] = new Sprite("cloud2", "Content/Sprites/menu_buttons.xml");
+            clouds[worldIndex, 5].Position = new Vector2(-120, -142.5f);
+            clouds[worldIndex, 5].zOrder = 0.7f;
+            cloudsNode2[worldIndex].AddChild(clouds[worldIndex, 5]);
 
-            clouds[a, 6] = new Sprite("cloud3", "Content/Sprites/menu_buttons.xml");
-            clouds[a, 6].Position = new Vector2(156, 120);
-            clouds[a, 6].zOrder = 0.7f;
-            cloudsNode2[a].AddChild(clouds[a, 6]);
+            clouds[worldIndex, 6] = new Sprite("cloud3", "Content/Sprites/menu_buttons.xml");
+            clouds[worldIndex, 6].Position = new Vector2(156, 120);
+            clouds[worldIndex, 6].zOrder = 0.7f;
+            cloudsNode2[worldIndex].AddChild(clouds[worldIndex, 6]);
 
-            clouds[a, 7] = new Sprite("cloud4", "Content/Sprites/menu_buttons.xml");
-            clouds[a, 7].Position = new Vector2(195, -30);
-            clouds[a, 7].zOrder = 0.7f;
-            cloudsNode2[a].AddChild(clouds[a, 7]);
+            clouds[worldIndex, 7] = new Sprite("cloud4", "Content/Sprites/menu_buttons.xml");
+            clouds[worldIndex, 7].Position = new Vector2(195, -30);
+            clouds[worldIndex, 7].zOrder = 0.7f;
+            cloudsNode2[worldIndex].AddChild(clouds[worldIndex, 7]);
 
             // For world 4 the back-layer clouds get a dark, partly transparent tint.
-            if (a == 4)
+            if (worldIndex == 4)
                 for (int n = 4; n < 8; n++)
-                    clouds[a, n].Color = new Color(120, 122, 120, 120);
+                    clouds[worldIndex, n].Color = new Color(120, 122, 120, 120);
         }
 
 
