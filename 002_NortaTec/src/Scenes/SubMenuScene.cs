@@ -110,8 +110,7 @@ namespace NortaTec.Scenes
             {
                 planet[i] = new Button(new Vector2(240, 400));
                 planet[i].setAnchor(new Vector2(0.5f, 0.5f));
-                string imageSkin = string.Format("planet{0}", i + 1);
-                planet[i].setSprite(imageSkin, "Content/Sprites/menu_buttons.xml");
+                planet[i].setSprite(string.Format("planet{0}", i + 1), "Content/Sprites/menu_buttons.xml");
                 planet[i].Clicked += new OnClickEventHandler(planet_Clicked);
                 // World 0 is centred at x = 240 (480*1 - 240). Every later world waits off-screen
                 // at x = 960, which is one 720 px page to the right of centre. Paging moves only
@@ -123,8 +122,7 @@ namespace NortaTec.Scenes
 
                 addControl(planet[i]);
 
-                RepeatForever rf = new RepeatForever(new RotateBy(20, -0.3926991f));
-                ActionManager.Instance.AddAction(rf, planet[i]);
+                ActionManager.Instance.AddAction(new RepeatForever(new RotateBy(20, -0.3926991f)), planet[i]);
 
                 // A lock overlay is created only for worlds above the unlocked index.
                 // lockedSprite[i] stays null for open worlds, which is why later code null-checks
@@ -422,17 +420,13 @@ namespace NortaTec.Scenes
                         // settles to an absolute scale of 1.
                         scale = planet[currentPlanet].Scale;
 
-                        Sequence sq1 = new Sequence(new ScaleTo(0.1f * durationScale, scale.X * 0.8f, scale.Y * 0.8f), new ScaleTo(0.1f * durationScale, 1, 1));
-                        ActionManager.Instance.AddAction(sq1, planet[currentPlanet]);
+                        ActionManager.Instance.AddAction(new Sequence(new ScaleTo(0.1f * durationScale, scale.X * 0.8f, scale.Y * 0.8f), new ScaleTo(0.1f * durationScale, 1, 1)), planet[currentPlanet]);
 
-                        Sequence sq2 = new Sequence(new ScaleTo(0.1f * durationScale, scale.X * 0.8f, scale.Y * 0.8f), new ScaleTo(0.1f * durationScale, 1, 1));
-                        ActionManager.Instance.AddAction(sq2, cloudsNode[currentPlanet]);
+                        ActionManager.Instance.AddAction(new Sequence(new ScaleTo(0.1f * durationScale, scale.X * 0.8f, scale.Y * 0.8f), new ScaleTo(0.1f * durationScale, 1, 1)), cloudsNode[currentPlanet]);
 
-                        Sequence sq3 = new Sequence(new ScaleTo(0.1f * durationScale, scale.X * 0.8f, scale.Y * 0.8f), new ScaleTo(0.1f * durationScale, 1, 1));
-                        ActionManager.Instance.AddAction(sq3, cloudsNode2[currentPlanet]);
+                        ActionManager.Instance.AddAction(new Sequence(new ScaleTo(0.1f * durationScale, scale.X * 0.8f, scale.Y * 0.8f), new ScaleTo(0.1f * durationScale, 1, 1)), cloudsNode2[currentPlanet]);
 
-                        Sequence sqU = new Sequence(new DelayTime(5), new CallFunc(unlockButton));
-                        ActionManager.Instance.AddAction(sqU, this);
+                        ActionManager.Instance.AddAction(new Sequence(new DelayTime(5), new CallFunc(unlockButton)), this);
                     }
                 }
             }
@@ -628,8 +622,7 @@ namespace NortaTec.Scenes
                             ActionManager.Instance.AddAction(new MoveBy(3, new Vector2(720, 0f)), lockedSprite[currentPlanet]);
                     }
 
-                    Sequence sq = new Sequence(new DelayTime(3), new CallFunc(unlockButton));
-                    ActionManager.Instance.AddAction(sq, this);
+                    ActionManager.Instance.AddAction(new Sequence(new DelayTime(3), new CallFunc(unlockButton)), this);
                 }
 
                 // The index stops at 0, but the title, background and decorations are still
@@ -734,8 +727,7 @@ namespace NortaTec.Scenes
                                 ActionManager.Instance.AddAction(new MoveBy(3, new Vector2(-720, 0)), lockedSprite[currentPlanet]);
                         }
                         nextButton_Clicked(null, null);
-                        Sequence sq = new Sequence(new DelayTime(3.5f), new CallFunc(unlockButton));
-                        ActionManager.Instance.AddAction(sq, this);
+                        ActionManager.Instance.AddAction(new Sequence(new DelayTime(3.5f), new CallFunc(unlockButton)), this);
                     }
                 }
                 else
@@ -763,8 +755,7 @@ namespace NortaTec.Scenes
                         }
 
                         previousButton_Clicked(null, null);
-                        Sequence sq = new Sequence(new DelayTime(3.5f), new CallFunc(unlockButton));
-                        ActionManager.Instance.AddAction(sq, this);
+                        ActionManager.Instance.AddAction(new Sequence(new DelayTime(3.5f), new CallFunc(unlockButton)), this);
                     }
                 }
         }
@@ -805,8 +796,7 @@ namespace NortaTec.Scenes
                             ActionManager.Instance.AddAction(new MoveBy(3, new Vector2(-720f, 0)), lockedSprite[currentPlanet]);
                     }
 
-                    Sequence sq = new Sequence(new DelayTime(3), new CallFunc(unlockButton));
-                    ActionManager.Instance.AddAction(sq, this);
+                    ActionManager.Instance.AddAction(new Sequence(new DelayTime(3), new CallFunc(unlockButton)), this);
                 }
 
                 // The index stops at the last world.
@@ -932,8 +922,7 @@ namespace NortaTec.Scenes
         {
             foreach (Sprite child in background.Children)
             {
-                String spriteName = string.Format("gr{0}", sceneNr);
-                child.setSpriteInPosition(spriteName, "Content\\Sprites\\menu_buttons.xml");
+                child.setSpriteInPosition(string.Format("gr{0}", sceneNr), "Content\\Sprites\\menu_buttons.xml");
             }
         }
 
