@@ -54,8 +54,7 @@ namespace NortaTec.BodyNodes
 
         public BodyNode initWithBody(FarseerPhysics.Dynamics.Body body, GameNode game)
         {
-            BodyNode node = null;
-            return node;
+            return null;
         }
        
         /// <summary>
