@@ -141,14 +141,14 @@ namespace NortaTec.BodyNodes
 				dir = -dir;
 			}
 
-			Body b = BodyFactory.CreateBody(game_.world, body_.Position);
+			Body bulletBody = BodyFactory.CreateBody(game_.world, body_.Position);
 			CircleShape circleShape = new CircleShape(0.15f, 1f);
-			b.Mass = 0.5f;
-			Fixture f = b.CreateFixture(circleShape);
+			bulletBody.Mass = 0.5f;
+			Fixture f = bulletBody.CreateFixture(circleShape);
 			f.Body.BodyType = BodyType.Dynamic;
 			// With gravity ignored the bullet keeps a straight path.
 			f.Body.IgnoreGravity = true;
-			Alienbullet aBullet = new Alienbullet(b, game_,dir);
+			Alienbullet aBullet = new Alienbullet(bulletBody, game_,dir);
 			game_.AddChild(aBullet);
 		}
 
