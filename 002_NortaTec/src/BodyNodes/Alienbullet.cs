@@ -71,8 +71,8 @@ namespace NortaTec.BodyNodes
             for (int i = 1; i <= 3; i++)
             {
                 // Burst frames are named babelek_peka_0001 to babelek_peka_0003.
-                string str = String.Format("babelek_peka_000{0}", i);
-                texList.Add(new TextureFromXML(str,"Content/Sprites/sprites.xml"));
+                string frameName = String.Format("babelek_peka_000{0}", i);
+                texList.Add(new TextureFromXML(frameName,"Content/Sprites/sprites.xml"));
             }
 
             Animation animate = new Animation(3, texList);
