@@ -148,8 +148,7 @@ namespace NortaTec.BodyNodes
 			f.Body.BodyType = BodyType.Dynamic;
 			// With gravity ignored the bullet keeps a straight path.
 			f.Body.IgnoreGravity = true;
-			Alienbullet aBullet = new Alienbullet(bulletBody, game_,dir);
-			game_.AddChild(aBullet);
+			game_.AddChild(new Alienbullet(bulletBody, game_,dir));
 		}
 
 		public void hideAlien()
