@@ -170,10 +170,9 @@ namespace NortaTec.BodyNodes
                 if (buttonType_.Equals("move_platform") || buttonType_.Equals("object"))
                 {
                     EngineManager.Instance.musicManager.PlaySoundEffect("switch");
-                    World world = game_.world;
                     // Every body is scanned, so each matching id is unlocked. Bodies of any other
                     // type with that id are left as they are.
-                    foreach (Body body in world.BodyList)
+                    foreach (Body body in game_.world.BodyList)
                     {
 
                         BodyNode bodyNode = (BodyNode)body.UserData;

@@ -160,9 +160,8 @@ namespace NortaTec.BodyNodes
             // sprawdzenie czy na danej pozycji znajduje sie platforma,
             // to glupie ze dekoracje pewnie trzeba ustawic, te startowe w edytorze w miejscu 
             // gdzie startuja platformy
-            List<Body> list = game_.world.BodyList;
             // dla kazdego ciala w swiecie
-            foreach (Body body in list)
+            foreach (Body body in game_.world.BodyList)
             {
                 // pobierz nody UserData i gdy nie jest NULL - jezeli to platforma -> przypnij do niej dekoracje
                 object nodeBody = body.UserData;
