@@ -31,10 +31,10 @@ namespace NortaTec.BodyNodes
             string decoration;
             if (parameters.TryGetValue("decoration", out decoration))
             {
-                string[] temp = decoration.Split('.');
-                if (temp[0] != null)
+                string[] nameParts = decoration.Split('.');
+                if (nameParts[0] != null)
                 {
-                    setSprite(temp[0], "Content/Sprites/decoration.xml");
+                    setSprite(nameParts[0], "Content/Sprites/decoration.xml");
                 }
 
                 // zabawne dekoracje :)
@@ -174,8 +174,8 @@ namespace NortaTec.BodyNodes
                         // Only the first fixture is tested; a point lying in any other fixture of
                         // the platform is missed.
                         Fixture bodyshape = body.FixtureList[0];
-                        Vector2 temp = body_.Position;
-                        if (bodyshape.TestPoint(ref temp))
+                        Vector2 position = body_.Position;
+                        if (bodyshape.TestPoint(ref position))
                         {
                             // Dynamic, since a joint moves only dynamic bodies, with gravity
                             // ignored so it does not pull the decoration away from the platform;
