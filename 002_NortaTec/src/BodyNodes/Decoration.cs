@@ -128,12 +128,12 @@ namespace NortaTec.BodyNodes
                 // Angles sum to the starting angle: -8 + 14 - 10 + 6 - 2 + 1 = +1 degree, so each
                 // touch leaves about one degree of rotation. The damped swings take 15.5 s in
                 // total; a touch during a running sequence adds a second one.
-                Sequence rotation = Sequence.Construct((FiniteTimeAction)new RotateBy(0.5f, MathHelper.ToRadians((float)(-8 * dir))),
-                    (FiniteTimeAction)new RotateBy(2.0f, MathHelper.ToRadians((float)(14 * dir))),
-                    (FiniteTimeAction)new RotateBy(2.5f, MathHelper.ToRadians((float)(-10 * dir))),
-                    (FiniteTimeAction)new RotateBy(3.0f, MathHelper.ToRadians((float)(6 * dir))),
-                    (FiniteTimeAction)new RotateBy(3.5f, MathHelper.ToRadians((float)(-2 * dir))),
-                    (FiniteTimeAction)new RotateBy(4.0f, MathHelper.ToRadians((float)(1 * dir))));
+                Sequence rotation = Sequence.Construct(new RotateBy(0.5f, MathHelper.ToRadians(-8 * dir)),
+                    new RotateBy(2.0f, MathHelper.ToRadians(14 * dir)),
+                    new RotateBy(2.5f, MathHelper.ToRadians(-10 * dir)),
+                    new RotateBy(3.0f, MathHelper.ToRadians(6 * dir)),
+                    new RotateBy(3.5f, MathHelper.ToRadians(-2 * dir)),
+                    new RotateBy(4.0f, MathHelper.ToRadians(1 * dir)));
                 ActionManager.Instance.AddAction(rotation, this);
             }
             // big fan
@@ -141,12 +141,12 @@ namespace NortaTec.BodyNodes
             {
                 // Angles sum to -2 + 3.5 - 2.5 + 1.5 - 0.5 + 0.5 = +0.5 degree, so repeated
                 // touches slowly tilt a big fan.
-                Sequence rotation = Sequence.Construct((FiniteTimeAction)new RotateBy(0.5f, MathHelper.ToRadians((float)(-2 * dir))),
-                    (FiniteTimeAction)new RotateBy(2.0f, MathHelper.ToRadians((float)(3.5 * dir))),
-                    (FiniteTimeAction)new RotateBy(2.5f, MathHelper.ToRadians((float)(-2.5 * dir))),
-                    (FiniteTimeAction)new RotateBy(3.0f, MathHelper.ToRadians((float)(1.5 * dir))),
-                    (FiniteTimeAction)new RotateBy(3.5f, MathHelper.ToRadians((float)(-.5 * dir))),
-                    (FiniteTimeAction)new RotateBy(4.0f, MathHelper.ToRadians((float)(.5 * dir))));
+                Sequence rotation = Sequence.Construct(new RotateBy(0.5f, MathHelper.ToRadians(-2 * dir)),
+                    new RotateBy(2.0f, MathHelper.ToRadians((float)(3.5 * dir))),
+                    new RotateBy(2.5f, MathHelper.ToRadians((float)(-2.5 * dir))),
+                    new RotateBy(3.0f, MathHelper.ToRadians((float)(1.5 * dir))),
+                    new RotateBy(3.5f, MathHelper.ToRadians((float)(-.5 * dir))),
+                    new RotateBy(4.0f, MathHelper.ToRadians((float)(.5 * dir))));
                 ActionManager.Instance.AddAction(rotation, this);
             }
         }
