@@ -45,15 +45,15 @@ namespace NortaTec.BodyNodes
 			// Farseer only creates contacts when one body is dynamic. This welded dynamic sensor
 			// lets the dragon touch non-dynamic bodies. UserData lets BeginContact find the
 			// dragon.
-			Body b2 = new Body(game.world);
-			b2.Position = body.Position;
-			b2.UserData = this;
+			Body sensorBody = new Body(game.world);
+			sensorBody.Position = body.Position;
+			sensorBody.UserData = this;
 			// The radius is 0.2 m, which is 20 px at 100 px per metre.
-			Fixture sensorFixture = b2.CreateFixture(new FarseerPhysics.Collision.Shapes.CircleShape(0.2f, 1.0f));
+			Fixture sensorFixture = sensorBody.CreateFixture(new FarseerPhysics.Collision.Shapes.CircleShape(0.2f, 1.0f));
 			sensorFixture.Body.BodyType = BodyType.Dynamic;
 			sensorFixture.IsSensor = true;
 			
-			JointFactory.CreateWeldJoint(game.world, body, b2, body.Position );
+			JointFactory.CreateWeldJoint(game.world, body, sensorBody, body.Position );
 			
             string xmlPath = "Content/Sprites/sprites.xml";
 
@@ -112,8 +112,8 @@ namespace NortaTec.BodyNodes
             goingForward_ = true;
             // Pixels per second become metres per second. 300 px over 3 s gives 300/3/100 = 1 m/s
             // and an end point 3 m further on.
-            float translation = translationInPixels_/duration_/kPhysicsPTMRatio;
-		    velocity_ = new Vector2(translation, 0);
+            float speed = translationInPixels_/duration_/kPhysicsPTMRatio;
+		    velocity_ = new Vector2(speed, 0);
             finalPosition_ = origPosition_ + new Vector2(translationInPixels_ / kPhysicsPTMRatio, 0);
 
 
@@ -153,27 +153,27 @@ namespace NortaTec.BodyNodes
 
         public override bool BeginContact(Contact contact)
         {
-            Fixture a = contact.FixtureA;
-            Fixture b = contact.FixtureB;
-            Object bodyA = a.Body.UserData;
-            Object bodyB = b.Body.UserData;
+            Fixture fixtureA = contact.FixtureA;
+            Fixture fixtureB = contact.FixtureB;
+            Object userDataA = fixtureA.Body.UserData;
+            Object userDataB = fixtureB.Body.UserData;
 
             // Contacts with bodies that have no UserData are ignored. Returning true keeps every
             // contact enabled.
-            if (bodyA == null || bodyB == null)
+            if (userDataA == null || userDataB == null)
             {
                 return true;
             }
 
             // A star can be either fixture of the contact.
-            if (bodyB is Star)
+            if (userDataB is Star)
             {
-                ((Star)bodyB).touchedByDragon();
+                ((Star)userDataB).touchedByDragon();
                 headEatAnim();
             }
-            else if (bodyA is Star)
+            else if (userDataA is Star)
             {
-                ((Star)bodyA).touchedByDragon();
+                ((Star)userDataA).touchedByDragon();
                 headEatAnim();
             }
             return true;
