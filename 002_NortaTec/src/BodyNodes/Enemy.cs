@@ -23,7 +23,7 @@ namespace NortaTec.BodyNodes
         public Sprite head_;
         public Sprite bag_;
         public float rotationOld = 0;
-        private bool sound = false;
+        private bool escapeSoundPlayed = false;
         private static float kPhysicsHeroForceInterval = 0.6f;
         private float lastTimeForceApplied_ = 0;
         public Enemy(Body body, GameNode game)
@@ -64,13 +64,13 @@ namespace NortaTec.BodyNodes
         {
             base.Update(gameTime);
 
-            if (!sound)
+            if (!escapeSoundPlayed)
             {
                 // The effect is played on the first Update rather than in the constructor. The
                 // name string must match the registered sound key exactly, trailing characters
                 // included.
                 EngineManager.Instance.musicManager.PlaySoundEffect("new_malpa_escape -");
-                sound = true;
+                escapeSoundPlayed = true;
             }
 
             if (body_ == null) return;
@@ -99,26 +99,26 @@ namespace NortaTec.BodyNodes
                 if (lastTimeForceApplied_ > kPhysicsHeroForceInterval)
                 {
                     lastTimeForceApplied_ = 0;
-                    Vector2 manv = new Vector2(-1, 0);
+                    Vector2 direction = new Vector2(-1, 0);
                     // Each kick is a torque of -2 applied to the body.
-                    body_.ApplyTorque(manv.X * 2);
+                    body_.ApplyTorque(direction.X * 2);
                 }
             }
 
             // For example, 3 rad/s times 8 gives 24, which the clamp keeps within ±45 degrees.
-            float rr = 8 * body_.AngularVelocity;
-            if (rr > 45.0f)
+            float targetAngle = 8 * body_.AngularVelocity;
+            if (targetAngle > 45.0f)
             {
-                rr = 45.0f;
+                targetAngle = 45.0f;
             }
-            else if (rr < -45.0f)
+            else if (targetAngle < -45.0f)
             {
-                rr = -45.0f;
+                targetAngle = -45.0f;
             }
             float headInertia = 0.05f;
             // This is an exponential smoothing step that moves 5% of the way toward the target
             // each frame, so the head lags behind the spin.
-            rotationOld = rr * headInertia + rotationOld * (1.0f - headInertia);
+            rotationOld = targetAngle * headInertia + rotationOld * (1.0f - headInertia);
             // -Rotation cancels the body's rotation, so the head keeps an upright base and only
             // the smoothed wobble shows.
             head_.Rotation = -Rotation + MathHelper.ToRadians(rotationOld);
@@ -127,56 +127,56 @@ namespace NortaTec.BodyNodes
 
         public override bool BeginContact(Contact contact)
         {
-            bool hero = false;
-            var fix1 = contact.FixtureA;
-            var fix2 = contact.FixtureB;
-            object o1 = fix1.Body.UserData;
-            object o2 = fix2.Body.UserData;
+            bool enemyIsA = false;
+            var fixtureA = contact.FixtureA;
+            var fixtureB = contact.FixtureB;
+            object userDataA = fixtureA.Body.UserData;
+            object userDataB = fixtureB.Body.UserData;
             // Contacts with bodies that have no node attached are ignored.
-            if (o1 == null || o2 == null) return true;
+            if (userDataA == null || userDataB == null) return true;
 
-            Type type1 = o1.GetType();
-            Type type2 = o2.GetType();
+            Type typeA = userDataA.GetType();
+            Type typeB = userDataB.GetType();
 
             // Whichever fixture is not the Enemy gets touchedByEnemy through reflection. That type
             // must declare the method, or InvokeMember throws.
-            if (type1.Equals(typeof(Enemy)))
+            if (typeA.Equals(typeof(Enemy)))
             {
-                hero = true;
+                enemyIsA = true;
             }
 
-            if (hero)
+            if (enemyIsA)
             {
-                type2.InvokeMember("touchedByEnemy", BindingFlags.InvokeMethod, null, o2, new object[] { });
-                if (type2.Equals(typeof(Princessbox))) {
-                    scaleEnemy(((BodyNode)o2).body_.Position);
+                typeB.InvokeMember("touchedByEnemy", BindingFlags.InvokeMethod, null, userDataB, new object[] { });
+                if (typeB.Equals(typeof(Princessbox))) {
+                    scaleEnemy(((BodyNode)userDataB).body_.Position);
                 }
             }
             else
             {
                 
-                type1.InvokeMember("touchedByEnemy", BindingFlags.InvokeMethod, null, o1, new object[] { });
-                if (type1.Equals(typeof(Princessbox)))
+                typeA.InvokeMember("touchedByEnemy", BindingFlags.InvokeMethod, null, userDataA, new object[] { });
+                if (typeA.Equals(typeof(Princessbox)))
                 {
-                    scaleEnemy(((BodyNode)o1).body_.Position);
+                    scaleEnemy(((BodyNode)userDataA).body_.Position);
                 }
             }
             return true;
         }
 
 
-        private void scaleEnemy(Vector2 pos) {
+        private void scaleEnemy(Vector2 boxPosition) {
 
-            Vector2 pos2 = body_.Position;
+            Vector2 position = body_.Position;
             // Dividing the offset by 0.5 doubles it, so the body reaches the box centre in 0.5 s.
             // For example, an offset of (1, 0) gives a velocity of (2, 0).
-            Vector2 vec = new Vector2((pos.X - pos2.X) / 0.5f, (pos.Y - pos2.Y) / 0.5f);
+            Vector2 velocity = new Vector2((boxPosition.X - position.X) / 0.5f, (boxPosition.Y - position.Y) / 0.5f);
             reportContacts = 0;
             // Making the body a kinematic sensor lets it drift into the box with no collisions and
             // no gravity.
             body_.IsSensor = true;
             body_.BodyType = BodyType.Kinematic;
-            body_.LinearVelocity = vec;
+            body_.LinearVelocity = velocity;
 
             ScaleTo scale = new ScaleTo(5f, 0.01f);
             CallFunc finish = new CallFunc(this.removeEnemy);
