@@ -73,31 +73,31 @@ namespace NortaTec.BodyNodes
 		public override bool BeginContact(Contact contact)
 		{
 			// True when fixture A belongs to the hero, so the other side is B.
-			bool fixForProtoOnly = false;
+			bool heroIsA = false;
 			Fixture fixtureA = contact.FixtureA;
 			Fixture fixtureB = contact.FixtureB;
-			object bodyAType = fixtureA.Body.UserData;
-			object bodyBType = fixtureB.Body.UserData;
+			object userDataA = fixtureA.Body.UserData;
+			object userDataB = fixtureB.Body.UserData;
 			// Contacts with bodies that carry no user data are ignored.
-			if (null == bodyAType || null == bodyBType)
+			if (null == userDataA || null == userDataB)
 			{
 				return false;
 			}
-			Type bodyATypeType = bodyAType.GetType();
-			Type bodyBTypeType = bodyBType.GetType();
-			if (bodyATypeType.Equals(typeof(Heroround)))
+			Type typeA = userDataA.GetType();
+			Type typeB = userDataB.GetType();
+			if (typeA.Equals(typeof(Heroround)))
 			{
-				fixForProtoOnly = true;
+				heroIsA = true;
 			}
-			if (fixForProtoOnly)
+			if (heroIsA)
 			{
 				// Looks up touchedByHero by name through reflection on the other body's runtime
 				// type; a user-data object without that method throws here.
-				bodyBTypeType.InvokeMember("touchedByHero", System.Reflection.BindingFlags.InvokeMethod, null, bodyBType, null);
+				typeB.InvokeMember("touchedByHero", System.Reflection.BindingFlags.InvokeMethod, null, userDataB, null);
 			}
 			else
 			{
-				bodyATypeType.InvokeMember("touchedByHero", System.Reflection.BindingFlags.InvokeMethod, null, bodyAType, null);
+				typeA.InvokeMember("touchedByHero", System.Reflection.BindingFlags.InvokeMethod, null, userDataA, null);
 			}
 			return true;
 		}
@@ -132,15 +132,15 @@ namespace NortaTec.BodyNodes
 				if (!contact.FixtureA.IsSensor)
 				{
 					// The restitution of the surface the hero hit, not the hero's own, picks the sound.
-					float fixA = (contact.FixtureA.Body == body_ ? contact.FixtureB : contact.FixtureA).Restitution;
+					float surfaceRestitution = (contact.FixtureA.Body == body_ ? contact.FixtureB : contact.FixtureA).Restitution;
 					this.bounceBody();
 					// Under 0.2 plays the no-bounce sound, over 1 the big-bounce sound, anything
 					// else the normal one.
-					if (fixA < 0.2f)
+					if (surfaceRestitution < 0.2f)
 					{
 						EngineManager.Instance.musicManager.PlaySoundEffect("bez_odbicia");
 					}
-					else if (fixA > 1)
+					else if (surfaceRestitution > 1)
 					{
 						EngineManager.Instance.musicManager.PlaySoundEffect("duze_odbicie");
 					}
@@ -150,7 +150,7 @@ namespace NortaTec.BodyNodes
 					}
 
 					// Particles are thrown only for surfaces with restitution below 1.
-					if (fixA < 1)
+					if (surfaceRestitution < 1)
 					{
 						this.emitterCallback(contact);
 					}
@@ -167,13 +167,13 @@ namespace NortaTec.BodyNodes
 			if (canBounce)
 			{
 				canBounce = false;
-				Vector2 position = new Vector2(1, 1);
+				Vector2 baseScale = new Vector2(1, 1);
 				// Durations are scaled by 10: 0.6 s widen, 0.7 s narrow, 1.2 s back to 1, about
 				// 2.5 s in total.
 				int time = 10;
 				// bounceUnlock is the last step of the sequence, so removing that action leaves
 				// the hero unable to bounce again.
-				Sequence action = new Sequence(new ScaleTo(0.06f * time, position.X * 1.1f, position.Y * 0.9f), new Sequence(new ScaleTo(0.07f * time, position.X * 0.95f, position.Y * 1.05f), new Sequence(new ScaleTo(0.12f * time, position.X * 1, position.Y * 1), new CallFuncN(new CallFuncSender(bounceUnlock)))));
+				Sequence action = new Sequence(new ScaleTo(0.06f * time, baseScale.X * 1.1f, baseScale.Y * 0.9f), new Sequence(new ScaleTo(0.07f * time, baseScale.X * 0.95f, baseScale.Y * 1.05f), new Sequence(new ScaleTo(0.12f * time, baseScale.X * 1, baseScale.Y * 1), new CallFuncN(new CallFuncSender(bounceUnlock)))));
 				NortaTec.Actions.ActionManager.Instance.AddAction(action, this);
 			}
 		}
@@ -438,9 +438,9 @@ namespace NortaTec.BodyNodes
 			this.body_.IsSensor = true;
 			this.body_.BodyType = BodyType.Kinematic;
 			this.body_.LinearVelocity = direction;
-			ScaleTo action1 = new ScaleTo(5 * 1, 0.01f);
-			CallFunc action2 = new CallFunc(new CallFuncNoArgs(this.removeHero));
-			Sequence seq = new Sequence(action1, action2);
+			ScaleTo shrink = new ScaleTo(5 * 1, 0.01f);
+			CallFunc finish = new CallFunc(new CallFuncNoArgs(this.removeHero));
+			Sequence seq = new Sequence(shrink, finish);
             NortaTec.Actions.ActionManager.Instance.AddAction(seq, this);
 		}
 
@@ -482,20 +482,20 @@ namespace NortaTec.BodyNodes
                             this.anims.Add(frameAll[3]);
                         }
 
-                        int lol = rand.Next() % 10;
-                        if (lol < 1)
+                        int roll = rand.Next() % 10;
+                        if (roll < 1)
                         {
                             this.anims.Add(frameAll[4]);
                         }
-                        else if (lol < 3)
+                        else if (roll < 3)
                         {
                             this.anims.Add(frameAll[5]);
                         }
-                        else if (lol < 6)
+                        else if (roll < 6)
                         {
                             this.anims.Add(frameAll[6]);
                         }
-                        else if (lol < 7)
+                        else if (roll < 7)
                         {
                             this.anims.Add(frameAll[7]);
                         }
@@ -513,20 +513,20 @@ namespace NortaTec.BodyNodes
                             this.anims.Add(frameAll[10]);
                         }
 
-                        int lol = rand.Next() % 10;
-                        if (lol < 1)
+                        int roll = rand.Next() % 10;
+                        if (roll < 1)
                         {
                             this.anims.Add(frameAll[11]);
                         }
-                        else if (lol < 3)
+                        else if (roll < 3)
                         {
                             this.anims.Add(frameAll[12]);
                         }
-                        else if (lol < 6)
+                        else if (roll < 6)
                         {
                             this.anims.Add(frameAll[13]);
                         }
-                        else if (lol < 7)
+                        else if (roll < 7)
                         {
                             this.anims.Add(frameAll[14]);
                         }
@@ -665,16 +665,16 @@ namespace NortaTec.BodyNodes
                 {
                     playSoundLocked = true;
                     // Weights: yuhu_02 3 of 7, yuhu_03 3 of 7, yuhu_09 1 of 7.
-                    int lol = rand.Next() % 7;
-                    if (lol < 3)
+                    int roll = rand.Next() % 7;
+                    if (roll < 3)
                     {
                         soundId_ = "yuhu_02";
                     }
-                    else if (lol < 6)
+                    else if (roll < 6)
                     {
                         soundId_ = "yuhu_03";
                     }
-                    else if (lol < 7)
+                    else if (roll < 7)
                     {
                         soundId_ = "yuhu_09";
                     }
