@@ -244,7 +244,7 @@ namespace NortaTec.BodyNodes
 		{
 			base.Update(gameTime);
             // Head lean is 8 degrees per rad/s of spin, clamped to ±45 degrees.
-            float rot = 8 * (float)(body_.AngularVelocity);
+            float rot = 8 * body_.AngularVelocity;
             if (rot > 45)
             {
                 rot = 45;
@@ -304,7 +304,7 @@ namespace NortaTec.BodyNodes
 
 				// Milliseconds divided by 100 makes this a tenth-of-second count; the 0.3 interval
 				// is therefore about 30 ms, not 0.3 s.
-				this.lastTimeForceApplied_ += (float)(gameTime.ElapsedGameTime.Milliseconds / 100f);
+				this.lastTimeForceApplied_ += gameTime.ElapsedGameTime.Milliseconds / 100f;
 				// Steering torque is applied at most once per interval, and never while paused.
 				if ((this.lastTimeForceApplied_ > kPhysicsHeroForceInterval) && (game_.state != Common.GameState.Paused))
 				{
