@@ -40,7 +40,7 @@ namespace NortaTec.BodyNodes
 			body.FixedRotation = true;
 			body.BodyType = BodyType.Kinematic;
 			body.IsSensor = true;
-			reportContacts = 1;
+			reportContacts = (int)bn_contact.BN_CONTACT_BEGIN;
 			
 			// Farseer only creates contacts when one body is dynamic. This welded dynamic sensor
 			// lets the dragon touch non-dynamic bodies. UserData lets BeginContact find the

@@ -34,7 +34,7 @@ namespace NortaTec.BodyNodes
             DestroyAllFixturesFromBody(body);
             // Contact reports are enabled here and set back to 0 in scaleEnemy, so the shrink can
             // only start once.
-            reportContacts = 15;
+            reportContacts = (int)bn_contact.BN_CONTACT_ALL;
             FarseerPhysics.Collision.Shapes.CircleShape shape = new FarseerPhysics.Collision.Shapes.CircleShape(0.35f, 1f);
             Fixture fix = body.CreateFixture(shape);
             fix.Body.BodyType = BodyType.Dynamic;

@@ -40,7 +40,7 @@ namespace NortaTec.BodyNodes
 		{
 			// Must be set before the body collides, since contact callbacks are routed by this
 			// value.
-			reportContacts = 15;
+			reportContacts = (int)bn_contact.BN_CONTACT_ALL;
 			// Old fixtures go first so the circle created next is the only collision shape.
 			DestroyAllFixturesFromBody(body);
 			// Radius 0.32 with density 10 makes the hero heavy against other bodies; the impulse
