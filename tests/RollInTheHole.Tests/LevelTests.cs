@@ -110,7 +110,7 @@ namespace RollInTheHole.Tests
             host.Frames(30);
             Assert.Same(game, Current);
             // Each burst bubble was taken out of the world once.
-            Assert.DoesNotContain(null, (List<Body>)GameHost.Field(game, "nuke"));
+            Assert.DoesNotContain(null, (List<Body>)GameHost.Field(game, "bodiesToRemove"));
         }
 
         [Fact]
