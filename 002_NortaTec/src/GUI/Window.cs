@@ -72,23 +72,23 @@ namespace NortaTec.GUI
 		/// Passes the colour to controls, their direct children and the window's own children;
 		/// grandchildren are reached only through each node's setColor.
 		/// </summary>
-		public override void setColor (Color cc)
+		public override void setColor (Color color)
 		{
-			this.Color = cc;
+			this.Color = color;
 			foreach (Control c in this.controls) {
-				c.Color = cc;
+				c.Color = color;
 				if (c.Children != null) {
 				foreach (Node n in 	c.Children)
-					n.setColor (cc);
+					n.setColor (color);
 				}
 			}
 
 			foreach (Node n in this.Children) {
-				n.Color = cc;
-				n.setColor (cc);
+				n.Color = color;
+				n.setColor (color);
 			}
 
-			base.setColor (cc);
+			base.setColor (color);
 		}
 
 		public static void alignItemsVerticallyWithPadding (IList<Node> controls, float padding, Vector2 contentsize)
