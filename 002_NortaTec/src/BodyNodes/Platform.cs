@@ -13,8 +13,7 @@ namespace NortaTec.BodyNodes
         public Platform(Body body, GameNode game)
             : base(body, game)
         {
-            string textureFile = "Content/Sprites/platforms.xml";
-            setSprite("empty", textureFile);
+            setSprite("empty", "Content/Sprites/platforms.xml");
         }
 
         public override void setParameters(Dictionary<string, string> parameters)

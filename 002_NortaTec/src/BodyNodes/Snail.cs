@@ -35,8 +35,7 @@ namespace NortaTec.BodyNodes
 		{
 			this.DestroyAllFixturesFromBody(body);
 			// Sensor circle: overlaps trigger touchedByHero but never push the hero.
-			CircleShape kCircle1 = new CircleShape(0.3f, 1);
-			Fixture heroFixture = body.CreateFixture(kCircle1);
+			Fixture heroFixture = body.CreateFixture(new CircleShape(0.3f, 1));
 			heroFixture.Body.BodyType = BodyType.Kinematic;
 			heroFixture.IsSensor = true;
 			body.FixedRotation = true;

@@ -16,10 +16,7 @@ namespace NortaTec.BodyNodes
             DestroyAllFixturesFromBody(body);
             
             // Radius 0.18 with density 4.5.
-            CircleShape shape = new CircleShape(0.18f,4.5f);
-             
-
-            Fixture fixture = body.CreateFixture(shape);
+            Fixture fixture = body.CreateFixture(new CircleShape(0.18f,4.5f));
             fixture.Body.BodyType = BodyType.Dynamic;
             
             body.BodyType = BodyType.Dynamic;

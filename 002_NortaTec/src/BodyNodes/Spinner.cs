@@ -69,8 +69,7 @@ namespace NortaTec.BodyNodes
             objShape1.Add(new Vector2(dim1.X, dim1.Y) - new Vector2(dim1.X/ 2.0f, dim1.Y/ 2.0f));
             objShape1.Add(new Vector2(0f, dim1.Y) - new Vector2(dim1.X/ 2.0f, dim1.Y/ 2.0f));
 
-            PolygonShape shape1 = new PolygonShape(objShape1, 15);
-            body.CreateFixture(shape1, this);
+            body.CreateFixture(new PolygonShape(objShape1, 15), this);
 
 
             Vector2 dim2 = new Vector2(hight, width);
@@ -80,8 +79,7 @@ namespace NortaTec.BodyNodes
             objShape2.Add(new Vector2(dim2.Y, dim2.X) - new Vector2(dim2.Y / 2.0f, dim2.X/2.0f));
             objShape2.Add(new Vector2(0f, dim2.X) - new Vector2(dim2.Y / 2.0f, dim2.X / 2.0f));
 
-            PolygonShape shape2 = new PolygonShape(objShape2, 15);
-            body.CreateFixture(shape2, this);
+            body.CreateFixture(new PolygonShape(objShape2, 15), this);
 
             body.Restitution = 0.15f;
             body.Friction = 0.85f;
