@@ -86,7 +86,7 @@ namespace NortaTec.BodyNodes
 
             // Speed in metres/s, e.g. 200 px over 4 s gives 50 px/s = 0.5 m/s. A duration of 0
             // gives an infinite or NaN speed.
-            float speed = (float)(this.translationInPixels_ / this.duration_) / kPhysicsPTMRatio;
+            float speed = (this.translationInPixels_ / this.duration_) / kPhysicsPTMRatio;
             this.velocity_ = new Vector2(speed, 0);
             // origPosition_ is never assigned in this class, so the end points are measured from
             // its default value.
