@@ -23,7 +23,7 @@ namespace NortaTec.BodyNodes
         private Sprite cog_;
         private Sprite glow_;
 
-        private FixedRevoluteJoint jointDef_;
+        private FixedRevoluteJoint joint_;
         private bool running_;
         private float speed_;
 
@@ -88,13 +88,13 @@ namespace NortaTec.BodyNodes
             // density.
             body.Mass = 2000;
         
-            jointDef_ = FarseerPhysics.Factories.JointFactory.CreateFixedRevoluteJoint(game.world, body, new Vector2(0, 0), body.Position);
+            joint_ = FarseerPhysics.Factories.JointFactory.CreateFixedRevoluteJoint(game.world, body, new Vector2(0, 0), body.Position);
             // Torque scales with mass, so the motor can hold its speed against the heavy body.
-            jointDef_.MaxMotorTorque = 1000 * body.Mass;
-            jointDef_.MotorEnabled = false;
-            jointDef_.LimitEnabled = false;
-            jointDef_.LowerLimit = -MathHelper.Pi;
-            jointDef_.UpperLimit = MathHelper.Pi;
+            joint_.MaxMotorTorque = 1000 * body.Mass;
+            joint_.MotorEnabled = false;
+            joint_.LimitEnabled = false;
+            joint_.LowerLimit = -MathHelper.Pi;
+            joint_.UpperLimit = MathHelper.Pi;
         }
         public override void setParameters(Dictionary<string, string> parameters)
         {
@@ -125,25 +125,25 @@ namespace NortaTec.BodyNodes
 
             if (!locked_)
             {
-                jointDef_.MotorSpeed = speed_;
+                joint_.MotorSpeed = speed_;
                 if (speed_ == 0)
                 {
-                    jointDef_.MotorEnabled = false;
+                    joint_.MotorEnabled = false;
                 }
                 else
                 {
-                    jointDef_.MotorEnabled = true;
+                    joint_.MotorEnabled = true;
                 }
-                jointDef_.LimitEnabled = false;
+                joint_.LimitEnabled = false;
             }
             else
             {
-                jointDef_.MotorSpeed = 0;
-                jointDef_.MotorEnabled = false;
+                joint_.MotorSpeed = 0;
+                joint_.MotorEnabled = false;
                 // A locked spinner is held by a near-zero angle limit instead of the motor.
-                jointDef_.LowerLimit = 0;
-                jointDef_.UpperLimit = 0.01f;
-                jointDef_.LimitEnabled = true;
+                joint_.LowerLimit = 0;
+                joint_.UpperLimit = 0.01f;
+                joint_.LimitEnabled = true;
             }
         }
 
@@ -153,9 +153,9 @@ namespace NortaTec.BodyNodes
             if (!locked_ && !running_)
             {
                 running_ = true;
-                jointDef_.MotorSpeed = speed_;
-                jointDef_.MotorEnabled = true;
-                jointDef_.LimitEnabled = false;
+                joint_.MotorSpeed = speed_;
+                joint_.MotorEnabled = true;
+                joint_.LimitEnabled = false;
             }
             base.Update(gameTime);
 
