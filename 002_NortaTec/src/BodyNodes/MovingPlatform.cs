@@ -53,9 +53,9 @@ namespace NortaTec.BodyNodes
         {
             base.setParameters(parameters);
 
-            String retStr; parameters.TryGetValue("direction", out retStr);
+            String directionValue; parameters.TryGetValue("direction", out directionValue);
 
-            if (retStr == "horizontal")
+            if (directionValue == "horizontal")
             {
                 this.direction_ = direction.kPlatformDirectionHorizontal;
             }
@@ -90,10 +90,10 @@ namespace NortaTec.BodyNodes
                 locked_ = Convert.ToBoolean(isLocked);
             }
             //  Is platform one-way <- -> or inf <- ->
-            String ow; parameters.TryGetValue("one_way", out ow);
-            if (ow != null)
+            String oneWayValue; parameters.TryGetValue("one_way", out oneWayValue);
+            if (oneWayValue != null)
             {
-                oneWay_ = Convert.ToBoolean(ow);
+                oneWay_ = Convert.ToBoolean(oneWayValue);
             }
 
             goingForward_ = true;
