@@ -116,7 +116,7 @@ namespace NortaTec.BodyNodes
             
 
             //  Timespan settings
-            timePast = new TimeSpan((long)(duration_ * 10000000)); 
+            timePast = new TimeSpan((long)(duration_ * TimeSpan.TicksPerSecond)); 
             // Always flips to false here, so the first leg uses the reversed velocity.
             goingForward_ = goingForward_ ? false : true;
         }
@@ -144,7 +144,7 @@ namespace NortaTec.BodyNodes
                 this.timePast += gameTime.ElapsedGameTime;
                 
                 // Ten million ticks are one second, matching TimeSpan resolution.
-                if (timePast.Ticks >= this.duration_ * 10000000)
+                if (timePast.Ticks >= this.duration_ * TimeSpan.TicksPerSecond)
                 {
                     this.timePast = new TimeSpan(0);
 
@@ -167,7 +167,7 @@ namespace NortaTec.BodyNodes
 
                         this.locked_ = true;
                         this.running = false;
-                        this.timePast = new TimeSpan((long)(this.duration_ * 10000000));
+                        this.timePast = new TimeSpan((long)(this.duration_ * TimeSpan.TicksPerSecond));
                         return;
                     }
                    running = true;     
