@@ -48,10 +48,9 @@ namespace NortaTec.BodyNodes
             //  Выставляем упругость платформы в зависимости от ее природы
             if (platform != null)
             {
-                List<Fixture> f_list = body_.FixtureList;
                 // Only the first fixture gets the surface values; a type not listed keeps the
                 // fixture's existing friction and restitution.
-                Fixture f = f_list.ElementAt(0);
+                Fixture f = body_.FixtureList.ElementAt(0);
                 if (platform == "grass")
                 {
                     f.Friction = 0.7f;
