@@ -153,7 +153,7 @@ namespace NortaTec.BodyNodes
                 //  После первого тайла, генерируется средний.
                 platformType = platform;
 
-                String key, key4;
+                String beginKey, endKey;
 
                 Boolean swap = false;
                 Random rnd = new Random();
@@ -161,14 +161,14 @@ namespace NortaTec.BodyNodes
                 // both ends vary.
                 if (rnd.Next(2) == 1)
                 {
-                    key = platform + "1";
-                    key4 = platform + "4";
+                    beginKey = platform + "1";
+                    endKey = platform + "4";
                 }
                 else
                 {
                     swap = true;
-                    key = platform + "4";
-                    key4 = platform + "1";
+                    beginKey = platform + "4";
+                    endKey = platform + "1";
                 }
                 
                 String key2 = platform + "2";
@@ -187,11 +187,11 @@ namespace NortaTec.BodyNodes
                 // an odd count, subst shifts tiles half a tile and one more center tile is placed.
                 int centerItemCount = (int)placeOfCenter.X / 32;
                 int subst = 0;
-                int yTopSide = 1;
+                int centerTrim = 1;
                 if (centerItemCount % 2 == 1)
                 {
                     subst = 16;
-                    yTopSide = 0;
+                    centerTrim = 0;
                 }
 
                 //  Встроенные спрайты
@@ -221,7 +221,7 @@ namespace NortaTec.BodyNodes
                 AddChild(baseSprite);
 
 
-                begin_ = new Sprite(key, path);
+                begin_ = new Sprite(beginKey, path);
 
                 // The first cap sits half the tile count left of center. Example: 10 tiles puts it
                 // at -160, with centers from -128 to 96 and the end cap at 160.
@@ -238,7 +238,7 @@ namespace NortaTec.BodyNodes
 
                
                 
-                for (int i = -(centerItemCount / 2); i < centerItemCount / 2 - yTopSide; i++)
+                for (int i = -(centerItemCount / 2); i < centerItemCount / 2 - centerTrim; i++)
                 {
                     Sprite center = null;
 
@@ -267,7 +267,7 @@ namespace NortaTec.BodyNodes
               
                 }
 
-                end_ = new Sprite(key4, path);
+                end_ = new Sprite(endKey, path);
 
                 end_.SetPosition(new Vector2(centerItemCount / 2 * 32 + subst, 0));
                 if (swap)
@@ -322,7 +322,7 @@ namespace NortaTec.BodyNodes
                 }
                 else//  В случае если платформа имеет движение, она использует это событие.
                 {                     
-                    foreach (var i in this.baseSprite.Children)
+                    foreach (var child in this.baseSprite.Children)
                     {
                         Sequence sequance = new Sequence(new ScaleTo(0.06f * delayF, rate.X * 1.3f, rate.Y * 0.8f),
                                                  new Sequence(new ScaleTo(0.07f * delayF, rate.X * 0.95f, rate.Y * 1.15f),
@@ -330,7 +330,7 @@ namespace NortaTec.BodyNodes
                                                       new Sequence(new ScaleTo(0.1f * delayF, rate.X * 0.95f, rate.Y * 1.05f),
                                                       new ScaleTo(0.12f * delayF, rate.X * 1.0f, rate.Y * 1.0f)))));
 
-                        ActionManager.Instance.AddAction(sequance, i);
+                        ActionManager.Instance.AddAction(sequance, child);
                     }
 
                 }
