@@ -81,8 +81,7 @@ namespace NortaTec.BodyNodes
 			// lockTriggerId alone still searches for -1.
 			if (lockTriggerId > 0 ||
                 foreginObjectId>0) {
-				World w = game_.world;
-				foreach (Body body in w.BodyList) {
+				foreach (Body body in game_.world.BodyList) {
 					// The cast assumes every body's UserData is a BodyNode or null.
 					BodyNode target = (BodyNode)body.UserData;
 					if (target != null && target.objectId_ == foreginObjectId) {
@@ -116,9 +115,7 @@ namespace NortaTec.BodyNodes
 					delayDT_ += gameTime.ElapsedGameTime;
 					if (delayDT_.TotalMilliseconds >= delayTime) {
 							
-						CallFuncN call_tutorial = new CallFuncN (game_.updateTutorial);
-							
-						ActionManager.Instance.AddAction (call_tutorial, this);
+						ActionManager.Instance.AddAction (new CallFuncN (game_.updateTutorial), this);
 							
 						triggerActivated_ = false;
 					}
