@@ -144,10 +144,10 @@ namespace NortaTec.BodyNodes
         {
             float RayShowDurationTotal = 10.0f;
 
-            FadeIn fin = new FadeIn(RayShowDurationTotal * 0.5f);
-            FadeOut fout = new FadeOut(RayShowDurationTotal * 0.5f);
-            ScaleTo sin = new ScaleTo(RayShowDurationTotal * 0.5f, 1.0f, ray_.Scale.Y);
-            ScaleTo sout = new ScaleTo(RayShowDurationTotal * 0.5f, 0.0f, ray_.Scale.Y);
+            FadeIn fadeIn = new FadeIn(RayShowDurationTotal * 0.5f);
+            FadeOut fadeOut = new FadeOut(RayShowDurationTotal * 0.5f);
+            ScaleTo scaleIn = new ScaleTo(RayShowDurationTotal * 0.5f, 1.0f, ray_.Scale.Y);
+            ScaleTo scaleOut = new ScaleTo(RayShowDurationTotal * 0.5f, 0.0f, ray_.Scale.Y);
 
             // rayFrequency_ and rayDuration_ count half-cycles of 5 s; the defaults 1 and 2 give 5
             // s and 10 s.
@@ -157,11 +157,11 @@ namespace NortaTec.BodyNodes
             CallFuncND show_ray = new CallFuncND(shootBullet, 1);
             CallFuncND hide_ray = new CallFuncND(shootBullet, 0);
 
-            Sequence show_sequence = Sequence.Construct(fin, sin);
+            Sequence show_sequence = Sequence.Construct(fadeIn, scaleIn);
             Spawn show = new Spawn(show_sequence,
                             Sequence.Construct(new DelayTime(RayShowDurationTotal * 0.55f), show_ray));
             
-            Sequence hide_sequence = Sequence.Construct(sout, fout);
+            Sequence hide_sequence = Sequence.Construct(scaleOut, fadeOut);
             Spawn hide = new Spawn(hide_sequence,
                             Sequence.Construct(new DelayTime(RayShowDurationTotal * 0.25f), hide_ray));
 
@@ -443,15 +443,15 @@ namespace NortaTec.BodyNodes
                 return;
 
             updatingSpeed_ = true;
-            Vector2 val = Vector2.Zero;
-            val.X = oldVelocity_.X - (velocity_.X * 0.1f);
-            oldVelocity_ = val;
-            if (val.X <= -velocity_.X)
+            Vector2 newVelocity = Vector2.Zero;
+            newVelocity.X = oldVelocity_.X - (velocity_.X * 0.1f);
+            oldVelocity_ = newVelocity;
+            if (newVelocity.X <= -velocity_.X)
                 updatingSpeed_ = false;
             if (goingForward_)
-                body_.LinearVelocity = val;
+                body_.LinearVelocity = newVelocity;
             else
-                body_.LinearVelocity = -val;
+                body_.LinearVelocity = -newVelocity;
         }
 
         /// <summary>
