@@ -43,8 +43,7 @@ namespace NortaTec.BodyNodes
 
                 lights_frames.Add(Sprite.getTexture(sprite_name));
             }
-            Animation lights_animation = new Animation(14.0f, lights_frames);
-            ActionManager.Instance.AddAction(new RepeatForever(lights_animation), lights_);
+            ActionManager.Instance.AddAction(new RepeatForever(new Animation(14.0f, lights_frames)), lights_);
             spaceShip.AddChild(lights_, 0.02f);
            
             head_ = new Sprite("alien_0005", "Content/Sprites/sprites.xml");
@@ -82,8 +81,7 @@ namespace NortaTec.BodyNodes
 
                 gwint_frames.Add(new TextureFromXML(gwint_sprite_name, "Content/Sprites/sprites.xml"));
             }
-            Animation gwint_animation = new Animation(5.0f, gwint_frames);
-            ActionManager.Instance.AddAction(new RepeatForever(gwint_animation), gwint);
+            ActionManager.Instance.AddAction(new RepeatForever(new Animation(5.0f, gwint_frames)), gwint);
             spaceShip.AddChild(gwint, 0.01f);
            
             
@@ -124,13 +122,11 @@ namespace NortaTec.BodyNodes
         {
             if (start < end)
             {
-                Animation animation = new Animation(dur1, frames1);
-                ActionManager.Instance.AddAction(animation, head_);
+                ActionManager.Instance.AddAction(new Animation(dur1, frames1), head_);
             }
             else
             {
-                Animation animation = new Animation(dur2, frames2);
-                ActionManager.Instance.AddAction(animation, head_);
+                ActionManager.Instance.AddAction(new Animation(dur2, frames2), head_);
             }
             
         }
@@ -157,12 +153,10 @@ namespace NortaTec.BodyNodes
             CallFuncND show_ray = new CallFuncND(shootBullet, 1);
             CallFuncND hide_ray = new CallFuncND(shootBullet, 0);
 
-            Sequence show_sequence = Sequence.Construct(fadeIn, scaleIn);
-            Spawn show = new Spawn(show_sequence,
+            Spawn show = new Spawn(Sequence.Construct(fadeIn, scaleIn),
                             Sequence.Construct(new DelayTime(RayShowDurationTotal * 0.55f), show_ray));
             
-            Sequence hide_sequence = Sequence.Construct(scaleOut, fadeOut);
-            Spawn hide = new Spawn(hide_sequence,
+            Spawn hide = new Spawn(Sequence.Construct(scaleOut, fadeOut),
                             Sequence.Construct(new DelayTime(RayShowDurationTotal * 0.25f), hide_ray));
 
 
