@@ -18,10 +18,10 @@ namespace NortaTec.BodyNodes {
         /// same position, so the returned ray follows the ship's body without colliding.
         /// </summary>
         public static SpaceshipRay initWithBody(FarseerPhysics.Dynamics.Body body, GameNode game, Spaceship spaceship) {
-            Body ball;
+            Body rayBody;
             CircleShape shape = new CircleShape(0.25f, 10.0f);
-            ball = BodyFactory.CreateBody(game.world);
-            ball.Position = body.Position;
+            rayBody = BodyFactory.CreateBody(game.world);
+            rayBody.Position = body.Position;
 
             // The fixture goes on the passed-in body, not on the new one; the new body is only
             // tied to it by the weld below.
@@ -33,10 +33,10 @@ namespace NortaTec.BodyNodes {
 
             // The weld anchor is the new body's centre, which equals the ship body's position at
             // this moment, so no offset is locked in.
-            WeldJoint weld = JointFactory.CreateWeldJoint(ball, body, ball.WorldCenter);
+            WeldJoint weld = JointFactory.CreateWeldJoint(rayBody, body, rayBody.WorldCenter);
             game.world.AddJoint(weld);
 
-            return new SpaceshipRay(ball, game, spaceship);
+            return new SpaceshipRay(rayBody, game, spaceship);
 
             
         }
