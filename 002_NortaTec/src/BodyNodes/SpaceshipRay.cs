@@ -33,8 +33,7 @@ namespace NortaTec.BodyNodes {
 
             // The weld anchor is the new body's centre, which equals the ship body's position at
             // this moment, so no offset is locked in.
-            WeldJoint weld = JointFactory.CreateWeldJoint(rayBody, body, rayBody.WorldCenter);
-            game.world.AddJoint(weld);
+            game.world.AddJoint(JointFactory.CreateWeldJoint(rayBody, body, rayBody.WorldCenter));
 
             return new SpaceshipRay(rayBody, game, spaceship);
 
@@ -66,8 +65,7 @@ namespace NortaTec.BodyNodes {
             DestroyAllFixturesFromBody(body_);
             // Fixture index 0 is this small solid circle; the code below relies on that order when
             // it indexes FixtureList.
-            Shape shape = new CircleShape(0.1f, 1);
-            body_.CreateFixture(shape); 
+            body_.CreateFixture(new CircleShape(0.1f, 1)); 
             body_.FixtureList[0].Friction = 1.0f;
             body_.FixtureList[0].Restitution = 0.0f;
             body_.FixtureList[0].Body.BodyType = BodyType.Dynamic;
@@ -79,8 +77,7 @@ namespace NortaTec.BodyNodes {
             vert.Add(new Vector2(0.1f, 1.5f));
             vert.Add(new Vector2(0.0f, 1.5f));
 
-            Shape charShape = new PolygonShape(vert, 1.0f);
-            body_.CreateFixture(charShape);
+            body_.CreateFixture(new PolygonShape(vert, 1.0f));
             body_.FixtureList[1].IsSensor = true;
             body_.FixtureList[1].Body.BodyType = BodyType.Dynamic;
 
@@ -94,8 +91,7 @@ namespace NortaTec.BodyNodes {
             // always the new circle.
             DestroyAllFixturesFromBody(body_);
             DestroyAllFixturesFromBody(body_);
-            Shape shape = new CircleShape(0.1f, 1);
-            body_.CreateFixture(shape); 
+            body_.CreateFixture(new CircleShape(0.1f, 1)); 
             body_.FixtureList[0].Friction = 1.0f;
             body_.FixtureList[0].Restitution = 0.0f;
             body_.FixtureList[0].Body.BodyType = BodyType.Dynamic; 
@@ -109,9 +105,7 @@ namespace NortaTec.BodyNodes {
                 parentShip_.locked_ = true;
                 game_.hero.scaleHero(body_.Position);
                 // After 9 units of delay, restart hands on to the base hero-touch handling.
-                Sequence act = Sequence.Construct(new DelayTime(9), new CallFunc(restart));
-
-                ActionManager.Instance.AddAction(act, this);
+                ActionManager.Instance.AddAction(Sequence.Construct(new DelayTime(9), new CallFunc(restart)), this);
                 dead_ = true;
             }
         }
