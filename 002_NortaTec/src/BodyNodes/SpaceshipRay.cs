@@ -57,7 +57,6 @@ namespace NortaTec.BodyNodes {
         public void createRay() {
 
             // create body first fixture
-            Vector2 vec = new Vector2(0, -1);
             // Rotation is read before the fixtures are rebuilt and written back at the end, so the
             // beam keeps its facing.
             float rot = body_.Rotation;
