@@ -63,9 +63,9 @@ namespace NortaTec.BodyNodes
             body_.BodyType = BodyType.Dynamic;
             // Pivot sits jointPosition_ physics units above the body, horizontally at half of
             // vertex 2's X.
-            Vector2 vectorRec = new Vector2(contentSize.X / 2, -jointPosition_);
+            Vector2 bodyAnchor = new Vector2(contentSize.X / 2, -jointPosition_);
             
-            joint_ = JointFactory.CreateFixedRevoluteJoint(game_.world, body_, vectorRec, body_.Position + new Vector2(contentSize.X / 2, -jointPosition_));
+            joint_ = JointFactory.CreateFixedRevoluteJoint(game_.world, body_, bodyAnchor, body_.Position + new Vector2(contentSize.X / 2, -jointPosition_));
             body_.Mass = 20.5f;
             // Torque is scaled by mass so the motor keeps its strength if Mass changes.
             joint_.MaxMotorTorque = 1000 * body_.Mass;
@@ -83,29 +83,29 @@ namespace NortaTec.BodyNodes
             // used in the constructor.
             sprCog_.Position = new Vector2(0, -jointPosition_ * ptm);
             
-            Sprite centerSpr = new Sprite("empty", atlasFile);
-            centerSpr.Position = new Vector2(0, 0);
-            begin_.AddChild(centerSpr);
-            float yOffs = 0.1f;
+            Sprite leftAnchorSpr = new Sprite("empty", atlasFile);
+            leftAnchorSpr.Position = new Vector2(0, 0);
+            begin_.AddChild(leftAnchorSpr);
+            float angleOffs = 0.1f;
 
-            // Each chain anchor is rotated to point from its platform end towards the pivot; yOffs
+            // Each chain anchor is rotated to point from its platform end towards the pivot; angleOffs
             // tilts both slightly outward.
-            centerSpr.Rotation = AngleFromPoints(new Vector2(0, 0), new Vector2(-contentSize.X / 2, jointPosition_))- yOffs;
+            leftAnchorSpr.Rotation = AngleFromPoints(new Vector2(0, 0), new Vector2(-contentSize.X / 2, jointPosition_))- angleOffs;
 
-                 Sprite centerSpr2= new Sprite("empty", atlasFile);
-            centerSpr2.Position = new Vector2(0, 0);
-            end_.AddChild(centerSpr2);
-            centerSpr2.Rotation = AngleFromPoints(new Vector2(0, 0), new Vector2(contentSize.X / 2, jointPosition_))+yOffs;
+                 Sprite rightAnchorSpr= new Sprite("empty", atlasFile);
+            rightAnchorSpr.Position = new Vector2(0, 0);
+            end_.AddChild(rightAnchorSpr);
+            rightAnchorSpr.Rotation = AngleFromPoints(new Vector2(0, 0), new Vector2(contentSize.X / 2, jointPosition_))+angleOffs;
             // Eight chain links stacked end to end upward along each rotated anchor.
             for (int i = 0; i < 8; i++)
             {
                 Sprite leftSpr = new Sprite("chain", atlasFile);
                 leftSpr.Position = new Vector2(0, -leftSpr.ContentSize.Y * i);
-                centerSpr.AddChild(leftSpr);
+                leftAnchorSpr.AddChild(leftSpr);
 
                 Sprite rightSpr = new Sprite("chain", atlasFile);
                 rightSpr.Position = new Vector2(0, -rightSpr.ContentSize.Y * i);
-                centerSpr2.AddChild(rightSpr);
+                rightAnchorSpr.AddChild(rightSpr);
 
             }
             // Added last so the cog layers with z 0.0001 above the base sprite.
@@ -172,16 +172,16 @@ namespace NortaTec.BodyNodes
         /// </summary>
         public float AngleFromPoints(Vector2 p1, Vector2 p2)
         {
-            float yy;    
-            Vector2 tempP = new Vector2(p2.X - p1.X, p2.Y - p1.Y);
-            float lenght = tempP.Length();
-            yy =(float) Math.Acos(tempP.X / lenght * 1.0f + tempP.Y / lenght * .0f);
-            yy -= MathHelper.PiOver2;
-            if (tempP.Y < 0)
+            float angle;    
+            Vector2 offset = new Vector2(p2.X - p1.X, p2.Y - p1.Y);
+            float lenght = offset.Length();
+            angle =(float) Math.Acos(offset.X / lenght * 1.0f + offset.Y / lenght * .0f);
+            angle -= MathHelper.PiOver2;
+            if (offset.Y < 0)
             {
-                yy *= -1;
+                angle *= -1;
             }
-            return yy;
+            return angle;
         }
 
         public override void setParameters(Dictionary<string, string> parameters)
