@@ -76,7 +76,7 @@ namespace NortaTec
                 {
                     try
                     {
-                        XmlSerializer data = new XmlSerializer(typeof(SavaGameData));
+                        XmlSerializer serializer = new XmlSerializer(typeof(SavaGameData));
 
                         SavaGameData d;
                         d = default(SavaGameData);
@@ -94,7 +94,7 @@ namespace NortaTec
                         d.touchOn = 1;
                         d.creditsScore = 0;
                         UNLOCKED_WORLDS = d.openedWorlds;
-                        data.Serialize(isoStream, d);
+                        serializer.Serialize(isoStream, d);
                         
                         isoStream.Close();
                         isoStream.Dispose();
@@ -126,7 +126,7 @@ namespace NortaTec
                 {
                     try
                     {
-                        XmlSerializer data = new XmlSerializer(typeof(SavaGameData));
+                        XmlSerializer serializer = new XmlSerializer(typeof(SavaGameData));
 
                         SavaGameData d;
                         d = default(SavaGameData);
@@ -141,7 +141,7 @@ namespace NortaTec
 
                         UNLOCKED_WORLDS = d.openedWorlds;
 
-                        data.Serialize(isoStream, d);
+                        serializer.Serialize(isoStream, d);
                         isoStream.Close();
                         isoStream.Dispose();
                         valid = false;
@@ -173,7 +173,7 @@ namespace NortaTec
                     {
                         try
                         {
-                            XmlSerializer data = new XmlSerializer(typeof(SavaGameData));
+                            XmlSerializer serializer = new XmlSerializer(typeof(SavaGameData));
 
                             // Guards the array end: world 4, level 0 gives 96, but world 4, level
                             // 24 gives 120 and is skipped.
@@ -203,7 +203,7 @@ namespace NortaTec
 
 
 
-                            data.Serialize(isoStream, lastData);
+                            serializer.Serialize(isoStream, lastData);
                             isoStream.Close();
                       
                             isolatedStorage.Dispose();
@@ -230,7 +230,7 @@ namespace NortaTec
                 {
                     try
                     {
-                        XmlSerializer data = new XmlSerializer(typeof(SavaGameData));
+                        XmlSerializer serializer = new XmlSerializer(typeof(SavaGameData));
 
                         // level 0 would index -1 on world 0 and throw inside the try, leaving the
                         // save file empty.
@@ -254,7 +254,7 @@ namespace NortaTec
                             }
                         }
 
-                        data.Serialize(isoStream, lastData);
+                        serializer.Serialize(isoStream, lastData);
                         isoStream.Close();
                         isoStream.Dispose();
                         isolatedStorage.Dispose();
@@ -281,7 +281,7 @@ namespace NortaTec
                 {
                     try
                     {
-                        XmlSerializer data = new XmlSerializer(typeof(SavaGameData));
+                        XmlSerializer serializer = new XmlSerializer(typeof(SavaGameData));
                         if(option==1)
 							lastData.musicOn = enabled;
 						else if(option==2)
@@ -294,7 +294,7 @@ namespace NortaTec
 					    }
 							
 
-                        data.Serialize(isoStream, lastData);
+                        serializer.Serialize(isoStream, lastData);
                         isoStream.Close();
                         isolatedStorage.Dispose();
                         valid = false;
@@ -320,11 +320,11 @@ namespace NortaTec
                 {
                     try
                     {
-                        XmlSerializer data = new XmlSerializer(typeof(SavaGameData));
+                        XmlSerializer serializer = new XmlSerializer(typeof(SavaGameData));
 						lastData.openedWorlds = world;
                         UNLOCKED_WORLDS = lastData.openedWorlds;
 						lastData.scores[UNLOCKED_WORLDS*MAX_LEVELS] = 1;
-                        data.Serialize(isoStream, lastData);
+                        serializer.Serialize(isoStream, lastData);
                         isoStream.Close();
                         isolatedStorage.Dispose();
                         valid = false;
@@ -361,8 +361,8 @@ namespace NortaTec
 					{
 						try
 						{
-							XmlSerializer data = new XmlSerializer(typeof(SavaGameData));
-							loadedData = (SavaGameData)data.Deserialize(isoStream);
+							XmlSerializer serializer = new XmlSerializer(typeof(SavaGameData));
+							loadedData = (SavaGameData)serializer.Deserialize(isoStream);
 
 							starsCollected = 0;
 							for (int j = 0; j < MAX_WORLD; j++)
