@@ -78,34 +78,34 @@ namespace NortaTec
                     {
                         XmlSerializer serializer = new XmlSerializer(typeof(SavaGameData));
 
-                        SavaGameData d;
-                        d = default(SavaGameData);
+                        SavaGameData newData;
+                        newData = default(SavaGameData);
 
-                        d.openedWorlds = 0;
-                        d.unlockedLevels = 0;
+                        newData.openedWorlds = 0;
+                        newData.unlockedLevels = 0;
                         // The flat arrays hold MAX_WORLD * MAX_LEVELS slots, 5 * 24 = 120, indexed
                         // as world * MAX_LEVELS + level.
-                        d.starsCollected = new int[MAX_LEVELS * MAX_WORLD];
-                        d.scores = new int[MAX_WORLD * MAX_LEVELS];
+                        newData.starsCollected = new int[MAX_LEVELS * MAX_WORLD];
+                        newData.scores = new int[MAX_WORLD * MAX_LEVELS];
                         // A score of 1 marks a level as unlocked, so only the first level of the
                         // first world starts open.
-                        d.scores [0] = 1;
-                        d.musicOn = 1;
-                        d.touchOn = 1;
-                        d.creditsScore = 0;
-                        UNLOCKED_WORLDS = d.openedWorlds;
-                        serializer.Serialize(isoStream, d);
+                        newData.scores [0] = 1;
+                        newData.musicOn = 1;
+                        newData.touchOn = 1;
+                        newData.creditsScore = 0;
+                        UNLOCKED_WORLDS = newData.openedWorlds;
+                        serializer.Serialize(isoStream, newData);
                         
                         isoStream.Close();
                         isoStream.Dispose();
                         // Drops the cached copy so later reads see what was just written.
                         valid = false;
                     }
-                    catch (Exception we)
+                    catch (Exception e)
                     {
                         // Failures are swallowed, so a failed reset leaves the file truncated by
                         // FileMode.Create.
-                        String error=we.ToString();
+                        String error=e.ToString();
                     }
 
                 }
@@ -128,27 +128,27 @@ namespace NortaTec
                     {
                         XmlSerializer serializer = new XmlSerializer(typeof(SavaGameData));
 
-                        SavaGameData d;
-                        d = default(SavaGameData);
+                        SavaGameData newData;
+                        newData = default(SavaGameData);
 
-                        d.openedWorlds = 0;
-                        d.unlockedLevels = 0;
-                        d.starsCollected = new int[MAX_WORLD * MAX_LEVELS];
-                        d.scores = new int[MAX_WORLD * MAX_LEVELS];
-                        d.scores [0] = 1;
-                        d.musicOn = 1;
-                        d.touchOn = 1;
+                        newData.openedWorlds = 0;
+                        newData.unlockedLevels = 0;
+                        newData.starsCollected = new int[MAX_WORLD * MAX_LEVELS];
+                        newData.scores = new int[MAX_WORLD * MAX_LEVELS];
+                        newData.scores [0] = 1;
+                        newData.musicOn = 1;
+                        newData.touchOn = 1;
 
-                        UNLOCKED_WORLDS = d.openedWorlds;
+                        UNLOCKED_WORLDS = newData.openedWorlds;
 
-                        serializer.Serialize(isoStream, d);
+                        serializer.Serialize(isoStream, newData);
                         isoStream.Close();
                         isoStream.Dispose();
                         valid = false;
                     }
-                    catch (Exception we)
+                    catch (Exception e)
                     {
-                        String error = we.ToString();
+                        String error = e.ToString();
                     }
                 }
                 isolatedStorage.Dispose();
@@ -209,9 +209,9 @@ namespace NortaTec
                             isolatedStorage.Dispose();
                             valid = false;
                         }
-                        catch (Exception we)
+                        catch (Exception e)
                         {
-                            String error = we.ToString();
+                            String error = e.ToString();
                         }
                     }
                 }
@@ -260,9 +260,9 @@ namespace NortaTec
                         isolatedStorage.Dispose();
                         valid = false;
                     }
-                    catch (Exception we)
+                    catch (Exception e)
                     {
-                        String error = we.ToString();
+                        String error = e.ToString();
                     }
                 }
             }
@@ -299,9 +299,9 @@ namespace NortaTec
                         isolatedStorage.Dispose();
                         valid = false;
                     }
-                    catch (Exception we)
+                    catch (Exception e)
                     {
-                        String error = we.ToString();
+                        String error = e.ToString();
                     }
                 }
             }
@@ -329,9 +329,9 @@ namespace NortaTec
                         isolatedStorage.Dispose();
                         valid = false;
                     }
-                    catch (Exception we)
+                    catch (Exception e)
                     {
-                        String error = we.ToString();
+                        String error = e.ToString();
                     }
                 }
             }
