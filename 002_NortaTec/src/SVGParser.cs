@@ -45,10 +45,10 @@ namespace NortaTec
             using (System.IO.Stream stream = TitleContainer.OpenStream(svgFile))
                 xmlSVGDocument = XDocument.Load(stream);
 
-            var ret = from points in xmlSVGDocument.Elements()
-                      select points;
+            var rootElements = from element in xmlSVGDocument.Elements()
+                      select element;
 
-            foreach (XElement el in ret)
+            foreach (XElement el in rootElements)
             {
                 if (el.Name.LocalName == "svg")
                 {
@@ -98,42 +98,42 @@ namespace NortaTec
                     for (int i = 0; i < configs.Count(); ++i)
                     {
                         const int INDEX0 = 0;
-                        String[] temp;
+                        String[] keyValue;
                                                
                         // Each entry must be "key=value"; an entry without '=' throws on the [1]
                         // lookup only if its key matches one of the names below.
-                        temp = configs[i].Split('=');
-                        if (temp[INDEX0] == "controls")
-                            controls_ = temp[INDEX0 + 1];
+                        keyValue = configs[i].Split('=');
+                        if (keyValue[INDEX0] == "controls")
+                            controls_ = keyValue[INDEX0 + 1];
 
-                        if (temp[INDEX0] == "gravity_x")
-                            gravity_.X = Convert.ToSingle(temp[INDEX0 + 1], CultureInfo.InvariantCulture);
+                        if (keyValue[INDEX0] == "gravity_x")
+                            gravity_.X = Convert.ToSingle(keyValue[INDEX0 + 1], CultureInfo.InvariantCulture);
 
                         // SVG y grows downward, so the sign is flipped: gravity_y=10 gives a
                         // gravity_.Y of -10.
-                        if (temp[INDEX0] == "gravity_y")
-                            gravity_.Y = -Convert.ToSingle(temp[INDEX0 + 1], CultureInfo.InvariantCulture);
+                        if (keyValue[INDEX0] == "gravity_y")
+                            gravity_.Y = -Convert.ToSingle(keyValue[INDEX0 + 1], CultureInfo.InvariantCulture);
 
 
-                        if (temp[INDEX0] == "camera_h")
+                        if (keyValue[INDEX0] == "camera_h")
                         {
                             // Example: camera_h=650 gives 400-(650-250) = 0.
-                            cameraBounds_.Y = 400-(Convert.ToSingle(temp[INDEX0 + 1], CultureInfo.InvariantCulture)-250);
+                            cameraBounds_.Y = 400-(Convert.ToSingle(keyValue[INDEX0 + 1], CultureInfo.InvariantCulture)-250);
                            
                         }
-                        if (temp[INDEX0] == "camera_w")
+                        if (keyValue[INDEX0] == "camera_w")
                         {
                             // Example: camera_w=960 gives 720.
-                            cameraBounds_.X = Convert.ToSingle(temp[INDEX0 + 1], CultureInfo.InvariantCulture)*0.75f;
+                            cameraBounds_.X = Convert.ToSingle(keyValue[INDEX0 + 1], CultureInfo.InvariantCulture)*0.75f;
                         }
 
-                        if (temp[INDEX0] == "camera_start_h")
+                        if (keyValue[INDEX0] == "camera_start_h")
                         {
-                            cameraStartPos_.Y = Convert.ToSingle(temp[INDEX0 + 1], CultureInfo.InvariantCulture)*0.5f;
+                            cameraStartPos_.Y = Convert.ToSingle(keyValue[INDEX0 + 1], CultureInfo.InvariantCulture)*0.5f;
                         }
-                        if (temp[INDEX0] == "camera_start_w")
+                        if (keyValue[INDEX0] == "camera_start_w")
                         {
-                            cameraStartPos_.X = Convert.ToSingle(temp[INDEX0 + 1], CultureInfo.InvariantCulture)*0.75f;
+                            cameraStartPos_.X = Convert.ToSingle(keyValue[INDEX0 + 1], CultureInfo.InvariantCulture)*0.75f;
                         }
 
 
@@ -147,22 +147,22 @@ namespace NortaTec
         }
 
         /// <summary>
-        /// Elements that produce no body leave shapeMatrix from the previous element, so a
+        /// Elements that produce no body leave lastBody from the previous element, so a
         /// game_data on such an element attaches to the last body built.
         /// </summary>
         private void parseDataLines(IEnumerable<XNode> nodes)
         {
-            Body shapeMatrix = null;
+            Body lastBody = null;
             String gameAttr;
 
             foreach (XElement cur in nodes)
             {
                 if (cur.Name.LocalName == "path")
-                    shapeMatrix = parsePath(cur.Attributes());
+                    lastBody = parsePath(cur.Attributes());
                 else if(cur.Name.LocalName == "rect")
-                    shapeMatrix = parseRect(cur.Attributes());
+                    lastBody = parseRect(cur.Attributes());
                 else if (cur.Name.LocalName == "image")
-                    shapeMatrix = parseRect(cur.Attributes());
+                    lastBody = parseRect(cur.Attributes());
 
                 gameAttr = parseGameAttributes(cur.Attributes());
                 if (gameAttr != null)
@@ -170,19 +170,19 @@ namespace NortaTec
                     // Example: object=heroround is capitalised to Heroround and resolved in
                     // NortaTec.BodyNodes; an unknown name is skipped silently, and its body
                     // stays in the world.
-                    if (gameAttr.Contains("object") && shapeMatrix != null)
+                    if (gameAttr.Contains("object") && lastBody != null)
                     {
                         string objName = parseGameDataLine(gameAttr, "object");
-                        String sType = objName[0].ToString();
-                        String sValue = sType.ToUpper() + objName.Remove(0, 1);
-                        objName = "NortaTec.BodyNodes." + sValue;
+                        String firstLetter = objName[0].ToString();
+                        String className = firstLetter.ToUpper() + objName.Remove(0, 1);
+                        objName = "NortaTec.BodyNodes." + className;
 
 
                         Type type = Type.GetType(objName);
                         if (type != null)
                         {
                             // The type needs a constructor taking (Body, GameNode).
-                            Object o = Activator.CreateInstance(type, new object[] { shapeMatrix, gamenode_ });
+                            Object o = Activator.CreateInstance(type, new object[] { lastBody, gamenode_ });
 
                             float zOrder = 0.011f;
                             // A tiny per-item step keeps draw order stable between objects of the
@@ -297,21 +297,21 @@ namespace NortaTec
         /// </summary>
         private string parseGameDataLine(string attribs, string type)
         {
-            String[] temp = attribs.Split(',');
+            String[] entries = attribs.Split(',');
             
-            foreach (string s in temp)
+            foreach (string s in entries)
             {
                 // Contains also matches "objectParams=" only when asked for "object"… no:
                 // "objectParams=" does not contain "object=", so the two keys stay distinct.
                 if (s.Contains("object=") && type == "object")
                 {
-                     String[] nvalue = s.Split('=');
-                     return nvalue[1];
+                     String[] keyValue = s.Split('=');
+                     return keyValue[1];
                 }
                 if (s.Contains("objectParams=") && type == "objectParams")
                 {
-                    String[] nvalue = s.Split('=');
-                    return nvalue[1];
+                    String[] keyValue = s.Split('=');
+                    return keyValue[1];
                 }
             }
 
@@ -328,10 +328,10 @@ namespace NortaTec
             Dictionary<String, String> names = new Dictionary<String, String>();
             const int INDEX0 = 0;
             const int INDEX1 = 1;
-            String[] temp = objectparams.Split(';');
-            for (int i = 0; i < temp.Count(); i++)
+            String[] pairs = objectparams.Split(';');
+            for (int i = 0; i < pairs.Count(); i++)
             {
-                String[] objparamPair = temp[i].Split(':');
+                String[] objparamPair = pairs[i].Split(':');
                 names.Add(objparamPair[INDEX0], objparamPair[INDEX1]);
             }
             return names;
@@ -480,17 +480,17 @@ namespace NortaTec
 
             if (atribs.StartsWith("matrix") || atribs.StartsWith("translate"))
             {
-                String[] samplePointsWithspace = atribs.Split('(', ',', ' ', ')');
+                String[] tokens = atribs.Split('(', ',', ' ', ')');
 
                 // translate's values go to e and f, the matrix's fifth and sixth.
                 int i = atribs.StartsWith("translate") ? 4 : 0;
-                foreach (String s1 in samplePointsWithspace)
+                foreach (String token in tokens)
                 {
-                    if (s1 == "")
+                    if (token == "")
                         continue;
                     if (i > 0)
                     {
-                        float.TryParse(s1, System.Globalization.NumberStyles.Float, NumberFormatInfo.InvariantInfo, out transformMatrix[i - 1]);
+                        float.TryParse(token, System.Globalization.NumberStyles.Float, NumberFormatInfo.InvariantInfo, out transformMatrix[i - 1]);
                     }
                     i++;
                 }
