@@ -348,7 +348,6 @@ namespace NortaTec
             float height = 0.0f;
             Vector2 point = new Vector2(0, 0);
 
-            string transformAttribs;
             float[] transformMartix=null;
 
             foreach (XAttribute atr in atributes)
@@ -363,8 +362,7 @@ namespace NortaTec
                     float.TryParse(atr.Value, NumberStyles.Float, NumberFormatInfo.InvariantInfo, out point.Y);
                 if (atr.Name == "transform")
                 {
-                    transformAttribs = atr.Value;
-                    transformMartix = parseTransformAttribs(transformAttribs);
+                    transformMartix = parseTransformAttribs(atr.Value);
                 }
             }
             Vector2 result = point;
@@ -378,8 +376,7 @@ namespace NortaTec
             }
 
             
-            Vector2 position = convertToBox2dLocal(result);
-            Body body = BodyFactory.CreateBody(world_, position);
+            Body body = BodyFactory.CreateBody(world_, convertToBox2dLocal(result));
             Vector2 box = new Vector2(width / PTMratio, height / PTMratio);
             Vertices verts=new Vertices(4);
             verts.Add(new Vector2(0, 0)); 
@@ -387,9 +384,7 @@ namespace NortaTec
 			verts.Add(new Vector2(box.X, box.Y));
 			verts.Add(new Vector2(0, box.Y));
 
-            PolygonShape shape = new PolygonShape(verts, 1f);
-            
-            body.CreateFixture(shape,null);
+            body.CreateFixture(new PolygonShape(verts, 1f),null);
             body.Rotation = rot;
             return body;
 
@@ -425,7 +420,6 @@ namespace NortaTec
             Vector2 point = new Vector2(0, 0);
             Vector2 size = new Vector2(0, 0);
 
-            string transformAttribs;
             // Without a transform this stays the identity matrix.
             float[] transformMartix = new float[] { 1, 0, 0, 1, 0, 0 };
 
@@ -444,8 +438,7 @@ namespace NortaTec
 
                 if (atr.Name == "transform")
                 {
-                    transformAttribs = atr.Value;
-                    transformMartix = parseTransformAttribs(transformAttribs);
+                    transformMartix = parseTransformAttribs(atr.Value);
                 }
 
             }
@@ -459,8 +452,7 @@ namespace NortaTec
 
             Body body = BodyFactory.CreateBody(world_, position, null);
             body.Rotation = rot;
-            Shape s = new CircleShape(size.X, 1f);
-            Fixture f = body.CreateFixture(s);
+            Fixture f = body.CreateFixture(new CircleShape(size.X, 1f));
             f.Body.BodyType = BodyType.Static;
 
             
@@ -503,9 +495,7 @@ namespace NortaTec
 
         private Vector2 convertToBox2dLocal(Vector2 point)
         {
-            Vector2 convertPoint = new Vector2(point.X / PTMratio, point.Y / PTMratio);
-
-            return convertPoint;
+            return new Vector2(point.X / PTMratio, point.Y / PTMratio);
         }
 
         /// <summary>
@@ -514,13 +504,9 @@ namespace NortaTec
         private Vector2 pointApplyAffineTransform(Vector2 point,float[] matrix)
         {
 
-            Vector2 result = new Vector2(
+            return new Vector2(
                 (float)(matrix[0] * point.X + matrix[2] * point.Y + matrix[4]),
                 (float)(matrix[1] * point.X + matrix[3] * point.Y + matrix[5]));
-
-
-
-            return result;
         }
 
         private Point screenSize_;
