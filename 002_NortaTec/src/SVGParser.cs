@@ -505,8 +505,8 @@ namespace NortaTec
         {
 
             return new Vector2(
-                (float)(matrix[0] * point.X + matrix[2] * point.Y + matrix[4]),
-                (float)(matrix[1] * point.X + matrix[3] * point.Y + matrix[5]));
+                matrix[0] * point.X + matrix[2] * point.Y + matrix[4],
+                matrix[1] * point.X + matrix[3] * point.Y + matrix[5]);
         }
 
         private Point screenSize_;
