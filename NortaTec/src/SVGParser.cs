@@ -46,7 +46,7 @@ namespace NortaTec
                 xmlSVGDocument = XDocument.Load(stream);
 
             var rootElements = from element in xmlSVGDocument.Elements()
-                      select element;
+                               select element;
 
             foreach (XElement el in rootElements)
             {
